@@ -1,0 +1,39 @@
+using UnityEngine;
+using NorneFen;
+/// <summary>
+/// index picks an entry in the configured offer wall list and must be within its bounds; names
+/// matching none of the four known walls do nothing.
+/// </summary>
+public class ControlOffterWall : MonoBehaviour {
+	public int index;
+	
+	void OnClick ()
+	{
+		string[] offerAdTypes;
+
+		offerAdTypes = AlvaraOffterWallManager.instance.offterwalls;
+
+		Debug.Log ("offterwalls : " + offerAdTypes);
+		if (offerAdTypes [index] == "duomeng") {
+
+			DMOfferWallManagerUnity.instance.DisplayDMOfferWall ();
+
+		} else if (offerAdTypes [index] == "dianru") {
+		
+			DianRuManagerUnity.instance.DisplayDianRuAdWall ();
+
+		} else if (offerAdTypes [index] == "limei") {
+			
+			LimeiManagerUnity.instance.RequestImmobView ();
+			
+		} else if (offerAdTypes [index] == "youmi") {
+			
+			YouMiManagerUnity.instance.OpenWall ();
+			
+		}
+
+
+
+	}
+
+}

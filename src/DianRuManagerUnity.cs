@@ -1,0 +1,68 @@
+using UnityEngine;
+public class DianRuManagerUnity : MonoBehaviour
+{
+
+		static string appid = "YOUR_APP_ID";//点入
+
+		[HideInInspector]
+		public int cionnum;
+		public static DianRuManagerUnity instance;
+
+		void Start ()
+		{
+				instance = this;
+		}
+
+		/// <summary>
+		/// 展示点入广告
+		/// </summary>
+		public void DisplayDianRuAdWall ()
+		{
+
+		}
+
+		/// <summary>
+		/// 查询点入积分
+		/// </summary>
+		public void DQueryPoint ()
+		{
+				 
+		}
+
+		/// <summary>
+		/// 点入消耗积分
+		/// </summary>
+		/// <param name="cionnum">Cionnum.</param>
+		public void DSpendPoint (int cionnum)
+		{
+
+		}
+		/// <summary>
+		/// 点入积分查询回调
+		/// </summary>
+		/// <param name="point">String.</param>
+		public void didReceiveGetScoreResult (string point)
+		{
+				Debug.Log ("dianru-----------didReceiveGetScoreResult-----huidiao------------" + point);
+				if (point != null) {
+						// int.Parse throws on text that is not a number; a null point skips the
+						// spend.
+						DSpendPoint (int.Parse (point)); 
+				}
+				
+		}
+		/// <summary>
+		/// 点入 积分消耗回调
+		/// </summary>
+		/// <param name="issuccess">Issuccess.</param>
+		public void didReceiveSpendScoreResult (string issuccess)
+		{
+				Debug.Log ("dianru-----------didReceiveSpendScoreResult-----huidiao------------" + issuccess);
+				// Adds cionnum, which nothing in this class sets, so it stays at its default of
+				// zero unless set from outside.
+				if (issuccess == "true") {
+						FileData.coinstring = (int.Parse (FileData.coinstring) + cionnum).ToString ();
+						FileData.saveFile (); 
+				}
+		}
+}

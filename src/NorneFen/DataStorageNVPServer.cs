@@ -1,0 +1,47 @@
+using UnityEngine;
+using System.Collections.Generic;
+using NorneFen.Network;
+
+namespace NorneFen
+{
+	public class DataStorageNVPServer : DataStorageNetwork
+	{
+		#region unity event functions
+
+		protected virtual void OnEnable()
+		{
+			try {
+				NetworkManager.instance.onLoadedInfoPre.Add (OnLoadedInfo);
+			}
+			catch (System.Exception) {
+				#if UNITY_EDITOR
+				Debug.LogWarning ("DataStorageNVPServer.OnEnable() warning : NetworkManager not Found !!!");
+				#endif
+			}
+		}
+
+		protected virtual void OnDisable()
+		{
+			NetworkManager.instance.onLoadedInfoPre.Remove (OnLoadedInfo);
+		}
+
+		#endregion // unity event functions
+
+		void OnLoadedInfo()
+		{
+			Dictionary<string, string> dict = NetworkManager.instance.userData;
+			foreach (var de in dict)
+				OnResponse (de.Key, de.Value);
+		}
+
+		public override void SendString(string key, string value, DataAccessLevel accessLevel)
+		{
+			NetworkManager.instance.UploadUserData (key, value, accessLevel);
+		}
+
+		public override void RequestString(string key)
+		{
+			NetworkManager.instance.RequestUserData (key);
+		}
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace NorneFen.GDK
+{
+	public class OptionContainerBase<T> : ValueContainerEnum<T> where T : struct, System.IComparable, System.IFormattable,  System.IConvertible
+	{}
+}

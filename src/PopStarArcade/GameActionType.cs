@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace PopStarArcade
+{
+	public enum GameActionType
+	{
+		Pop = 0,
+		Shuffle,
+		Max
+	}
+}

@@ -1,0 +1,203 @@
+using System;
+using System.Collections.Generic;
+using NorneFen;
+using NorneFen.UI;
+using PopStarArcade;
+using UnityEngine;
+
+namespace PopStarArcade
+{
+	/// <summary>
+	/// One expandable achievement row; its height drives the list layout in the owning achievements
+	/// list.
+	/// </summary>
+	public class UIAchievement : MonoBehaviour
+	{
+		[NonSerialized]
+		public UIAchievements achievements;
+
+		public UIAchievementLevel achievementLevel;
+
+		public UILabel labelName;
+
+		public UILabel labelDesc;
+
+		public UILabel labelReceivable;
+
+		public GameObject objectReceivable;
+
+		public UISprite spriteFrame;
+
+		public float heightMargin = 30f;
+
+		public float closedHeight = 60f;
+
+		private List<UIAchievementLevel> mLevels = new List<UIAchievementLevel>();
+
+		private float mHeight;
+
+		private bool mOpened;
+
+		private MissionData mAchievement;
+
+		/// <summary>
+		/// Includes heightMargin so the list can space rows without extra gaps.
+		/// </summary>
+		public float height
+		{
+			get
+			{
+				return mHeight + heightMargin;
+			}
+		}
+
+		public MissionData achievement
+		{
+			get
+			{
+				return mAchievement;
+			}
+			set
+			{
+				mAchievement = value;
+				RefreshAchievement();
+			}
+		}
+
+		protected virtual void Awake()
+		{
+			achievementLevel.gameObject.SetActive(false);
+		}
+
+		protected virtual void Start()
+		{
+		}
+
+		/// <summary>
+		/// Parent list must be realigned after toggling because this row's height changes.
+		/// </summary>
+		public void ToggleOpen()
+		{
+			mOpened = !mOpened;
+			RefreshAchievement();
+			achievements.AlignList();
+		}
+
+		public void RefreshAchievement()
+		{
+			if ((bool)labelName)
+			{
+				labelName.text = LocalizationManager.instance.Get(achievement.missionName);
+			}
+			// Level rows are rebuilt from scratch each refresh, so any earlier rows are destroyed
+			// first.
+			foreach (UIAchievementLevel mLevel in mLevels)
+			{
+				UnityEngine.Object.Destroy(mLevel.gameObject);
+			}
+			mLevels.Clear();
+			if ((bool)labelReceivable)
+			{
+				int recievableCount = achievement.recievableCount;
+				if ((bool)objectReceivable)
+				{
+					objectReceivable.SetActive(recievableCount > 0);
+				}
+				labelReceivable.text = recievableCount.ToString("N0");
+			}
+			if (mOpened)
+			{
+				// Height starts at the template level row's offset below the top, measured as a
+				// positive distance.
+				mHeight = 0f - achievementLevel.transform.localPosition.y;
+				if ((bool)labelDesc)
+				{
+					labelDesc.text = LocalizationManager.instance.Get(achievement.missionDesc);
+					if (string.IsNullOrEmpty(labelDesc.text))
+					{
+						// An empty description frees its space, moving the level rows up by the
+						// label height.
+						mHeight -= labelDesc.height;
+						labelDesc.gameObject.SetActive(false);
+					}
+					else
+					{
+						labelDesc.gameObject.SetActive(true);
+					}
+				}
+				foreach (MissionLevel missionLevel in achievement.missionLevels)
+				{
+					UIAchievementLevel uIAchievementLevel = Util.Generic.Instantiate(achievementLevel);
+					uIAchievementLevel.achievements = achievements;
+					uIAchievementLevel.gameObject.SetActive(true);
+					uIAchievementLevel.achievementLevel = missionLevel;
+					Vector3 localPosition = uIAchievementLevel.transform.localPosition;
+					// Each level is placed at the running height, then the height grows by that
+					// level's own height.
+					localPosition.y = 0f - mHeight;
+					uIAchievementLevel.transform.localPosition = localPosition;
+					mHeight += uIAchievementLevel.height;
+					mLevels.Add(uIAchievementLevel);
+				}
+			}
+			else
+			{
+				mHeight = closedHeight;
+				if ((bool)labelDesc)
+				{
+					labelDesc.gameObject.SetActive(false);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Repositions existing level rows after their content changes, without recreating them as
+		/// RefreshAchievement does.
+		/// </summary>
+		public void AlignAchievement()
+		{
+			if ((bool)labelReceivable)
+			{
+				int recievableCount = achievement.recievableCount;
+				if ((bool)objectReceivable)
+				{
+					objectReceivable.SetActive(recievableCount > 0);
+				}
+				labelReceivable.text = recievableCount.ToString("N0");
+			}
+			if (mOpened)
+			{
+				mHeight = 0f - achievementLevel.transform.localPosition.y;
+				if ((bool)labelDesc)
+				{
+					labelDesc.text = LocalizationManager.instance.Get(achievement.missionDesc);
+					if (string.IsNullOrEmpty(labelDesc.text))
+					{
+						mHeight -= labelDesc.height;
+						labelDesc.gameObject.SetActive(false);
+					}
+					else
+					{
+						labelDesc.gameObject.SetActive(true);
+					}
+				}
+				foreach (UIAchievementLevel mLevel in mLevels)
+				{
+					mLevel.RefreshLevel();
+					Vector3 localPosition = mLevel.transform.localPosition;
+					localPosition.y = 0f - mHeight;
+					mLevel.transform.localPosition = localPosition;
+					mHeight += mLevel.height;
+				}
+			}
+			else
+			{
+				mHeight = closedHeight;
+				if ((bool)labelDesc)
+				{
+					labelDesc.gameObject.SetActive(false);
+				}
+			}
+		}
+	}
+}

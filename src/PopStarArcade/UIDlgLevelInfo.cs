@@ -1,0 +1,10 @@
+using UnityEngine;
+using NorneFen;
+using NorneFen.UI;
+
+namespace PopStarArcade
+{
+	public class UIDlgLevelInfo : UIDialogBase
+	{
+	}
+}
