@@ -32,6 +32,7 @@ namespace NorneFen
 			
 			UploadEvaluation = 51,
 			UploadEvaluationResult = 52,
+			UploadEvaluations = 55,
 			
 			Evaluate = 53,
 			EvaluateResult = 54,
@@ -60,6 +61,10 @@ namespace NorneFen
 			/// SessionInfo 89 has no paired result value.
 			/// </summary>
 			SessionInfo = 89,
+
+			Join = 91,
+			SetCallback = 93,
+			DeleteCallback = 95,
 			
 			/// <summary>
 			/// UploadLogCount sits apart at 501 and follows the same odd and even pairing.

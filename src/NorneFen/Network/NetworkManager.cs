@@ -419,7 +419,7 @@ namespace NorneFen.Network
 
 		int CompareEvaluation (EvaluationData evalData1, EvaluationData evalData2)
 		{
-			if (mEvaluationOrder == EvaluationOrder.Date) {
+			if (mEvaluationOrder == EvaluationOrder.Time) {
 				return evalData1.uploadTime.CompareTo (evalData2.uploadTime);
 			} else if (mEvaluationOrder == EvaluationOrder.Descent) {
 				// Differences are scaled by 10000 before truncating, so ratings closer than 0.0001

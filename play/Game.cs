@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+namespace Play
+{
+	/// <summary>
+	/// One run of the program: registers the prefabs and scenes, loads the first scene, and turns
+	/// the player's commands into input and frames.
+	/// </summary>
+	public static class Game
+	{
+		public const string firstScene = "Intro";
+		static Dictionary<FieldInfo, object> sStatics;
+
+		public static Options options { get; private set; }
+		public static bool running { get { return EngineHost.running; } }
+
+		public static void Start(Options o)
+		{
+			options = o;
+			CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+			ResetStatics();
+			EngineHost.Reset(o.seed, o.data);
+			Managers.Register();
+			Scenes.Register();
+			EngineHost.LoadScene(firstScene);
+			EngineHost.Frame();
+		}
+
+		/// <summary>
+		/// Runs one typed command; after it frames run for one simulated second. Returns what the
+		/// command prints.
+		/// </summary>
+		public static string Command(string line)
+		{
+			string[] words = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+			string output = string.Empty;
+			float seconds = 1f;
+			switch (words[0]) {
+			case "quit":
+				Stop();
+				return "bye";
+			case "wait":
+				if (words.Length < 2 || !float.TryParse(words[1], out seconds))
+					return "wait takes a number of seconds";
+				break;
+			case "back":
+				Input.PressKey(KeyCode.Escape);
+				break;
+			case "show":
+				output = Show.Scene();
+				seconds = 0f;
+				break;
+			default:
+				return "unknown command: " + words[0];
+			}
+			EngineHost.Run(seconds);
+			return output;
+		}
+
+		/// <summary>Ends the run as the player does: OnApplicationQuit, then everything is destroyed.</summary>
+		public static void Stop()
+		{
+			EngineHost.Quit();
+		}
+
+		/// <summary>
+		/// A new run in the same process starts with the static fields of the game's classes as a
+		/// new process would have them.
+		/// </summary>
+		static void ResetStatics()
+		{
+			const BindingFlags flags = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+			if (sStatics == null) {
+				sStatics = new Dictionary<FieldInfo, object>();
+				foreach (Type t in typeof(NorneFen.Manager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+					foreach (FieldInfo f in t.GetFields(flags).Where(f => !f.IsLiteral && !f.IsInitOnly))
+						sStatics[f] = f.GetValue(null);
+			}
+			foreach (KeyValuePair<FieldInfo, object> pair in sStatics)
+				pair.Key.SetValue(null, pair.Value);
+		}
+	}
+}

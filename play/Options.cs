@@ -1,0 +1,41 @@
+using System;
+using System.IO;
+
+namespace Play
+{
+	/// <summary>
+	/// The start's options: the seed, where data is kept, and the settings an inspector would hold
+	/// that a run must change.
+	/// </summary>
+	public class Options
+	{
+		public const string usage = "usage: dotnet run --project play -- [--seed N] [--data DIR]";
+
+		public int seed = 1;
+		public string data = Path.Combine(Environment.CurrentDirectory, "playdata");
+
+		public static Options Parse(string[] args)
+		{
+			Options o = new Options();
+			for (int i = 0; i < args.Length; i++) {
+				string value = i + 1 < args.Length ? args[i + 1] : null;
+				switch (args[i]) {
+				case "--seed":
+					if (!int.TryParse(value, out o.seed))
+						throw new ArgumentException("--seed takes a whole number");
+					i++;
+					break;
+				case "--data":
+					if (value == null)
+						throw new ArgumentException("--data takes a folder");
+					o.data = Path.GetFullPath(value);
+					i++;
+					break;
+				default:
+					throw new ArgumentException("unknown option " + args[i]);
+				}
+			}
+			return o;
+		}
+	}
+}
