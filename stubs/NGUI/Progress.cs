@@ -1,0 +1,43 @@
+// Stand-in for the NGUI library: UIProgressBar and UISlider. The value runs from 0 to 1; a change
+// calls the onChange delegates, and a filled foreground sprite shows it as its fill amount.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIProgressBar : MonoBehaviour
+{
+	public UIWidget foregroundWidget;
+	public List<EventDelegate> onChange = new List<EventDelegate>();
+	[SerializeField] float mValue = 1f;
+
+	public float value
+	{
+		get { return mValue; }
+		set
+		{
+			float v = Mathf.Clamp01(value);
+			if (v == mValue)
+				return;
+			mValue = v;
+			Show();
+			EventDelegate.Execute(onChange);
+		}
+	}
+
+	void Show()
+	{
+		UISprite sprite = foregroundWidget as UISprite;
+		if (sprite != null && sprite.type == UISprite.Type.Filled)
+			sprite.fillAmount = mValue;
+	}
+
+	/// <summary>The listeners learn the starting value once.</summary>
+	protected virtual void Start()
+	{
+		Show();
+		EventDelegate.Execute(onChange);
+	}
+}
+
+public class UISlider : UIProgressBar
+{
+}
