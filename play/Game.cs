@@ -25,6 +25,9 @@ namespace Play
 			CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 			ResetStatics();
 			EngineHost.Reset(o.seed, o.data);
+			TalkingDataGA.calls.Clear();
+			AndroidJavaObject.calls.Clear();
+			ImmobManager.calls.Clear();
 			Managers.Register();
 			Scenes.Register();
 			EngineHost.LoadScene(firstScene);
@@ -55,11 +58,44 @@ namespace Play
 				output = Show.Scene();
 				seconds = 0f;
 				break;
+			case "click":
+				if (words.Length < 2)
+					return "click takes an object's name or path";
+				output = Click(string.Join(" ", words, 1, words.Length - 1));
+				break;
 			default:
 				return "unknown command: " + words[0];
 			}
 			EngineHost.Run(seconds);
 			return output;
+		}
+
+		/// <summary>
+		/// A tap on a visible object, found by its name or the end of its path; the first found
+		/// wins. Input goes through UICamera as a touch would.
+		/// </summary>
+		static string Click(string name)
+		{
+			GameObject target = Find(name);
+			if (target == null)
+				return "nothing visible is called " + name;
+			if (!UICamera.Click(target))
+				return name + " does not take input now";
+			return string.Empty;
+		}
+
+		public static GameObject Find(string name)
+		{
+			foreach (GameObject root in Show.Roots())
+				foreach (Transform t in root.GetComponentsInChildren<Transform>())
+					if (t.name == name || Path(t).EndsWith("/" + name) || Path(t) == name)
+						return t.gameObject;
+			return null;
+		}
+
+		static string Path(Transform t)
+		{
+			return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 		}
 
 		/// <summary>Ends the run as the player does: OnApplicationQuit, then everything is destroyed.</summary>
