@@ -17,11 +17,11 @@ public class GetCion :MonoBehaviour
 
 		void OnClick ()
 		{
-				ItemTemplate template = ItemManager.instance.GetRandomItemTemplate (ItemType.Coin);
-				int currentCount = ItemManager.instance.CountItem (template);
+				NorneFen.ItemTemplate template = PopStarArcade.ItemManager.instance.GetRandomItemTemplate (ItemType.Coin);
+				int currentCount = PopStarArcade.ItemManager.instance.CountItem (template);
 				// Moves the whole saved offer-wall balance into the coin item, then zeroes and
 				// saves the balance so it is not claimed twice.
-				ItemManager.instance.SetItemCount (template, int.Parse (FileData.coinstring) + currentCount);
+				PopStarArcade.ItemManager.instance.SetItemCount (template, int.Parse (FileData.coinstring) + currentCount);
 				FileData.coinstring = "0";
 				FileData.saveFile ();
 		}

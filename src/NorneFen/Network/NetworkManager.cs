@@ -855,7 +855,7 @@ namespace NorneFen.Network
 		}
 
 		// 自分が受け取ったメール情報を status[1 ... title only mail 2 ... state mail]」に変えすアップロードする
-		public void UploadMailData (string key, int status, Action<MailData> successCB, Action<ErrorCode, string, MailData> failureCB)
+		public void UploadMailData (string key, int status, Action<MailData> successCB = null, Action<ErrorCode, string, MailData> failureCB = null)
 		{
 			MailData data = GetMailData (key, true);
 			if (successCB != null) {
