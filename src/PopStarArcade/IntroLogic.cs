@@ -3,16 +3,6 @@ using System.Collections;
 using NorneFen.Logic;
 
 namespace PopStarArcade {
-public enum IntroLogicStatus {
-	Booting,
-	Checking,
-	Resetting,
-	SNS,
-	WaitingCoin,
-	WaitingPower,
-	Done,
-}
-
 /// <summary>
 /// Boot screen flow driven by IntroLogicStatus, from Booting through to Done.
 /// </summary>

@@ -11,7 +11,7 @@ namespace PopStarArcade {
 /// serialized.
 /// </summary>
 [Serializable]
-public class ItemSaleData : Billing.IProduct {
+public class ItemSaleData : NorneFen.Billing.IProduct {
 	public ItemTemplate itemTemplate;
 	
 	public string storeId;

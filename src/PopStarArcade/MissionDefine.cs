@@ -5,6 +5,7 @@ namespace PopStarArcade
 	public enum MissionRewardType
 	{
 		Item = 0,
+		Value,
 		Max
 	}
 	

@@ -297,7 +297,7 @@ namespace PopStarArcade
 
 				foreach (KeyValuePair<string, object> pair in dictionary)
 				{
-					ItemTemplate itemTemplate = ItemManager.instance.GetTemplateByGuid(pair.Key);
+					ItemTemplate itemTemplate = ItemManager.instance.GetTemplateByGuid(pair.Key) as ItemTemplate;
 
 					// Unknown item keys are skipped so data from other item sets does not stop the
 					// load.

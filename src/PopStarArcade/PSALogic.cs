@@ -180,7 +180,7 @@ namespace PopStarArcade
 		/// total. Example: 4 cells give 80 as a group, and the 4th cell's share is (16 − 9) × 5 =
 		/// 35.
 		/// </summary>
-		public static int CalculateScore(int popCellCount, bool onlyOneCell) {
+		public static int CalculateScore(int popCellCount, bool onlyOneCell = false) {
 			// A lone cell (group of 1) is worth nothing. The per-cell form is not used for a group
 			// of 1, because ProcessPopCells sets cellScore to 0 for that case itself.
 			if (popCellCount == 1 && !onlyOneCell) {
@@ -553,6 +553,7 @@ namespace PopStarArcade
 					gameFactors.AddScore(bonus, PSAScoreType.ClearBonus, true);
 					NorneFen.ManagerBase<NorneFen.EventManagerBase<EventType>>.instance.ThrowEvent(EventType.Bonus_Score, bonus);
 				} else {
+					gameFactors.AddScore(bonus, PSAScoreType.ClearBonus, true);
 					gameFactors.AddScore(bonus, PSAScoreType.ClearBonus, false);
 				}
 			} else {
@@ -609,6 +610,7 @@ namespace PopStarArcade
 						gameFactors.AddScore(bonus, PSAScoreType.ClearBonus, true);
 						NorneFen.ManagerBase<NorneFen.EventManagerBase<EventType>>.instance.ThrowEvent(EventType.Bonus_Score, bonus);
 					} else {
+						gameFactors.AddScore(bonus, PSAScoreType.ClearBonus, true);
 						gameFactors.AddScore(bonus, PSAScoreType.ClearBonus, false);
 					}
 				} else if (objectBonus) {

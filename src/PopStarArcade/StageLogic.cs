@@ -6,22 +6,6 @@ using NorneFen.UI;
 
 namespace PopStarArcade
 {
-	public enum StageLogicStatus
-	{
-		Init,
-		NewGame,
-		ResumeGame,
-		LoadGame,
-		Ready,
-		PlayGame,
-		StageResult,
-		NextStage,
-		WaitRetry,
-		WaitInput,
-		GetResult, 
-		GameResult,
-	}
-
 	/// <summary>
 	/// Drives a play session through StageLogicStatus, registering the game logic as the sub-logic
 	/// of PlayGame.
@@ -124,7 +108,7 @@ namespace PopStarArcade
 
 			// start mission
 			System.Collections.Generic.List<MissionData> achievements = new System.Collections.Generic.List<MissionData>();
-			if(NorneFen.MissionManager.instance.StartGame(achievements)) {
+			if(MissionManager.instance.StartGame(achievements)) {
 				// show achievement
 				GameFXManager.instance.AddAchievement(achievements);
 			}
@@ -149,7 +133,7 @@ namespace PopStarArcade
 				// 没有存档
 				if(!hasPlayData && !hasSaveData) {
 					GameManager.instance.resumeGame = false;
-					EnterStatus(StageLogicStatus.Ready);
+					EnterStatus(StageLogicStatus.NewGame);
 				}
 				// 继续还是开始新游戏
 				else {
@@ -367,7 +351,7 @@ namespace PopStarArcade
 
 			// mission
 			System.Collections.Generic.List<MissionData> achievements = new System.Collections.Generic.List<MissionData>();
-			if(NorneFen.MissionManager.instance.EndGame(achievements)) {
+			if(MissionManager.instance.EndGame(achievements)) {
 				// show achievement
 				GameFXManager.instance.AddAchievement(achievements);
 			}

@@ -127,7 +127,7 @@ namespace PopStarArcade
 				}
 				foreach (MissionLevel missionLevel in achievement.missionLevels)
 				{
-					UIAchievementLevel uIAchievementLevel = Util.Generic.Instantiate(achievementLevel);
+					UIAchievementLevel uIAchievementLevel = NorneFen.Util.Generic.Instantiate(achievementLevel);
 					uIAchievementLevel.achievements = achievements;
 					uIAchievementLevel.gameObject.SetActive(true);
 					uIAchievementLevel.achievementLevel = missionLevel;

@@ -229,7 +229,7 @@ namespace PopStarArcade
         /// </summary>
         public void ReceiveReward(bool simulate)
         {
-            if (spriteItem && achievementLevel.reward.rewardType == MissionRewardType.Free)
+            if (spriteItem && achievementLevel.reward.rewardType == MissionRewardType.Item)
             {
                 StartCoroutine(ProcessRewardItem(simulate));
             }

@@ -59,7 +59,7 @@ namespace PopStarArcade
                 {
                     continue;
                 }
-                UIAchievement a = Util.Generic.Instantiate<UIAchievement>(achievement);
+                UIAchievement a = NorneFen.Util.Generic.Instantiate<UIAchievement>(achievement);
                 a.achievements = this;
                 a.gameObject.SetActive(true);
 

@@ -73,13 +73,13 @@ namespace PopStarArcade
 
             if (resumeGame)
             {
-                Util.Generic.EnableButton(mButton.gameObject, ManagerBase<PSADataManager>.instance.playData.HasSavedData());
+                NorneFen.Util.Generic.EnableButton(mButton.gameObject, ManagerBase<PSADataManager>.instance.playData.HasSavedData());
             }
             else
             {
                 if (loadGame)
                 {
-                    Util.Generic.EnableButton(mButton.gameObject, ManagerBase<PSADataManager>.instance.saveData.HasSavedData());
+                    NorneFen.Util.Generic.EnableButton(mButton.gameObject, ManagerBase<PSADataManager>.instance.saveData.HasSavedData());
                 }
             }
         }
@@ -106,7 +106,7 @@ namespace PopStarArcade
             {
                 UIDlgCommon dialog = OpenOverwriteDialog();
                 // Waits until every dialog is closed, not only the one opened here.
-                while (Util.Generic.topDialog != null)
+                while (NorneFen.Util.Generic.topDialog != null)
                 {
                     yield return null;
                 }
@@ -122,7 +122,7 @@ namespace PopStarArcade
             if (!resumeGame && ItemManager.instance.heartItem.itemCount <= 0)
             {
                 OpenMakeHeartDialog();
-                while (Util.Generic.topDialog != null)
+                while (NorneFen.Util.Generic.topDialog != null)
                 {
                     yield return null;
                 }

@@ -55,7 +55,7 @@ namespace PopStarArcade
 
 		public UIDlgPurchaseButton AddPurchaseButton(string spriteName, int count, float price, string comment)
 		{
-			UIDlgPurchaseButton uIDlgPurchaseButton = Util.Generic.Instantiate(purchaseButton);
+			UIDlgPurchaseButton uIDlgPurchaseButton = NorneFen.Util.Generic.Instantiate(purchaseButton);
 			uIDlgPurchaseButton.spriteItem.spriteName = spriteName;
 			uIDlgPurchaseButton.spriteItem.MakePixelPerfect();
 			uIDlgPurchaseButton.count = count;
