@@ -95,6 +95,8 @@ public class UIToggle : MonoBehaviour
 {
 	/// <summary>Toggles sharing a group other than 0 are exclusive: one on switches the others off.</summary>
 	public int group;
+	/// <summary>Called when the value changes, as the inspector wires it.</summary>
+	public List<EventDelegate> onChange = new List<EventDelegate>();
 	[SerializeField] bool mValue;
 
 	public bool value
@@ -102,11 +104,14 @@ public class UIToggle : MonoBehaviour
 		get { return mValue; }
 		set
 		{
+			if (mValue == value)
+				return;
 			mValue = value;
 			if (value && group != 0)
 				foreach (UIToggle t in Object.FindObjectsOfType<UIToggle>())
 					if (t != this && t.group == group)
-						t.mValue = false;
+						t.value = false;
+			EventDelegate.Execute(onChange);
 		}
 	}
 
@@ -115,5 +120,18 @@ public class UIToggle : MonoBehaviour
 	{
 		if (enabled && !(mValue && group != 0))
 			value = !mValue;
+	}
+}
+
+/// <summary>Sets a target object active (or inactive) when clicked, as a button's inspector wiring does.</summary>
+public class UIButtonActivate : MonoBehaviour
+{
+	public GameObject target;
+	public bool state = true;
+
+	void OnClick()
+	{
+		if (target != null)
+			target.SetActive(state);
 	}
 }
