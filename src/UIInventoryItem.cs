@@ -1,5 +1,6 @@
 using UnityEngine;
 
+using NorneFen;
 using NorneFen.UI;
 
 /// <summary>

@@ -98,7 +98,7 @@ namespace PopStarArcade
 
 		private IEnumerator ProcessChangeRank()
 		{
-			MoveToItem(prevRank, 0, true);
+			MoveToItem(prevRank - 1, 0, true);
 
 			ignoreInput = true;
 			// rankDiff is at least 1 here because equal ranks return early, so the divisions below

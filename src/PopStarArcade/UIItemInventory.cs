@@ -178,8 +178,8 @@ namespace PopStarArcade {
 		}
 
 		private void OnChangeLogicStatus(
-			GGame.GameLogicStatus prevStatus,
-			GGame.GameLogicStatus nextStatus
+			NorneFen.GGame.GameLogicStatus prevStatus,
+			NorneFen.GGame.GameLogicStatus nextStatus
 			) {
 			foreach (ItemInstance item in mItemInstances) {
 				item.UpdateUsable();
@@ -196,7 +196,7 @@ namespace PopStarArcade {
 		}
 
 		private void RefreshItems() {
-			ItemTemplate[] items = ItemManager.instance.GetItemTemplates(ItemType.Game);
+			NorneFen.ItemTemplate[] items = ItemManager.instance.GetItemTemplates(ItemType.Game);
 			List<GameItem> gameItems = new List<GameItem>();
 
 			foreach (GameItem item in items) {
@@ -221,7 +221,7 @@ namespace PopStarArcade {
 		
 		public override void OnClickItem(UIStorageItem item) {
 			if (ItemManager.instance.ignoreItemInput ||
-			    PSALogic.instance.status != GGame.GameLogicStatus.Playing ||
+			    PSALogic.instance.status != NorneFen.GGame.GameLogicStatus.Playing ||
 			    PSALogic.instance.isPopping || PSALogic.instance.gameGrid.isBusy ||
 			    pendingUseItem != null
 			    ) return;
@@ -311,7 +311,7 @@ namespace PopStarArcade {
 			for (int i = 0; i < gameGrid.rows; ++i) {
 				for (int j = 0; j < gameGrid.columns; ++j) {
 					PSACellInfo cell = gameGrid.GetCellInfo(i, j);
-					if (cell == null || cell.cellStatus != GameCellStatus.Visible ||
+					if (cell == null || cell.cellStatus != GameCellStatus.Normal ||
 					    !cell.isStar) continue;
 
 					int dist = Mathf.Abs(row - cell.row) + Mathf.Abs(col - cell.column);
@@ -326,7 +326,7 @@ namespace PopStarArcade {
 		}
 
 		private bool checkCellType(PSACellInfo cell){
-			return cell != null && cell.cellStatus == GameCellStatus.Visible && cell.isStar;
+			return cell != null && cell.cellStatus == GameCellStatus.Normal && cell.isStar;
 		}
 
 		private void GetCurrentBestCell(ref int row, ref int col) {
@@ -336,7 +336,7 @@ namespace PopStarArcade {
 			for (int i = 1; i < gameGrid.rows; ++i) {
 				for (int j = 0; j < gameGrid.columns; ++j) {
 					PSACellInfo cell = gameGrid.GetCellInfo(i, j);
-					if (cell == null || cell.cellStatus != GameCellStatus.Visible ||
+					if (cell == null || cell.cellStatus != GameCellStatus.Normal ||
 					    !cell.isStar) continue;
 					
 					if(cell.neighborCount > 1)continue;//不需要处理大于2个的cell
