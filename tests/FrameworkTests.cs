@@ -27,7 +27,7 @@ namespace Tests
 				string output = p.StandardOutput.ReadToEnd();
 				p.WaitForExit();
 				Assert.Equal(0, p.ExitCode);
-				Assert.Contains("Managers(Clone)", output);
+				Assert.Contains("scene Intro", output);
 				Assert.Contains("bye", output);
 			}
 		}
