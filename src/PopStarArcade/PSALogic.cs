@@ -845,8 +845,7 @@ namespace PopStarArcade
 			float checkTime = Time.time;
 			int checkCount = 0;
 
-			// This loop bounds the column index by gameGrid.rows, not gameGrid.columns.
-			for (int col = 0; col < gameGrid.rows; col++) {
+			for (int col = 0; col < gameGrid.columns; col++) {
 				for (int row = 0; row < gameGrid.rows; row++) {
 					var cellInfo = GetCellInfo(row, col);
 					if (cellInfo == null) {
@@ -1324,7 +1323,7 @@ namespace PopStarArcade
 				for (int col = 0; col < gameGrid.columns; col++) {
 					var cell = GetCellInfo(row, col);
 					if (cell != null) {
-						cell.debug = true;
+						cell.debug = debug;
 					}
 				}
 			}
