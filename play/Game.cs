@@ -28,8 +28,8 @@ namespace Play
 			TalkingDataGA.calls.Clear();
 			AndroidJavaObject.calls.Clear();
 			ImmobManager.calls.Clear();
-			Managers.Register();
-			Scenes.Register();
+			Managers.Register(o);
+			Scenes.Register(o);
 			EngineHost.LoadScene(firstScene);
 			EngineHost.Frame();
 		}

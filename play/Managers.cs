@@ -1,6 +1,10 @@
 using NorneFen;
+using NorneFen.Billing;
+using NorneFen.FX;
+using NorneFen.Mail;
 using NorneFen.Network;
 using NorneFen.SNS;
+using PopStarArcade;
 using UnityEngine;
 
 namespace Play
@@ -11,13 +15,13 @@ namespace Play
 	/// </summary>
 	public static class Managers
 	{
-		public static void Register()
+		public static void Register(Options options)
 		{
-			GameObject prefab = EngineHost.BuildAsset(Build);
+			GameObject prefab = EngineHost.BuildAsset(() => Build(options));
 			EngineHost.RegisterResource(ManagerLauncher.managerResourceName, prefab);
 		}
 
-		static GameObject Build()
+		static GameObject Build(Options options)
 		{
 			GameObject root = new GameObject(ManagerLauncher.managerResourceName);
 			root.AddComponent<ManagerLauncher>();
@@ -28,25 +32,91 @@ namespace Play
 			storage.dataStorages = new DataStorage[] { Add<DataStoragePlayerPrefs>(storage.gameObject) };
 			Add<PerfManager>(root);
 			Add<TimerManager>(root);
+			Add<ObjectCacheManager>(root);
+			Add<LocalizationManager>(root);
+			Add<SoundManager>(root);
+			Add<PopStarArcade.EventManager>(root);
+			Add<BillingManager>(root);
+			Add<AlvaraHelper>(root, "AlvaraHelper");
+
 			NetworkManager network = Add<NetworkManager>(root);
 			network.apis = new ClientApi[] { Add<ClientDummy>(network.gameObject), Add<ClientTest>(network.gameObject), Add<ClientNVP>(network.gameObject) };
 			SNSManager sns = Add<SNSManager>(root);
 			sns.apis = new SNSApi[] { Add<SNSDummy>(sns.gameObject), Add<SNSTest>(sns.gameObject), Add<FacebookManager>(sns.gameObject) };
-			Add<ObjectCacheManager>(root);
+			Add<MailManager>(root);
+
+			LoginManager login = Add<LoginManager>(root);
+			login.snsType = options.sns;
+			login.clientType = options.client;
+			login.passToLogin = true;
+			login.passToConnect = true;
+			// The intro goes forward when the login is done.
+			login.goForwardAfterLogin = false;
+			login.loginErrorKey = "ErrorDialog_Login_Content";
+
+			Navigation navigation = Add<Navigation>(root);
+			navigation.forwardScenes = new[] {
+				Scene("Intro", Navigation.ActionType.LoadLevelAsync, "MainMenu"),
+				Scene("MainMenu", Navigation.ActionType.LoadLevelAsync, "GamePlay"),
+			};
+			navigation.backwardScenes = new[] {
+				new Navigation.Scene { levelName = "MainMenu", actionType = Navigation.ActionType.CommonDialog, commonDialogType = "Quit" },
+			};
+
+			PopStarArcade.UIManager ui = Add<PopStarArcade.UIManager>(root);
+			Dialogs.Register(ui);
+
+			Add<GameManager>(root);
+			Items(Add<PopStarArcade.ItemManager>(root));
+			Add<MissionManager>(root);
+			PSADataManager data = Add<PSADataManager>(root);
+			data.gameData = data.gameObject.AddComponent<PSAGameData>();
+			data.playData = data.gameObject.AddComponent<PSAPlayData>();
+			data.saveData = data.gameObject.AddComponent<PSASaveData>();
 			return root;
 		}
 
-		/// <summary>A new child object of parent holding a T.</summary>
-		public static T Add<T>(GameObject parent) where T : Component
+		static Navigation.Scene Scene(string level, Navigation.ActionType action, string levelToLoad)
 		{
-			return Add<T>(parent, typeof(T).Name);
+			return new Navigation.Scene { levelName = level, actionType = action, levelToLoad = levelToLoad };
 		}
 
-		public static T Add<T>(GameObject parent, string name) where T : Component
+		/// <summary>The item templates under the item manager.</summary>
+		static void Items(PopStarArcade.ItemManager items)
 		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent.transform;
-			return go.AddComponent<T>();
+			GameObject go = items.gameObject;
+			HeartItem heart = Template<HeartItem>(go, "Heart", 5, 0);
+			heart.maxCount = 5;
+			CoinItem coin = Template<CoinItem>(go, "Coin", 0, 0);
+			coin.purchaseByCoin = false;
+			coin.countByCoin = false;
+			int[] coins = { 30, 66, 108, 195, 420, 675 };
+			float[] prices = { 2, 4, 6, 10, 20, 30 };
+			coin.saleData = new ItemSaleData[coins.Length];
+			for (int i = 0; i < coins.Length; i++)
+				coin.saleData[i] = new ItemSaleData { storeId = "com.popstar2.psaitem.coin." + (i + 1), count = coins[i], price = prices[i] };
+			Template<RetryItem>(go, "Retry", 0, 20);
+			Template<ResurrectItem>(go, "Resurrect", 0, 30);
+			Template<SaveItem>(go, "Save", 0, 10);
+			Template<GameItem>(go, "Undo", 1, 5).itemFunction = GameItemFunction.Undo;
+			Template<GameItem>(go, "Shuffle", 1, 4).itemFunction = GameItemFunction.Shuffle;
+			Template<GameItem>(go, "Hammer", 1, 8).itemFunction = GameItemFunction.Hammer;
+			Template<GameItem>(go, "Paint", 1, 6).itemFunction = GameItemFunction.Paint;
 		}
+
+		static T Template<T>(GameObject parent, string name, int initCount, int coins) where T : PopStarArcade.ItemTemplate
+		{
+			T template = Add<T>(parent, name);
+			template.guid = name;
+			template.itemName = name;
+			template.initCount = initCount;
+			template.coins = coins;
+			template.shopIconName = "Icon_" + name;
+			template.shopSmallIconName = "Icon_" + name + "_Small";
+			return template;
+		}
+
+		static T Add<T>(GameObject parent) where T : Component { return Play.Build.Add<T>(parent); }
+		static T Add<T>(GameObject parent, string name) where T : Component { return Play.Build.Add<T>(parent, name); }
 	}
 }

@@ -9,10 +9,12 @@ namespace Play
 	/// </summary>
 	public class Options
 	{
-		public const string usage = "usage: dotnet run --project play -- [--seed N] [--data DIR]";
+		public const string usage = "usage: dotnet run --project play -- [--seed N] [--data DIR] [--sns Dummy|Test] [--client Dummy|Test|NorneFen_NVP]";
 
 		public int seed = 1;
 		public string data = Path.Combine(Environment.CurrentDirectory, "playdata");
+		public string sns = "Dummy";
+		public string client = "Dummy";
 
 		public static Options Parse(string[] args)
 		{
@@ -29,6 +31,16 @@ namespace Play
 					if (value == null)
 						throw new ArgumentException("--data takes a folder");
 					o.data = Path.GetFullPath(value);
+					i++;
+					break;
+				case "--sns":
+				case "--client":
+					if (value == null)
+						throw new ArgumentException(args[i] + " takes a type name");
+					if (args[i] == "--sns")
+						o.sns = value;
+					else
+						o.client = value;
 					i++;
 					break;
 				default:

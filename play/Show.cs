@@ -1,13 +1,15 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using NorneFen.UI;
 using UnityEngine;
 
 namespace Play
 {
 	/// <summary>
 	/// The renderer stand-in: prints the active scene as text: each visible object that shows
-	/// something (labels' texts, buttons, toggles, bars), under the root object it belongs to.
+	/// something (labels' texts, buttons with their labels, toggles, bars), under the root object
+	/// or the open dialog it belongs to.
 	/// </summary>
 	public static class Show
 	{
@@ -16,7 +18,7 @@ namespace Play
 			StringBuilder sb = new StringBuilder();
 			sb.AppendLine("scene " + Application.loadedLevelName);
 			foreach (GameObject root in Roots())
-				Describe(root, sb);
+				Describe(root, root.name, sb);
 			return sb.ToString().TrimEnd();
 		}
 
@@ -26,23 +28,44 @@ namespace Play
 			return Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).Select(t => t.gameObject);
 		}
 
-		static void Describe(GameObject root, StringBuilder sb)
+		/// <summary>An object's lines; a dialog below it gets a block of its own.</summary>
+		static void Describe(GameObject top, string title, StringBuilder sb)
 		{
 			List<string> lines = new List<string>();
-			foreach (Transform t in root.GetComponentsInChildren<Transform>())
-				lines.AddRange(Lines(t.gameObject));
-			if (lines.Count == 0)
-				return;
-			sb.AppendLine(root.name);
-			foreach (string line in lines)
-				sb.AppendLine("  " + line);
+			List<GameObject> dialogs = new List<GameObject>();
+			HashSet<UILabel> shown = new HashSet<UILabel>();
+			Walk(top.transform, top, lines, dialogs, shown);
+			if (lines.Count > 0) {
+				sb.AppendLine(title);
+				foreach (string line in lines)
+					sb.AppendLine("  " + line);
+			}
+			foreach (GameObject dialog in dialogs)
+				Describe(dialog, "dialog " + dialog.name, sb);
 		}
 
-		static IEnumerable<string> Lines(GameObject go)
+		static void Walk(Transform t, GameObject top, List<string> lines, List<GameObject> dialogs, HashSet<UILabel> shown)
+		{
+			if (!t.gameObject.activeInHierarchy)
+				return;
+			if (t.gameObject != top && t.GetComponent<UIDialogBase>()) {
+				dialogs.Add(t.gameObject);
+				return;
+			}
+			lines.AddRange(Lines(t.gameObject, shown));
+			foreach (Transform child in t)
+				Walk(child, top, lines, dialogs, shown);
+		}
+
+		static IEnumerable<string> Lines(GameObject go, HashSet<UILabel> shown)
 		{
 			UIButton button = go.GetComponent<UIButton>();
-			if (button)
-				yield return "button " + go.name + (button.isEnabled ? string.Empty : " (disabled)");
+			if (button) {
+				UILabel text = go.GetComponentInChildren<UILabel>();
+				if (text)
+					shown.Add(text);
+				yield return "button " + go.name + (text && text.text.Length > 0 ? " \"" + text.text + "\"" : string.Empty) + (button.isEnabled ? string.Empty : " (disabled)");
+			}
 			UIToggle toggle = go.GetComponent<UIToggle>();
 			if (toggle)
 				yield return "toggle " + go.name + ": " + (toggle.value ? "on" : "off");
@@ -50,7 +73,7 @@ namespace Play
 			if (bar)
 				yield return "bar " + go.name + ": " + bar.value.ToString("0.##");
 			UILabel label = go.GetComponent<UILabel>();
-			if (label && label.text.Length > 0)
+			if (label && label.text.Length > 0 && !shown.Contains(label))
 				yield return "label " + go.name + ": " + label.text.Replace("\n", " / ");
 		}
 	}

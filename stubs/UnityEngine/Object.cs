@@ -42,11 +42,14 @@ namespace UnityEngine
 
 		public static void DestroyImmediate(Object obj) { EngineHost.Destroy(obj, true); }
 
+		/// <summary>Only a root object is kept across scene loads; one with a parent goes with it.</summary>
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-			if (go)
-				go.transform.root.gameObject.dontDestroyOnLoad = true;
+			if (go && go.transform.parent == null)
+				go.dontDestroyOnLoad = true;
+			else if (go)
+				Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects: " + go.name);
 		}
 
 		public static Object Instantiate(Object original) { return Serializer.Instantiate(original); }
