@@ -8,81 +8,12 @@ namespace Play
 	/// <summary>
 	/// The scenes, built in code from the real classes: each holds what the code looks up or binds.
 	/// </summary>
-	public static class Scenes
+	public static partial class Scenes
 	{
 		public static void Register(Options options)
 		{
 			EngineHost.RegisterScene("Intro", () => Intro(options));
 			EngineHost.RegisterScene("MainMenu", MainMenu);
-		}
-
-		/// <summary>The boot screen: a boot animation, the device check and the login status.</summary>
-		static void Intro(Options options)
-		{
-			GameObject ui = Build.UIRoot("UI Root");
-			UISpriteAnimation boot = Build.Add<UISpriteAnimation>(ui, "Boot");
-			boot.gameObject.AddComponent<UISprite>().spriteName = "Boot_00";
-			boot.frames = new[] { "Boot_00", "Boot_01", "Boot_02", "Boot_03", "Boot_04", "Boot_05" };
-			boot.framesPerSecond = 6;
-			boot.loop = false;
-
-			LoginStarter starter = Build.Add<LoginStarter>(ui, "Login");
-			starter.labelStatus = Build.Label(ui, "Status", string.Empty);
-			starter.snsType = options.sns;
-			starter.clientType = options.client;
-
-			IntroLogic intro = Build.Add<IntroLogic>(ui, "Intro");
-			intro.bootingAnimation = boot;
-			intro.labelCheck = Build.Label(ui, "Check", string.Empty);
-			intro.loginStarter = starter;
-		}
-
-		/// <summary>The main menu: play buttons, the menu's buttons and the mail badge.</summary>
-		static void MainMenu()
-		{
-			GameObject ui = Build.UIRoot("UI Root");
-			GameObject buttons = Build.Child(ui, "Buttons");
-			PlayButton(buttons, "Play", false, false);
-			PlayButton(buttons, "Resume", true, false);
-			PlayButton(buttons, "Load", false, true);
-
-			MainMenu menu = Build.Add<MainMenu>(ui, "Menu");
-			menu.alignmentButtons = buttons.AddComponent<UIAlignment>();
-			menu.objectSNS = Build.Button(buttons, "SNS", null, null).gameObject;
-			menu.objectAchievement = Build.Button(buttons, "Achievements", null, null).gameObject;
-			menu.objectStats = Build.Button(buttons, "Statistics", null, null).gameObject;
-			menu.objectOption = Launcher(buttons, "Options", PopStarArcade.UIManager.instance.GetDialog(DialogType.Option));
-			menu.objectAbout = Build.Button(buttons, "About", null, null).gameObject;
-			menu.objectMoreGames = Build.Button(buttons, "More Games", null, null).gameObject;
-			menu.objectMoreGames.AddComponent<UIMoreGamesScript>();
-			menu.objectRank = Build.Button(buttons, "Rank", null, null).gameObject;
-			menu.objectMailbox = Build.Button(buttons, "Mailbox", null, null).gameObject;
-			menu.objectMailReceivable = Build.Child(menu.objectMailbox, "Mail Badge");
-			menu.objectRefreshingMail = Build.Child(menu.objectMailbox, "Refreshing Mail");
-			Build.Button(ui, "Buy Coins", menu, "OnBuyCoin");
-		}
-
-		static void PlayButton(GameObject parent, string name, bool resume, bool load)
-		{
-			UIBtnPlayGame play = Build.Button(parent, name, null, null).gameObject.AddComponent<UIBtnPlayGame>();
-			play.resumeGame = resume;
-			play.loadGame = load;
-			play.autoResume = false;
-			play.labelText = Build.LocalizedLabel(play.gameObject, "Label", name);
-		}
-
-		/// <summary>
-		/// A button that opens a dialog as its prefab does: the click activates a dialog launcher
-		/// that opens the dialog and goes back to the object cache.
-		/// </summary>
-		static GameObject Launcher(GameObject parent, string name, UIDialogBase dialog)
-		{
-			UIButton button = Build.Button(parent, name, null, null);
-			UIDialogLauncher launcher = Build.Add<UIDialogLauncher>(button.gameObject, name + " Launcher");
-			launcher.dialog = dialog;
-			launcher.gameObject.SetActive(false);
-			button.gameObject.AddComponent<UIButtonActivate>().target = launcher.gameObject;
-			return button.gameObject;
 		}
 	}
 }
