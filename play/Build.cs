@@ -54,6 +54,12 @@ namespace Play
 			return label;
 		}
 
+		/// <summary>A blank placeholder for a sound the art would supply.</summary>
+		public static AudioClip Clip(string name)
+		{
+			return new AudioClip { name = name, length = 0.5f };
+		}
+
 		/// <summary>Sets a serialized private field, as the inspector does.</summary>
 		public static void Set(object target, string field, object value)
 		{

@@ -58,6 +58,12 @@ namespace Play
 				output = Show.Scene();
 				seconds = 0f;
 				break;
+			case "tap":
+				int row, column;
+				if (words.Length < 3 || !int.TryParse(words[1], out row) || !int.TryParse(words[2], out column))
+					return "tap takes a row and a column";
+				output = Tap(row, column);
+				break;
 			case "click":
 				if (words.Length < 2)
 					return "click takes an object's name or path";
@@ -81,6 +87,18 @@ namespace Play
 				return "nothing visible is called " + name;
 			if (!UICamera.Click(target))
 				return name + " does not take input now";
+			return string.Empty;
+		}
+
+		/// <summary>A touch on the board's cell at row and column, row 0 at the top.</summary>
+		static string Tap(int row, int column)
+		{
+			PopStarArcade.PSAGrid grid = UnityEngine.Object.FindObjectOfType<PopStarArcade.PSAGrid>();
+			PopStarArcade.PSACellInfo cell = grid ? grid.GetCellInfo(row, column) : null;
+			if (cell == null || !cell.cell)
+				return "no cell at " + row + " " + column;
+			if (!UICamera.Click(cell.cell.gameObject))
+				return "the board does not take input now";
 			return string.Empty;
 		}
 

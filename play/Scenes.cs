@@ -14,6 +14,7 @@ namespace Play
 		{
 			EngineHost.RegisterScene("Intro", () => Intro(options));
 			EngineHost.RegisterScene("MainMenu", MainMenu);
+			EngineHost.RegisterScene("GamePlay", GamePlay);
 		}
 	}
 }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using NorneFen.UI;
+using PopStarArcade;
 using UnityEngine;
 
 namespace Play
@@ -19,7 +20,36 @@ namespace Play
 			sb.AppendLine("scene " + Application.loadedLevelName);
 			foreach (GameObject root in Roots())
 				Describe(root, root.name, sb);
+			PSAGrid grid = Object.FindObjectOfType<PSAGrid>();
+			if (grid && grid.dataArray.Length > 0)
+				Board(grid, sb);
 			return sb.ToString().TrimEnd();
+		}
+
+		/// <summary>
+		/// The board, row 0 at the top: each cell's colour (Blue, Green, Purple, Red, Yellow; '?'
+		/// uncoloured, '.' empty), then '*' when selected, 'w' for a weather cell or the letter of
+		/// a letter cell.
+		/// </summary>
+		static void Board(PSAGrid grid, StringBuilder sb)
+		{
+			const string colours = "?BGPRY";
+			sb.Append("board   ");
+			for (int column = 0; column < grid.columns; column++)
+				sb.Append(column.ToString().PadRight(3));
+			sb.AppendLine();
+			for (int row = 0; row < grid.rows; row++)
+			{
+				sb.Append("  " + row.ToString().PadLeft(2) + "    ");
+				for (int column = 0; column < grid.columns; column++)
+				{
+					PSACellInfo cell = grid.GetCellInfo(row, column);
+					char colour = cell.isEmpty ? '.' : cell.starType < colours.Length ? colours[cell.starType] : '?';
+					char mark = cell.isSelected ? '*' : cell.cellType == GameCellType.Weather ? 'w' : cell.cellType == GameCellType.Letter ? cell.letter : ' ';
+					sb.Append(colour).Append(mark).Append(' ');
+				}
+				sb.AppendLine();
+			}
 		}
 
 		/// <summary>Active root objects, in the order they were made.</summary>
@@ -46,7 +76,7 @@ namespace Play
 
 		static void Walk(Transform t, GameObject top, List<string> lines, List<GameObject> dialogs, HashSet<UILabel> shown)
 		{
-			if (!t.gameObject.activeInHierarchy)
+			if (!t.gameObject.activeInHierarchy || t.GetComponent<PSACell>())
 				return;
 			if (t.gameObject != top && t.GetComponent<UIDialogBase>()) {
 				dialogs.Add(t.gameObject);
@@ -73,7 +103,7 @@ namespace Play
 			if (bar)
 				yield return "bar " + go.name + ": " + bar.value.ToString("0.##");
 			UILabel label = go.GetComponent<UILabel>();
-			if (label && label.text.Length > 0 && !shown.Contains(label))
+			if (label && label.text.Length > 0 && label.alpha > 0f && !shown.Contains(label))
 				yield return "label " + go.name + ": " + label.text.Replace("\n", " / ");
 		}
 	}
