@@ -9,7 +9,7 @@ namespace Play
 	/// The dialog prefabs that UIManager opens: each is a dialog object with its own UICamera (the
 	/// code turns dialogs' input on and off through it), a close button and its parts.
 	/// </summary>
-	public static class Dialogs
+	public static partial class Dialogs
 	{
 		public static void Register(PopStarArcade.UIManager ui)
 		{
@@ -19,6 +19,7 @@ namespace Play
 			prefabs[DialogType.Loading] = Loading();
 			prefabs[DialogType.Waiting] = Waiting();
 			prefabs[DialogType.Option] = Option();
+			RegisterGame(prefabs);
 			foreach (DialogType type in System.Enum.GetValues(typeof(DialogType)))
 				if (type != DialogType.Max)
 					ui.dialogPrefabs.Add(UIDialogData.New(type.ToString(), prefabs.ContainsKey(type) ? prefabs[type] : null));

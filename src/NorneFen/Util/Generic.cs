@@ -14,17 +14,35 @@ namespace NorneFen.Util
 		/// </summary>
 		private static List<UIDialogBase> mDialogs = new List<UIDialogBase>();
 
+		/// <summary>
+		/// A copy of the original beside it: under the same parent, placed as it is.
+		/// </summary>
 		public static T Instantiate<T>(this T original) where T : Object
 		{
-			return (T)Object.Instantiate(original);
+			Transform from = TransformOf(original);
+			return Instantiate(original, from == null ? null : from.parent);
 		}
 
+		/// <summary>
+		/// A copy of the original under parent, placed there as the original is under its own.
+		/// </summary>
 		public static T Instantiate<T>(T original, Transform parent) where T : Object
 		{
-			T clone = Instantiate(original);
-			Transform t = clone is GameObject ? (clone as GameObject).transform : (clone as Component).transform;
-			t.parent = parent;
+			T clone = (T)Object.Instantiate(original);
+			Transform from = TransformOf(original), t = TransformOf(clone);
+			if (t != null && parent != null)
+			{
+				t.parent = parent;
+				t.localPosition = from.localPosition;
+				t.localRotation = from.localRotation;
+				t.localScale = from.localScale;
+			}
 			return clone;
+		}
+
+		static Transform TransformOf(Object o)
+		{
+			return o is GameObject ? (o as GameObject).transform : o is Component ? (o as Component).transform : null;
 		}
 
 		public static bool CheckURL(string url)
