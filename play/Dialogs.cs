@@ -20,6 +20,7 @@ namespace Play
 			prefabs[DialogType.Waiting] = Waiting();
 			prefabs[DialogType.Option] = Option();
 			RegisterGame(prefabs);
+			RegisterOfferWalls();
 			foreach (DialogType type in System.Enum.GetValues(typeof(DialogType)))
 				if (type != DialogType.Max)
 					ui.dialogPrefabs.Add(UIDialogData.New(type.ToString(), prefabs.ContainsKey(type) ? prefabs[type] : null));

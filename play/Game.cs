@@ -26,12 +26,15 @@ namespace Play
 			ResetStatics();
 			EngineHost.Reset(o.seed, o.data);
 			TalkingDataGA.calls.Clear();
+			TalkingDataGA.failure = null;
 			AndroidJavaObject.calls.Clear();
 			ImmobManager.calls.Clear();
 			Managers.Register(o);
 			Scenes.Register(o);
 			EngineHost.LoadScene(firstScene);
 			EngineHost.Frame();
+			// The host sends its start messages once the player is up: they arrive at the next frame.
+			AndroidHost.Launch(o.channel, o.offerWall);
 		}
 
 		/// <summary>
@@ -63,6 +66,11 @@ namespace Play
 				if (words.Length < 3 || !int.TryParse(words[1], out row) || !int.TryParse(words[2], out column))
 					return "tap takes a row and a column";
 				output = Tap(row, column);
+				break;
+			case "host":
+				if (words.Length < 3)
+					return "host takes an object's name, a method and its argument";
+				AndroidHost.UnitySendMessage(words[1], words[2], string.Join(" ", words, 3, words.Length - 3));
 				break;
 			case "click":
 				if (words.Length < 2)

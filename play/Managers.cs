@@ -38,6 +38,12 @@ namespace Play
 			Add<PopStarArcade.EventManager>(root);
 			Add<BillingManager>(root);
 			Add<AlvaraHelper>(root, "AlvaraHelper");
+			// The offer walls, each on an object named as the host's and the SDKs' messages address it.
+			Add<AlvaraOffterWallManager>(root, "AlvaraOffterWallManager");
+			Add<DMOfferWallManagerUnity>(root, "DMOfferWallManagerUnity");
+			Add<DianRuManagerUnity>(root, "DianRuManagerUnity");
+			Add<LimeiManagerUnity>(root, "LimeiManagerUnity");
+			Add<YouMiManagerUnity>(root, "YouMiManagerUnity");
 
 			NetworkManager network = Add<NetworkManager>(root);
 			network.apis = new ClientApi[] { Add<ClientDummy>(network.gameObject), Add<ClientTest>(network.gameObject), Add<ClientNVP>(network.gameObject) };

@@ -9,12 +9,15 @@ namespace Play
 	/// </summary>
 	public class Options
 	{
-		public const string usage = "usage: dotnet run --project play -- [--seed N] [--data DIR] [--sns Dummy|Test] [--client Dummy|Test|NorneFen_NVP]";
+		public const string usage = "usage: dotnet run --project play -- [--seed N] [--data DIR] [--sns Dummy|Test] [--client Dummy|Test|NorneFen_NVP] [--channel NAME] [--offerwall STATUS]";
 
 		public int seed = 1;
 		public string data = Path.Combine(Environment.CurrentDirectory, "playdata");
 		public string sns = "Dummy";
 		public string client = "Dummy";
+		/// <summary>What the Android host sends at start: the sales channel and the offer-wall status.</summary>
+		public string channel = "unknow";
+		public string offerWall = "0";
 
 		public static Options Parse(string[] args)
 		{
@@ -41,6 +44,16 @@ namespace Play
 						o.sns = value;
 					else
 						o.client = value;
+					i++;
+					break;
+				case "--channel":
+				case "--offerwall":
+					if (value == null)
+						throw new ArgumentException(args[i] + " takes a value");
+					if (args[i] == "--channel")
+						o.channel = value;
+					else
+						o.offerWall = value;
 					i++;
 					break;
 				default:

@@ -47,6 +47,7 @@ public class DianRuManagerUnity : MonoBehaviour
 				if (point != null) {
 						// int.Parse throws on text that is not a number; a null point skips the
 						// spend.
+						cionnum = int.Parse (point);
 						DSpendPoint (int.Parse (point)); 
 				}
 				
@@ -58,8 +59,7 @@ public class DianRuManagerUnity : MonoBehaviour
 		public void didReceiveSpendScoreResult (string issuccess)
 		{
 				Debug.Log ("dianru-----------didReceiveSpendScoreResult-----huidiao------------" + issuccess);
-				// Adds cionnum, which nothing in this class sets, so it stays at its default of
-				// zero unless set from outside.
+				// Adds the points the last query reported (cionnum).
 				if (issuccess == "true") {
 						FileData.coinstring = (int.Parse (FileData.coinstring) + cionnum).ToString ();
 						FileData.saveFile (); 

@@ -23,6 +23,13 @@ namespace Tests
 			Game.Start(new Options { seed = seed, data = data });
 		}
 
+		/// <summary>A run with these start options, in their data folder.</summary>
+		public Run(Options options)
+		{
+			data = options.data;
+			Game.Start(options);
+		}
+
 		/// <summary>Runs typed commands and returns what the last one printed.</summary>
 		public string Do(params string[] commands)
 		{

@@ -10,7 +10,15 @@ public static class TalkingDataGA
 	/// <summary>Every call made, as printed: "TalkingData: OnEvent(id, {key=value})".</summary>
 	public static readonly List<string> calls = new List<string>();
 
-	internal static void Record(string method, params object[] args) { HostCalls.Record(calls, "TalkingData", method, args); }
+	/// <summary>When set, every call is recorded and then fails with this exception, as a broken SDK does.</summary>
+	public static System.Exception failure;
+
+	internal static void Record(string method, params object[] args)
+	{
+		HostCalls.Record(calls, "TalkingData", method, args);
+		if (failure != null)
+			throw failure;
+	}
 
 	public static void OnStart(string appId, string channelId) { Record("OnStart", appId, channelId); }
 	public static void OnEnd() { Record("OnEnd"); }

@@ -51,6 +51,7 @@ namespace UnityEngine
 			Coroutines.Clear();
 			Time.Reset();
 			Input.Reset();
+			AndroidHost.Reset();
 			Random.seed = seed;
 			Application.Reset(dataFolder);
 			PlayerPrefs.Open(System.IO.Path.Combine(dataFolder, "PlayerPrefs.json"));
@@ -279,6 +280,7 @@ namespace UnityEngine
 			if (!running)
 				return;
 			Time.Advance(frameTime);
+			AndroidHost.Deliver();
 			foreach (MonoBehaviour mb in Behaviours())
 				if (mb.enabledCalled && !mb.started && !mb.destroyed)
 				{
