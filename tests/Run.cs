@@ -15,12 +15,13 @@ namespace Tests
 	{
 		public readonly string data;
 
-		public Run() : this(Path.Combine(Path.GetTempPath(), "psa-" + Guid.NewGuid().ToString("N"))) { }
+		public Run() : this(null) { }
 
-		public Run(string data, int seed = 1)
+		/// <summary>A run on data (null: a new folder), with the seed and the SNS type the start options give.</summary>
+		public Run(string data, int seed = 1, string sns = "Dummy")
 		{
-			this.data = data;
-			Game.Start(new Options { seed = seed, data = data });
+			this.data = data ?? Path.Combine(Path.GetTempPath(), "psa-" + Guid.NewGuid().ToString("N"));
+			Game.Start(new Options { seed = seed, data = this.data, sns = sns });
 		}
 
 		/// <summary>Runs typed commands and returns what the last one printed.</summary>

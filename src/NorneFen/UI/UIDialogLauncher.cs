@@ -22,10 +22,10 @@ namespace NorneFen.UI
 		/// </summary>
 		void Start()
 		{
-			Launch();
-
 			mLaunched = true;
 			mStarted = true;
+
+			Launch();
 		}
 
 		void OnEnable()
@@ -33,8 +33,8 @@ namespace NorneFen.UI
 			if (mLaunched || !mStarted)
 				return;
 
-			Launch();
 			mLaunched = true;
+			Launch();
 		}
 
 		void OnDisable()

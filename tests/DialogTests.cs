@@ -1,0 +1,96 @@
+using NorneFen;
+using NorneFen.FX;
+using NorneFen.UI;
+using NorneFen.Util;
+using Play;
+using PopStarArcade;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The framework's dialogs, waiting overlay, sound settings and localised text (issue 3).</summary>
+	public class DialogTests
+	{
+		[Fact]
+		public void DialogsOpenByTypeOrNameStackAndCloseByBackFlaggedButtonOrCloseButton()
+		{
+			using (var run = new Run()) {
+				PopStarArcade.UIManager ui = PopStarArcade.UIManager.instance;
+				UIDialogBase option = ui.OpenDialog(DialogType.Option);
+				UIDlgCommon quit = ui.OpenCommonDialog("Quit");
+				Assert.Same(quit, Generic.topDialog);
+				string shown = run.Do("wait 0.1", "show");
+				Assert.NotNull(quit.GetComponent<UIDlgQuit>());
+				Assert.Contains("label Title: Quit", shown);
+				Assert.Contains("button Cancel \"Cancel\"", shown);
+				Assert.Contains("button OK \"OK\"", shown);
+
+				// back closes the top dialog only.
+				run.Do("back");
+				Assert.False(quit);
+				Assert.Same(option, Generic.topDialog);
+
+				quit = ui.OpenCommonDialog("Quit");
+				run.Do("wait 0.1", "click Cancel");
+				Assert.False(quit);
+				Assert.Same(option, Generic.topDialog);
+
+				Assert.Equal(string.Empty, run.Do("click Close"));
+				Assert.False(option);
+				Assert.Null(Generic.topDialog);
+			}
+		}
+
+		[Fact]
+		public void WaitingStopsInputUntilTheLastIdEnds()
+		{
+			using (var run = new Run()) {
+				run.Do("wait 8");
+				PopStarArcade.UIManager ui = PopStarArcade.UIManager.instance;
+				ui.StartWaiting("a");
+				ui.StartWaiting("b");
+				Assert.Contains("Dialog Waiting", run.Do("show"));
+				Assert.Equal("Options does not take input now", run.Do("click Options"));
+
+				ui.EndWaiting("a");
+				run.Do("wait 0.1");
+				Assert.IsType<UIDlgWaiting>(Generic.topDialog);
+				ui.EndWaiting("b");
+				run.Do("wait 0.1");
+				Assert.Null(Generic.topDialog);
+
+				Assert.Equal(string.Empty, run.Do("click Options"));
+				Assert.IsType<UIDlgOption>(Generic.topDialog);
+			}
+		}
+
+		[Fact]
+		public void ASoundTypeTurnedOffStaysOffAfterARestartAndPlaysNothing()
+		{
+			var run = new Run();
+			SoundManager.instance.ToggleSound(SoundType.FX, false);
+			using (run = run.Restart()) {
+				SoundManager sound = SoundManager.instance;
+				Assert.False(sound.IsSoundOn(SoundType.FX));
+				sound.PlaySound(new AudioClip { length = 2f }, SoundType.FX);
+				Assert.DoesNotContain(sound.GetComponents<AudioSource>(), s => s.isPlaying);
+				sound.PlaySound(new AudioClip { length = 2f }, SoundType.UI);
+				Assert.Contains(sound.GetComponents<AudioSource>(), s => s.isPlaying);
+			}
+		}
+
+		[Fact]
+		public void LocalisedTextComesFromTheTableAndAMissingKeyShowsItself()
+		{
+			using (var run = new Run()) {
+				UILocalizedLabel title = Build.LocalizedLabel(null, "Title", "Dialog_Quit_Title");
+				UILocalizedLabel missing = Build.LocalizedLabel(null, "Missing", "No_Such_Key");
+				run.Do("wait 0.1");
+				Assert.Equal("Quit", title.GetComponent<UILabel>().text);
+				Assert.Equal("No_Such_Key", missing.GetComponent<UILabel>().text);
+				Assert.Equal("Login failed: {0}", LocalizationManager.instance.Get("ErrorDialog_Login_Content"));
+			}
+		}
+	}
+}
