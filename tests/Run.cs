@@ -15,7 +15,7 @@ namespace Tests
 	{
 		public readonly string data;
 
-		public Run() : this(null) { }
+		public Run() : this((string)null) { }
 
 		/// <summary>A run on data (null: a new folder), with the seed and the SNS type the start options give.</summary>
 		public Run(string data, int seed = 1, string sns = "Dummy")
