@@ -93,7 +93,9 @@ namespace Play
 			GameObject target = Find(name);
 			if (target == null)
 				return "nothing visible is called " + name;
-			if (!UICamera.Click(target))
+			// An open dialog covers the screen: only what is in the top one takes a touch.
+			NorneFen.UI.UIDialogBase top = NorneFen.Util.Generic.topDialog;
+			if ((top && !target.transform.IsChildOf(top.transform)) || !UICamera.Click(target))
 				return name + " does not take input now";
 			return string.Empty;
 		}
@@ -105,14 +107,16 @@ namespace Play
 			PopStarArcade.PSACellInfo cell = grid ? grid.GetCellInfo(row, column) : null;
 			if (cell == null || !cell.cell)
 				return "no cell at " + row + " " + column;
-			if (!UICamera.Click(cell.cell.gameObject))
+			if (NorneFen.Util.Generic.topDialog || !UICamera.Click(cell.cell.gameObject))
 				return "the board does not take input now";
 			return string.Empty;
 		}
 
+		/// <summary>The object of that name or path end, looked for in the top dialog first.</summary>
 		public static GameObject Find(string name)
 		{
-			foreach (GameObject root in Show.Roots())
+			NorneFen.UI.UIDialogBase top = NorneFen.Util.Generic.topDialog;
+			foreach (GameObject root in top ? new[] { top.gameObject }.Concat(Show.Roots()) : Show.Roots())
 				foreach (Transform t in root.GetComponentsInChildren<Transform>())
 					if (t.name == name || Path(t).EndsWith("/" + name) || Path(t) == name)
 						return t.gameObject;
