@@ -108,6 +108,13 @@ namespace Play
 				foreach (Transform t in root.GetComponentsInChildren<Transform>())
 					if (t.name == name || Path(t).EndsWith("/" + name) || Path(t) == name)
 						return t.gameObject;
+			// Else a button by the text it shows, as rows copied from one template are told apart.
+			foreach (GameObject root in Show.Roots())
+				foreach (UIButton button in root.GetComponentsInChildren<UIButton>()) {
+					UILabel label = button.GetComponentInChildren<UILabel>();
+					if (label && label.text == name)
+						return button.gameObject;
+				}
 			return null;
 		}
 

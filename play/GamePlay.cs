@@ -84,6 +84,7 @@ namespace Play
 			fx.objectStageClear.SetActive(false);
 			fx.objectAllClear = Build.Label(hud, "All Clear", "All Clear").gameObject;
 			fx.objectAllClear.SetActive(false);
+			fx.achievementAlert = AchievementAlert(hud);
 		}
 
 		/// <summary>A label showing a data container's member.</summary>

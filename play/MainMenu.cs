@@ -19,8 +19,8 @@ namespace Play
 			MainMenu menu = Build.Add<MainMenu>(ui, "Menu");
 			menu.alignmentButtons = buttons.AddComponent<UIAlignment>();
 			menu.objectSNS = Build.Button(buttons, "SNS", null, null).gameObject;
-			menu.objectAchievement = Build.Button(buttons, "Achievements", null, null).gameObject;
-			menu.objectStats = Build.Button(buttons, "Statistics", null, null).gameObject;
+			menu.objectAchievement = Launcher(buttons, "Achievements", EngineHost.BuildAsset(Dialogs.Achievements));
+			menu.objectStats = Launcher(buttons, "Statistics", EngineHost.BuildAsset(Dialogs.Statistics));
 			menu.objectOption = Launcher(buttons, "Options", PopStarArcade.UIManager.instance.GetDialog(DialogType.Option));
 			menu.objectAbout = Build.Button(buttons, "About", null, null).gameObject;
 			menu.objectMoreGames = Build.Button(buttons, "More Games", null, null).gameObject;

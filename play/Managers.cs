@@ -68,7 +68,7 @@ namespace Play
 
 			Add<GameManager>(root);
 			Items(Add<PopStarArcade.ItemManager>(root));
-			Add<MissionManager>(root);
+			Achievements.Register(Add<MissionManager>(root));
 			PSADataManager data = Add<PSADataManager>(root);
 			data.gameData = data.gameObject.AddComponent<PSAGameData>();
 			data.playData = data.gameObject.AddComponent<PSAPlayData>();

@@ -517,7 +517,7 @@ namespace PopStarArcade {
 						int addCount = (achievementLevel.accomCount - achievementLevel.rewardedCount) * (int)achievementLevel.reward.rewardValue;
 						ItemManager.instance.AddItem(item, addCount);
 						
-						NetworkManager.instance.UploadLogCount(item.itemName, "Achievement", achievementLevel.mission.missionName + "." + achievementLevel.levelType.ToString(), 
+						NetworkManager.instance.UploadLogCount(item.itemName, "Achievement", achievementLevel.mission.missionName + "." + achievementLevel.levelName, 
 								addCount, ItemManager.instance.GetItem(item.guid).itemCount);
 						
 						AlvaraHelper.TD_RewardCoins(achievementLevel.mission.missionName, achievementLevel.reward.rewardValue);
