@@ -17,6 +17,7 @@ namespace Play
 			prefabs[DialogType.GameResult] = GameResult();
 			prefabs[DialogType.UseItem] = Common<UIDlgUseItem>("Dialog Use Item");
 			prefabs[DialogType.PurchaseItem] = PurchaseItem();
+			prefabs[DialogType.SelectPainter] = SelectPainter();
 		}
 
 		static UIDialogBase StageResult()
@@ -45,6 +46,7 @@ namespace Play
 			dialog.spriteSkip = Build.Add<UISprite>(next.gameObject, "Skip Icon");
 			dialog.spriteNextStage = Build.Add<UISprite>(next.gameObject, "Next Icon");
 			Build.Button(go, "Save", dialog, "Save");
+			Build.Button(go, "Retry", dialog, "Retry");
 			return dialog;
 		}
 

@@ -40,6 +40,7 @@ namespace Play
 			UILabel score = Bind(Build.Label(hud, "Score", string.Empty), factors, "score");
 			game.objectScore = score.gameObject;
 			Build.Button(hud, "Options", game, "OnOpenOption");
+			ItemBar(hud);
 			game.labelSelection = Build.Label(hud, "Selection", string.Empty);
 			game.labelSelection.gameObject.AddComponent<iTweenDebut>();
 			game.objectBonus = Build.Child(hud, "Bonus");

@@ -30,6 +30,8 @@ namespace Play
 			menu.objectMailReceivable = Build.Child(menu.objectMailbox, "Mail Badge");
 			menu.objectRefreshingMail = Build.Child(menu.objectMailbox, "Refreshing Mail");
 			Build.Button(ui, "Buy Coins", menu, "OnBuyCoin");
+			Hearts(ui);
+			ItemCount(ui, "Coins", PopStarArcade.ItemManager.instance.coinItem.itemInstance);
 		}
 
 		static void PlayButton(GameObject parent, string name, bool resume, bool load)

@@ -85,9 +85,11 @@ namespace Play
 		static void Items(PopStarArcade.ItemManager items)
 		{
 			GameObject go = items.gameObject;
-			HeartItem heart = Template<HeartItem>(go, "Heart", 5, 0);
+			// A heart keeps its own count and is bought for coins.
+			HeartItem heart = Template<HeartItem>(go, "Heart", 5, 5);
 			heart.maxCount = 5;
-			CoinItem coin = Template<CoinItem>(go, "Coin", 0, 0);
+			heart.countByCoin = false;
+			CoinItem coin = Template<CoinItem>(go, "Coin", 30, 0);
 			coin.purchaseByCoin = false;
 			coin.countByCoin = false;
 			int[] coins = { 30, 66, 108, 195, 420, 675 };
@@ -98,15 +100,21 @@ namespace Play
 			Template<RetryItem>(go, "Retry", 0, 20);
 			Template<ResurrectItem>(go, "Resurrect", 0, 30);
 			Template<SaveItem>(go, "Save", 0, 10);
-			Template<GameItem>(go, "Undo", 1, 5).itemFunction = GameItemFunction.Undo;
-			Template<GameItem>(go, "Shuffle", 1, 4).itemFunction = GameItemFunction.Shuffle;
-			Template<GameItem>(go, "Hammer", 1, 8).itemFunction = GameItemFunction.Hammer;
-			Template<GameItem>(go, "Paint", 1, 6).itemFunction = GameItemFunction.Paint;
+			// Items priced in coins are counted in coins: the player starts with the coin's count.
+			Template<GameItem>(go, "Undo", 0, 5).itemFunction = GameItemFunction.Undo;
+			Template<GameItem>(go, "Shuffle", 0, 4).itemFunction = GameItemFunction.Shuffle;
+			GameItem hammer = Template<GameItem>(go, "Hammer", 0, 8);
+			hammer.itemFunction = GameItemFunction.Hammer;
+			GameItem paint = Template<GameItem>(go, "Paint", 0, 6);
+			paint.itemFunction = GameItemFunction.Paint;
+			// The cursor that marks the cell an item is used on.
+			hammer.cursor = paint.cursor = Play.Build.Add<UISprite>(null, "Cursor").gameObject.AddComponent<PSACellCursor>();
 		}
 
+		/// <summary>A template whose guid and name are name; its object is "name Item", so a click by name finds the buttons.</summary>
 		static T Template<T>(GameObject parent, string name, int initCount, int coins) where T : PopStarArcade.ItemTemplate
 		{
-			T template = Add<T>(parent, name);
+			T template = Add<T>(parent, name + " Item");
 			template.guid = name;
 			template.itemName = name;
 			template.initCount = initCount;

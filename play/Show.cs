@@ -29,7 +29,7 @@ namespace Play
 		/// <summary>
 		/// The board, row 0 at the top: each cell's colour (Blue, Green, Purple, Red, Yellow; '?'
 		/// uncoloured, '.' empty), then '*' when selected, 'w' for a weather cell or the letter of
-		/// a letter cell.
+		/// a letter cell; then the item cursor's row and column while one is on the board.
 		/// </summary>
 		static void Board(PSAGrid grid, StringBuilder sb)
 		{
@@ -50,6 +50,9 @@ namespace Play
 				}
 				sb.AppendLine();
 			}
+			PSACellCursor cursor = Object.FindObjectOfType<PSACellCursor>();
+			if (cursor)
+				sb.AppendLine("cursor  " + cursor.row + " " + cursor.column);
 		}
 
 		/// <summary>Active root objects, in the order they were made.</summary>

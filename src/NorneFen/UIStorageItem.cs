@@ -4,9 +4,10 @@ namespace NorneFen
 {
 	/// <summary>
 	/// One slot of a UIItemStorage: the item instance at its row and column. A click on it goes to
-	/// the storage's OnClickItem.
+	/// the storage's OnClickItem. The slot publishes its item's name and count, and passes on each
+	/// change of the count, so the slot's widgets can show them.
 	/// </summary>
-	public class UIStorageItem : UIGridItem
+	public class UIStorageItem : UIGridItem, IDataObserver
 	{
 		private ItemInstance mItemInstance;
 
@@ -14,11 +15,29 @@ namespace NorneFen
 			get { return mItemInstance; }
 		}
 
+		[DataObservable]
+		public string itemName {
+			get { return mItemInstance != null ? mItemInstance.template.itemName : string.Empty; }
+		}
+
+		[DataObservable]
+		public int itemCount {
+			get { return mItemInstance != null ? mItemInstance.itemCount : 0; }
+		}
+
 		protected override void InitItem()
 		{
 			base.InitItem();
 
 			mItemInstance = (mGrid as UIItemStorage).GetItemInstance(row, column);
+			if (mItemInstance != null && ManagerBase<DataManager>.instance)
+				ManagerBase<DataManager>.instance.RegisterObserver(mItemInstance, "itemCount", this);
+		}
+
+		void OnDestroy()
+		{
+			if (ManagerBase<DataManager>.instance)
+				ManagerBase<DataManager>.instance.UnregisterObserver(this);
 		}
 
 		void OnClick()
@@ -27,6 +46,11 @@ namespace NorneFen
 				return;
 
 			(mGrid as UIItemStorage).OnClickItem(this);
+		}
+
+		public void OnUpdateData(IDataContainer container, string dataName, object dataValue, System.Type dataType)
+		{
+			UpdateData(dataName, dataValue);
 		}
 	}
 }

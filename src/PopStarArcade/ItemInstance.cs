@@ -181,11 +181,11 @@ public class HeartItem : ItemTemplate {
 		} else {
 			var intervalTime = TimeSpan.FromMinutes(regenerationMinutes);
 			// Leaves only the part of the current interval already used, e.g. 25 minutes becomes
-			// 5, so the next heart is due in 5.
+			// 5: the current interval began 5 minutes ago, so the next heart is due in 5.
 			for (int i = 0; i < step; i ++) {
 				diffTime -= intervalTime;
 			}
-			regenerationTimer.Start(startTime, (intervalTime - diffTime), itemCount, itemCount + 1);
+			regenerationTimer.Start((regenerationTimer.useUtc ? Clock.UtcNow : Clock.Now) - diffTime, intervalTime, itemCount, itemCount + 1);
 			ItemManager.instance.heartItem.itemCount += step;
 		}
 	}
