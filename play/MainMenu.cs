@@ -31,6 +31,8 @@ namespace Play
 			menu.objectRefreshingMail = Build.Child(menu.objectMailbox, "Refreshing Mail");
 			Build.Button(ui, "Buy Coins", menu, "OnBuyCoin");
 			FreeCoins(ui);
+			Hearts(ui);
+			ItemCount(ui, "Coins", PopStarArcade.ItemManager.instance.coinItem.itemInstance);
 		}
 
 		static void PlayButton(GameObject parent, string name, bool resume, bool load)
