@@ -19,6 +19,7 @@ namespace Play
 			prefabs[DialogType.Loading] = Loading();
 			prefabs[DialogType.Waiting] = Waiting();
 			prefabs[DialogType.Option] = Option();
+			prefabs[DialogType.Ranking] = Ranking();
 			RegisterGame(prefabs);
 			foreach (DialogType type in System.Enum.GetValues(typeof(DialogType)))
 				if (type != DialogType.Max)

@@ -25,9 +25,11 @@ namespace Play
 			menu.objectAbout = Build.Button(buttons, "About", null, null).gameObject;
 			menu.objectMoreGames = Build.Button(buttons, "More Games", null, null).gameObject;
 			menu.objectMoreGames.AddComponent<UIMoreGamesScript>();
-			menu.objectRank = Build.Button(buttons, "Rank", null, null).gameObject;
-			menu.objectMailbox = Build.Button(buttons, "Mailbox", null, null).gameObject;
-			menu.objectMailReceivable = Build.Child(menu.objectMailbox, "Mail Badge");
+			menu.useRank = true;
+			menu.useMailbox = true;
+			menu.objectRank = Launcher(buttons, "Rank", PopStarArcade.UIManager.instance.GetDialog(DialogType.Ranking));
+			menu.objectMailbox = Launcher(buttons, "Mailbox", EngineHost.BuildAsset(Dialogs.Mailbox));
+			menu.objectMailReceivable = MailBadge(menu.objectMailbox);
 			menu.objectRefreshingMail = Build.Child(menu.objectMailbox, "Refreshing Mail");
 			Build.Button(ui, "Buy Coins", menu, "OnBuyCoin");
 		}

@@ -29,9 +29,9 @@ namespace Play
 			Add<AppManager>(root).appName = "PopStarArcade";
 			Add<DataManager>(root);
 			DataStorageManager storage = Add<DataStorageManager>(root);
-			storage.dataStorages = new DataStorage[] { Add<DataStoragePlayerPrefs>(storage.gameObject) };
+			storage.dataStorages = new DataStorage[] { Add<DataStoragePlayerPrefs>(storage.gameObject), Add<DataStorageNVPServer>(storage.gameObject) };
 			Add<PerfManager>(root);
-			Add<TimerManager>(root);
+			Add<TimerManager>(root).setTimeURL = options.server.TrimEnd('/') + "/time";
 			Add<ObjectCacheManager>(root);
 			Add<LocalizationManager>(root);
 			Add<SoundManager>(root);
@@ -40,9 +40,14 @@ namespace Play
 			Add<AlvaraHelper>(root, "AlvaraHelper");
 
 			NetworkManager network = Add<NetworkManager>(root);
-			network.apis = new ClientApi[] { Add<ClientDummy>(network.gameObject), Add<ClientTest>(network.gameObject), Add<ClientNVP>(network.gameObject) };
+			ClientNVP nvp = Add<ClientNVP>(network.gameObject);
+			nvp.serverURL = options.server;
+			network.apis = new ClientApi[] { Add<ClientDummy>(network.gameObject), Add<ClientTest>(network.gameObject), nvp };
 			SNSManager sns = Add<SNSManager>(root);
-			sns.apis = new SNSApi[] { Add<SNSDummy>(sns.gameObject), Add<SNSTest>(sns.gameObject), Add<FacebookManager>(sns.gameObject) };
+			SNSTest test = Add<SNSTest>(sns.gameObject);
+			// The test users' week best scores, as the ranking sorts them.
+			test.testData = new[] { new SNSTest.TestData { dataName = "maxScore", dataRange = new Vector2(0f, 5000f) } };
+			sns.apis = new SNSApi[] { Add<SNSDummy>(sns.gameObject), test, Add<FacebookManager>(sns.gameObject) };
 			Add<MailManager>(root);
 
 			LoginManager login = Add<LoginManager>(root);

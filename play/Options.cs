@@ -9,12 +9,14 @@ namespace Play
 	/// </summary>
 	public class Options
 	{
-		public const string usage = "usage: dotnet run --project play -- [--seed N] [--data DIR] [--sns Dummy|Test] [--client Dummy|Test|NorneFen_NVP]";
+		public const string usage = "usage: dotnet run --project play -- [--seed N] [--data DIR] [--sns Dummy|Test] [--client Dummy|Test|NorneFen_NVP] [--server URL]";
 
 		public int seed = 1;
 		public string data = Path.Combine(Environment.CurrentDirectory, "playdata");
 		public string sns = "Dummy";
 		public string client = "Dummy";
+		/// <summary>The game server the NVP client posts to; its time request is this URL's "time".</summary>
+		public string server = "http://127.0.0.1:8080/";
 
 		public static Options Parse(string[] args)
 		{
@@ -31,6 +33,12 @@ namespace Play
 					if (value == null)
 						throw new ArgumentException("--data takes a folder");
 					o.data = Path.GetFullPath(value);
+					i++;
+					break;
+				case "--server":
+					if (value == null)
+						throw new ArgumentException("--server takes a URL");
+					o.server = value;
 					i++;
 					break;
 				case "--sns":

@@ -83,8 +83,15 @@ namespace Play
 				return;
 			}
 			lines.AddRange(Lines(t.gameObject, shown));
-			foreach (Transform child in t)
+			foreach (Transform child in t.Cast<Transform>().OrderBy(Slot))
 				Walk(child, top, lines, dialogs, shown);
+		}
+
+		/// <summary>A grid row's slot, so that a grid's rows show in order; -1 for other objects.</summary>
+		static int Slot(Transform t)
+		{
+			NorneFen.UIGridItem item = t.GetComponent<NorneFen.UIGridItem>();
+			return item && item.itemData != null ? item.itemData.index : -1;
 		}
 
 		static IEnumerable<string> Lines(GameObject go, HashSet<UILabel> shown)
@@ -102,6 +109,13 @@ namespace Play
 			UIProgressBar bar = go.GetComponent<UIProgressBar>();
 			if (bar)
 				yield return "bar " + go.name + ": " + bar.value.ToString("0.##");
+			// A ranking row shows its friend and score, a mail row its sender and content.
+			NorneFen.SNS.UISNSFriendListItem friend = go.GetComponent<NorneFen.SNS.UISNSFriendListItem>();
+			if (friend && friend.friend != null)
+				yield return "rank " + (friend.itemData.row + 1) + ": " + friend.friendName + " " + friend.friend[go.GetComponentInParent<NorneFen.SNS.UISNSFriendList>().sortDataName].number.ToString("0");
+			NorneFen.Mail.UIMailListItem mail = go.GetComponent<NorneFen.Mail.UIMailListItem>();
+			if (mail && mail.mailData != null)
+				yield return "mail from " + (mail.snsUser != null ? mail.snsUser.name : mail.mailData.senderId) + ": " + mail.mailData.content.contentType + " " + mail.mailData.rawString;
 			UILabel label = go.GetComponent<UILabel>();
 			if (label && label.text.Length > 0 && label.alpha > 0f && !shown.Contains(label))
 				yield return "label " + go.name + ": " + label.text.Replace("\n", " / ");

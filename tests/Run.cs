@@ -17,10 +17,13 @@ namespace Tests
 
 		public Run() : this(Path.Combine(Path.GetTempPath(), "psa-" + Guid.NewGuid().ToString("N"))) { }
 
-		public Run(string data, int seed = 1)
+		public Run(string data, int seed = 1) : this(new Options { seed = seed, data = data }) { }
+
+		/// <summary>A run with the start options given.</summary>
+		public Run(Options options)
 		{
-			this.data = data;
-			Game.Start(new Options { seed = seed, data = data });
+			data = options.data;
+			Game.Start(options);
 		}
 
 		/// <summary>Runs typed commands and returns what the last one printed.</summary>

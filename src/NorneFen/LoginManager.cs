@@ -107,14 +107,14 @@ public class LoginManager : ManagerLogic< LoginManager, LoginStatus > {
         }
     }
     /// <summary>
-    /// Maps game server client progress onto login statuses; LoadedInfo is what completes the whole
-    /// login.
+    /// Maps game server client progress onto login statuses; Normal, which follows once LoadedInfo
+    /// has handed the server data on, is what completes the whole login.
     /// </summary>
     private void OnChangeClient(ClientStatus prevStatus, ClientStatus nextStatus) {
         switch(nextStatus) {
         case ClientStatus.LoginFailed:			EnterStatus(LoginStatus.ConnectingServerFailed);		break;
         case ClientStatus.LoadingInfo:			EnterStatus(LoginStatus.DownloadingServer);				break;
-        case ClientStatus.LoadedInfo:			EnterStatus(LoginStatus.Done);							break;
+        case ClientStatus.Normal:				EnterStatus(LoginStatus.Done);							break;
         case ClientStatus.LoadInfoFailed:		EnterStatus(LoginStatus.DownloadingServerFailed);		break;
         }
     }

@@ -173,6 +173,10 @@ public class MailManager : NorneFen.ManagerBase<MailManager> {
             if(kv.Value.status == (int)MailStatus.ContentReceived) {
                 continue;
             }
+            // The cache also holds the mail this user sent, which is the receiver's to collect.
+            if(kv.Value.receiverId != NetworkManager.instance.userId) {
+                continue;
+            }
 
             // Mail Data를 가져옴
             string guid = kv.Key;

@@ -905,7 +905,7 @@ namespace NorneFen.Network
 			}
 
 			if (api) {
-				api.SendMailData (key, receiverId, content.contentType, content.contentValue);
+				api.SendMailData (key, receiverId, content.contentType, content.contentValue, data);
 			}
 		}
 

@@ -234,6 +234,10 @@ namespace NorneFen.SNS
 
         public void SendInvitation(string friendId, Action<string, bool, string> invitationCB) {
             if(!invite) {
+                // The caller is still answered, so whatever it waits on ends.
+                if(invitationCB != null) {
+                    invitationCB(friendId, false, "invitations are off");
+                }
                 return;
             }
 

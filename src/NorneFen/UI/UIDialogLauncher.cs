@@ -22,10 +22,11 @@ namespace NorneFen.UI
 		/// </summary>
 		void Start()
 		{
-			Launch();
-
+			// Set before the launch, whose return to the cache disables this and clears mLaunched.
 			mLaunched = true;
 			mStarted = true;
+
+			Launch();
 		}
 
 		void OnEnable()
@@ -33,8 +34,8 @@ namespace NorneFen.UI
 			if (mLaunched || !mStarted)
 				return;
 
-			Launch();
 			mLaunched = true;
+			Launch();
 		}
 
 		void OnDisable()
