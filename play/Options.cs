@@ -9,7 +9,7 @@ namespace Play
 	/// </summary>
 	public class Options
 	{
-		public const string usage = "usage: dotnet run --project play -- [--seed N] [--data DIR] [--sns Dummy|Test] [--client Dummy|Test|NorneFen_NVP] [--channel NAME] [--offerwall STATUS]";
+		public const string usage = "usage: dotnet run --project play -- [--seed N] [--data DIR] [--sns Dummy|Test] [--client Dummy|Test|NorneFen_NVP] [--server URL] [--channel NAME] [--offerwall STATUS]";
 
 		public int seed = 1;
 		public string data = Path.Combine(Environment.CurrentDirectory, "playdata");
@@ -18,6 +18,8 @@ namespace Play
 		/// <summary>What the Android host sends at start: the sales channel and the offer-wall status.</summary>
 		public string channel = "unknow";
 		public string offerWall = "0";
+		/// <summary>The game server the NVP client posts to; its time request is this URL's "time".</summary>
+		public string server = "http://127.0.0.1:8080/";
 
 		public static Options Parse(string[] args)
 		{
@@ -34,6 +36,12 @@ namespace Play
 					if (value == null)
 						throw new ArgumentException("--data takes a folder");
 					o.data = Path.GetFullPath(value);
+					i++;
+					break;
+				case "--server":
+					if (value == null)
+						throw new ArgumentException("--server takes a URL");
+					o.server = value;
 					i++;
 					break;
 				case "--sns":
