@@ -86,7 +86,7 @@ namespace Play
 
 		/// <summary>
 		/// A tap on a visible object, found by its name or the end of its path; the first found
-		/// wins. Input goes through UICamera as a touch would.
+		/// with a collider wins, else the first found. Input goes through UICamera as a touch would.
 		/// </summary>
 		static string Click(string name)
 		{
@@ -112,11 +112,17 @@ namespace Play
 
 		public static GameObject Find(string name)
 		{
+			GameObject found = null;
 			foreach (GameObject root in Show.Roots())
 				foreach (Transform t in root.GetComponentsInChildren<Transform>())
-					if (t.name == name || Path(t).EndsWith("/" + name) || Path(t) == name)
-						return t.gameObject;
-			return null;
+					if (t.name == name || Path(t).EndsWith("/" + name) || Path(t) == name) {
+						// What takes touches wins over a namesake that does not (the Save item's template).
+						if (t.GetComponent<Collider>())
+							return t.gameObject;
+						if (found == null)
+							found = t.gameObject;
+					}
+			return found;
 		}
 
 		static string Path(Transform t)

@@ -46,7 +46,7 @@ namespace Play
 			game.labelBonus = Build.Label(game.objectBonus, "Bonus Score", string.Empty);
 
 			UIMissionItem mission = Build.Add<UIMissionItem>(hud, "Mission");
-			mission.spriteCell = Build.Add<UISprite>(mission.gameObject, "Cell");
+			mission.spriteCell = Build.Add<UISprite>(mission.gameObject, "Mission Colour");
 			mission.labelMission = Build.Label(mission.gameObject, "Target Pops", string.Empty);
 			mission.labelScore = Build.Label(mission.gameObject, "Mission Score", string.Empty);
 			mission.gameObject.tag = "Mission";
@@ -56,7 +56,11 @@ namespace Play
 			GameObject letters = Build.Child(hud, "Letters");
 			game.spriteLettersOpened = new UISprite[game.letters.Length];
 			for (int i = 0; i < game.letters.Length; i++)
+			{
 				game.spriteLettersOpened[i] = Build.Add<UISprite>(letters, "Letter " + game.letters[i] + i);
+				// A lit slot shows its letter.
+				Build.Label(game.spriteLettersOpened[i].gameObject, game.spriteLettersOpened[i].name, game.letters[i].ToString());
+			}
 
 			// Score pop-ups fly to the score label; the master shows a pop's total.
 			GameCellScore master = ScorePopup(hud, "Pop Total", score.transform);
@@ -84,6 +88,16 @@ namespace Play
 			fx.objectStageClear.SetActive(false);
 			fx.objectAllClear = Build.Label(hud, "All Clear", "All Clear").gameObject;
 			fx.objectAllClear.SetActive(false);
+			// Weather tokens fly from the stars the weather hits to the score, with their "+N" points.
+			fx.rainToken = WeatherToken(hud, "Raindrop", score.transform);
+			fx.snowToken = WeatherToken(hud, "Snowflake", score.transform);
+			UILabel weatherScore = Build.Label(hud, "Weather Points", string.Empty);
+			fx.weatherScoreTemplate = weatherScore.gameObject.AddComponent<UIWeatherScore>();
+			fx.weatherScoreTemplate.labelScore = weatherScore;
+			fx.weatherScoreTemplate.target = score.transform;
+			weatherScore.gameObject.SetActive(false);
+
+			Tutorial(ui, game);
 		}
 
 		/// <summary>A label showing a data container's member.</summary>
@@ -106,6 +120,14 @@ namespace Play
 			return popup;
 		}
 
+		static PSAWeather WeatherToken(GameObject parent, string name, Transform target)
+		{
+			PSAWeather token = Build.Add<PSAWeather>(parent, name);
+			token.targetTransform = target;
+			token.gameObject.SetActive(false);
+			return token;
+		}
+
 		/// <summary>The level-info dialog template: the stage and its target.</summary>
 		static UIDlgLevelInfo LevelInfo(GameObject parent, StageLogic stage, PSAFactors factors)
 		{
@@ -122,6 +144,7 @@ namespace Play
 		{
 			GameObject go = Build.Child(parent, "Cell");
 			go.AddComponent<BoxCollider>();
+			go.tag = "gamecell";
 			PSACell cell = go.AddComponent<PSACell>();
 			cell.audioLanding = Build.Clip("Landing");
 			cell.audioPop = Build.Clip("Pop");

@@ -95,9 +95,13 @@ namespace Tests
 			run.Do("wait 2");
 		}
 
-		/// <summary>From a new start, plays from the menu into the first stage.</summary>
+		/// <summary>
+		/// From a new start, plays from the menu into the first stage, as a player who has done the
+		/// first stage's tutorial.
+		/// </summary>
 		public static void StartGame(Run run)
 		{
+			PlayerPrefs.SetInt(TutorialLogic.KEY_TutorialPrefix + "1", 1);
 			run.Do("wait 8", "click Play", "wait 8");
 		}
 

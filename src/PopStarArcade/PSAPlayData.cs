@@ -125,7 +125,7 @@ namespace PopStarArcade
 		/// Fills the board from a cell string: cells row by row from the top row, each
 		/// "status:-1/type:starType" with "/weather" for a weather cell or "/letter index" for a
 		/// letter cell, separated by '|'. Example: "0:-1/5:2 | 0:-1/6:0/2 |" is a green star, then
-		/// an uncoloured snow cell. The -1 is not used.
+		/// an uncoloured snow cell. The -1 is not used. A weather cell sets the stage's weather.
 		/// </summary>
 		public void ParseCellString(string cellString)
 		{
@@ -157,6 +157,7 @@ namespace PopStarArcade
 					if (cellInfo.cellType == GameCellType.Weather)
 					{
 						cellInfo.weather = (WeatherEffect)int.Parse(parts[2]);
+						gameLogic.stageWeather = cellInfo.weather;
 					}
 					else if (cellInfo.cellType == GameCellType.Letter)
 					{

@@ -1,0 +1,203 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using NorneFen;
+using Play;
+using PopStarArcade;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>Resume and load, weather, letters, the stage mission and the first-stage tutorial (issue 7).</summary>
+	public class StageTests
+	{
+		static string NewData()
+		{
+			return Path.Combine(Path.GetTempPath(), "psa-" + System.Guid.NewGuid().ToString("N"));
+		}
+
+		static string BoardOf(string shown)
+		{
+			return shown.Substring(shown.IndexOf("board"));
+		}
+
+		static PSAFactors factors { get { return PSALogic.instance.gameFactors; } }
+
+		[Fact]
+		public void AStageLeftByQuittingIsResumedWithItsBoardScoreAndUndoAndAGivenUpOneIsNot()
+		{
+			var run = new Run();
+			Board.StartGame(run);
+			string start = BoardOf(run.Do("show"));
+			Board.Pop(run, true);
+			string popped = BoardOf(run.Do("wait 3", "show"));
+			int score = factors.score;
+
+			using (run = run.Restart()) {
+				string menu = run.Do("wait 8", "show");
+				Assert.Contains("button Resume \"Resume\"", menu);
+				Assert.DoesNotContain("\"Resume\" (disabled)", menu);
+				string shown = run.Do("click Resume", "wait 8", "show");
+				Assert.Equal(popped, BoardOf(shown));
+				Assert.Contains("label Score: " + score.ToString("N0"), shown);
+
+				// The pop came back with the board: undoing it gives the first board.
+				Assert.True(PSALogic.instance.UndoGameActions());
+				Assert.Equal(start, BoardOf(run.Do("wait 3", "show")));
+				Assert.Equal(0, factors.score);
+
+				run.Do("click Options", "click Give Up", "click Yes", "wait 5");
+				Assert.Contains("button Resume \"Resume\" (disabled)", run.Do("show"));
+			}
+		}
+
+		[Fact]
+		public void TheSaveItemOnAStageResultKeepsTheGameAndLoadContinuesAfterItWhenConfirmed()
+		{
+			using (var run = new Run()) {
+				Board.StartGame(run);
+				Board.PlayStage(run, true);
+				int score = factors.score;
+				// The save item is bought with 10 coins as it is used.
+				PopStarArcade.ItemManager.instance.coinItem.itemCount = 10;
+				Assert.Contains("Use an item to save the game?", run.Do("click Save", "show"));
+				run.Do("click Yes");
+				Assert.Equal(0, PopStarArcade.ItemManager.instance.coinItem.itemCount);
+
+				// The next stage is played a little and left: it could be resumed.
+				run.Do("click Next", "click Next", "wait 8");
+				Board.Pop(run, true);
+				run.Do("wait 3", "click Options", "click Main Menu", "wait 3");
+				Assert.DoesNotContain("\"Load\" (disabled)", run.Do("show"));
+
+				Assert.Contains("Loading the saved game replaces the game in progress", run.Do("click Load", "show"));
+				run.Do("click OK", "wait 8");
+				Assert.Equal("GamePlay", Application.loadedLevelName);
+				Assert.Equal(2, StageLogic.instance.stage);
+				Assert.Equal(score, factors.score);
+				Assert.Empty(PSALogic.instance.gameActions);
+			}
+		}
+
+		[Fact]
+		public void AWeatherCellIsRecolouredByATapAndPoppingItBringsWeatherPointsShownOnTheResult()
+		{
+			using (var run = new Run()) {
+				Board.StartGame(run);
+				PSACellInfo weather = Board.Cell(5, 5);
+				Assert.Equal(GameCellType.Weather, weather.cellType);
+				var colours = new List<int>();
+				for (int i = 0; i < 5; i++) {
+					run.Do("tap 5 5");
+					colours.Add(weather.starType);
+				}
+				Assert.Equal(new[] { 4, 5, 2, 1, 3 }, colours);
+				Assert.Equal(GameCellType.Weather, weather.cellType);
+				Assert.Equal(0, factors.finalScore);
+
+				// Now purple as its right neighbour: the pair pops and the weather lasts 2 s.
+				string shown = run.Do("tap 5 6", "tap 5 6", "show");
+				Assert.NotEqual(WeatherEffect.None, GameFXManager.instance.weather);
+				Assert.Contains("label Weather Points: +10", shown);
+				run.Do("wait 3");
+				Assert.Equal(WeatherEffect.None, GameFXManager.instance.weather);
+				int points = GameFXManager.instance.weatherScore;
+				Assert.True(points > 0);
+				Assert.Equal(points, factors.typedScores[(int)PSAScoreType.Weather]);
+				Assert.Equal(20 + points, factors.score);
+
+				Board.PlayStage(run, true);
+				Assert.Equal(points, GameFXManager.instance.weatherScore);
+				shown = run.Do("click Next", "show");
+				Assert.Contains("label Weather Seconds: 2", shown);
+				Assert.Contains("label Weather Score: " + points, shown);
+			}
+		}
+
+		[Fact]
+		public void PoppingALetterLightsItsSlotForLaterGamesUntilAllSevenAreLit()
+		{
+			// With this seed the first board holds a letter cell.
+			var run = new Run(NewData(), 2);
+			Board.StartGame(run);
+			var (row, column) = Enumerable.Range(0, 100).Select(i => (i / 10, i % 10)).First(p => Board.Cell(p.Item1, p.Item2).cellType == GameCellType.Letter);
+			PSACellInfo letter = Board.Cell(row, column);
+			char c = letter.letter;
+			int slot = PSALogic.instance.letters.IndexOf(c);
+			var neighbours = new[] { (row - 1, column), (row + 1, column), (row, column - 1), (row, column + 1) }.Where(p => p.Item1 >= 0 && p.Item1 < 10 && p.Item2 >= 0 && p.Item2 < 10).ToList();
+			var mate = neighbours.First(p => Board.Cell(p.Item1, p.Item2).cellType == GameCellType.Star);
+			while (letter.starType != Board.Cell(mate.Item1, mate.Item2).starType)
+				run.Do("tap " + row + " " + column);
+			string lit = "label Letter " + c + slot + ": " + c;
+			Assert.DoesNotContain(lit, run.Do("show"));
+			Assert.Contains(lit, run.Do("tap " + mate.Item1 + " " + mate.Item2, "tap " + mate.Item1 + " " + mate.Item2, "wait 3", "show"));
+			Assert.Equal(new string('0', slot) + "1", DataStorageManager.instance.LoadString("PSALetter").parsed);
+
+			using (run = run.Restart()) {
+				Assert.Contains(lit, run.Do("wait 8", "click Play", "wait 8", "show"));
+				for (int i = 0; i < 7; i++)
+					PSADataManager.instance.gameData.OpenLetter(i);
+				run.Do("click Options", "click Main Menu", "wait 3", "click Play", "wait 8");
+				Assert.DoesNotContain("label Letter", run.Do("show"));
+			}
+		}
+
+		[Fact]
+		public void EachStageHasAMissionAndPoppingEnoughOfItsColourAccomplishesItForItsPoints()
+		{
+			// With this seed the mission is 5 green stars and the first board has 7 together.
+			using (var run = new Run(NewData(), 12)) {
+				Board.StartGame(run);
+				string shown = run.Do("show");
+				Assert.Contains("sprite Mission Colour: Icon_Block_Green", shown);
+				Assert.Contains("label Target Pops: 5", shown);
+				Assert.Contains("label Mission Score: 500", shown);
+
+				var greens = Board.Groups().First(g => g.Count >= 5 && Board.Cell(g[0].row, g[0].column).starType == 2);
+				var (row, column) = Board.Star(greens);
+				run.Do("tap " + row + " " + column, "tap " + row + " " + column, "wait 3");
+				Assert.True(MissionManager.instance.stageMissionCleared);
+				Assert.Equal(500, factors.typedScores[(int)PSAScoreType.Mission]);
+				Assert.Contains("label Score: " + (5 * greens.Count * greens.Count + 500).ToString("N0"), run.Do("show"));
+
+				Board.PlayStage(run, true);
+				shown = run.Do("click Next", "show");
+				Assert.Contains("label Mission Score: 500", shown);
+				Assert.Contains("label Mission Done", shown);
+				run.Do("click Next", "wait 8");
+				Assert.False(MissionManager.instance.stageMissionCleared);
+			}
+		}
+
+		[Fact]
+		public void ANewGamesFirstStageIsTheTutorialOnceAndWaitsForThePressesItShows()
+		{
+			var run = new Run();
+			string shown = run.Do("wait 8", "click Play", "wait 8", "show");
+			Assert.Contains("label Tip Text: Welcome to Pop Star!", shown);
+			Assert.Contains("   3    G  Y  R  G  B  B  ?w Y  P  P", shown);
+
+			shown = run.Do("click Tutorial", "click Tutorial", "tap 0 0", "show");
+			Assert.Contains("label Touch(4,4): tap here", shown);
+			Assert.Contains("label Tip Text: " + LocalizationManager.instance.Get("Tutorial_1_3"), shown);
+			var texts = new HashSet<string>();
+			for (int i = 0; i < 40 && PlayerPrefs.GetInt("Tutorial_1") == 0; i++) {
+				texts.Add(Object.FindObjectOfType<PSATutorialLogic>().labelText.text);
+				GameObject touch = Show.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject).FirstOrDefault(g => g.name.StartsWith("Touch("));
+				// A player takes a moment to read each step.
+				run.Do("wait 2", touch ? "tap " + touch.name.Substring(6, 3).Replace(',', ' ') : "click Tutorial");
+			}
+			Assert.Equal(1, PlayerPrefs.GetInt("Tutorial_1"));
+			// Steps 12 and 14 walk through a letter cell that the big pop of step 10 made.
+			foreach (int step in new[] { 4, 6, 7, 8, 9, 10, 11, 12, 14, 15, 16 })
+				Assert.Contains(LocalizationManager.instance.Get("Tutorial_1_" + step), texts);
+
+			using (run = run.Restart()) {
+				shown = run.Do("wait 8", "click Play", "wait 8", "show");
+				Assert.DoesNotContain("Tip Text", shown);
+				Assert.DoesNotContain("   3    G  Y  R  G  B  B  ?w Y  P  P", shown);
+			}
+		}
+	}
+}
