@@ -86,7 +86,7 @@ namespace Play
 
 		/// <summary>
 		/// A tap on a visible object, found by its name or the end of its path; the first found
-		/// wins. Input goes through UICamera as a touch would.
+		/// with a collider wins, else the first found. Input goes through UICamera as a touch would.
 		/// </summary>
 		static string Click(string name)
 		{
@@ -116,10 +116,18 @@ namespace Play
 		public static GameObject Find(string name)
 		{
 			NorneFen.UI.UIDialogBase top = NorneFen.Util.Generic.topDialog;
+			GameObject found = null;
 			foreach (GameObject root in top ? new[] { top.gameObject }.Concat(Show.Roots()) : Show.Roots())
 				foreach (Transform t in root.GetComponentsInChildren<Transform>())
-					if (t.name == name || Path(t).EndsWith("/" + name) || Path(t) == name)
-						return t.gameObject;
+					if (t.name == name || Path(t).EndsWith("/" + name) || Path(t) == name) {
+						// What takes touches wins over a namesake that does not (the Save item's template).
+						if (t.GetComponent<Collider>())
+							return t.gameObject;
+						if (found == null)
+							found = t.gameObject;
+					}
+			if (found != null)
+				return found;
 			// Else a button by the text it shows, as rows copied from one template are told apart.
 			foreach (GameObject root in Show.Roots())
 				foreach (UIButton button in root.GetComponentsInChildren<UIButton>()) {

@@ -119,6 +119,9 @@ namespace Play
 			NorneFen.Mail.UIMailListItem mail = go.GetComponent<NorneFen.Mail.UIMailListItem>();
 			if (mail && mail.mailData != null)
 				yield return "mail from " + (mail.snsUser != null ? mail.snsUser.name : mail.mailData.senderId) + ": " + mail.mailData.content.contentType + " " + mail.mailData.rawString;
+			UISprite sprite = go.GetComponent<UISprite>();
+			if (sprite && sprite.enabled && !string.IsNullOrEmpty(sprite.spriteName))
+				yield return "sprite " + go.name + ": " + sprite.spriteName;
 			UILabel label = go.GetComponent<UILabel>();
 			if (label && label.text.Length > 0 && label.alpha > 0f && !shown.Contains(label))
 				yield return "label " + go.name + ": " + label.text.Replace("\n", " / ");
