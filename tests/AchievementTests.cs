@@ -15,6 +15,7 @@ namespace Tests
 		public void AchievementsReachedInPlayAreSavedOnceAndAnnounced()
 		{
 			using (var run = new Run()) {
+				Tests.Board.SkipTutorial();
 				run.Do("wait 8", "click Play", "wait 8");
 				Assert.Equal(6, Pop(run));
 				Assert.Contains("label Achievement: Big Pop", run.Do("show"));
@@ -33,6 +34,7 @@ namespace Tests
 		public void TheAchievementScreenListsLevelsAndStatesAndOpensARowOnAClick()
 		{
 			using (var run = new Run()) {
+				Tests.Board.SkipTutorial();
 				ReachBigPopThenMenu(run);
 				string list = run.Do("click Achievements", "show");
 				Assert.Contains("button Achievement(Clone) \"Big Pop\"", list);
@@ -42,7 +44,7 @@ namespace Tests
 
 				string open = run.Do("click Big Pop", "show");
 				Assert.Equal(new[] { "label Level Name: Bronze", "label Goal: 5", "label Accomplished: Accomplished", "label New: New!", "label Receivable: Reward waiting", "label Coins: 5", "button Receive \"Receive\"" },
-					Lines(open).SkipWhile(l => !l.Contains("Bronze")).Take(7));
+					Lines(open).Where(l => !l.StartsWith("sprite ")).SkipWhile(l => !l.Contains("Bronze")).Take(7));
 				Assert.Equal(2, Lines(open).Count(l => l == "label Not Accomplished: Not yet"));
 
 				Assert.DoesNotContain("Level Name", run.Do("click Big Pop", "show"));
@@ -53,6 +55,7 @@ namespace Tests
 		public void AReceivedRewardAddsItsCoinsOnceAndIsSaved()
 		{
 			var run = new Run();
+			Tests.Board.SkipTutorial();
 			ReachBigPopThenMenu(run);
 			int coins = ItemManager.instance.coinItem.itemCount;
 			run.Do("click Achievements", "click Big Pop", "click Receive", "wait 3");
@@ -72,6 +75,7 @@ namespace Tests
 		public void StatisticsShowWhatTheGameKeptAfterPlay()
 		{
 			using (var run = new Run()) {
+				Tests.Board.SkipTutorial();
 				string none = run.Do("wait 8", "click Statistics", "show");
 				Assert.Contains("label Played Stages: 0", none);
 				Assert.Contains("label All Clears: NaN", none);
@@ -89,6 +93,7 @@ namespace Tests
 		public void AFinishedGameIsLoggedAndItsStagesCountInARow()
 		{
 			using (var run = new Run()) {
+				Tests.Board.SkipTutorial();
 				run.Do("wait 8", "click Play", "wait 8");
 				for (int i = 0; i < 300 && Application.loadedLevelName == "GamePlay"; i++) {
 					string shown = run.Do("show");

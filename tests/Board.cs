@@ -101,8 +101,14 @@ namespace Tests
 		/// </summary>
 		public static void StartGame(Run run)
 		{
-			PlayerPrefs.SetInt(TutorialLogic.KEY_TutorialPrefix + "1", 1);
+			SkipTutorial();
 			run.Do("wait 8", "click Play", "wait 8");
+		}
+
+		/// <summary>The first stage's tutorial is done, as for a player who has played it.</summary>
+		public static void SkipTutorial()
+		{
+			PlayerPrefs.SetInt(TutorialLogic.KEY_TutorialPrefix + "1", 1);
 		}
 
 		public static UIDialogBase top { get { return NorneFen.Util.Generic.topDialog; } }

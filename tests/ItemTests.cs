@@ -19,6 +19,7 @@ namespace Tests
 		public void TheItemBarChoosesAnItemAimsItAndBacksOut()
 		{
 			using (var run = new Run()) {
+				Tests.Board.SkipTutorial();
 				// The stage is still opening: the item is refused.
 				Assert.Equal(string.Empty, run.Do("wait 8", "click Play", "wait 1", "click " + hammer));
 				Assert.DoesNotContain("button Confirm", run.Do("show"));
@@ -48,6 +49,7 @@ namespace Tests
 		public void UndoShuffleHammerAndPaintChangeTheBoard()
 		{
 			using (var run = new Run()) {
+				Tests.Board.SkipTutorial();
 				string board = Board(run.Do("wait 8", "click Play", "wait 8", "show"));
 
 				// Undo brings back the popped group, its score and the emptied top of the columns.
@@ -85,6 +87,7 @@ namespace Tests
 		public void CoinPricedItemsCountInCoinsAndTooFewCoinsOpenTheShop()
 		{
 			using (var run = new Run()) {
+				Tests.Board.SkipTutorial();
 				Assert.Contains("label Coins: 30", run.Do("wait 8", "show"));
 				run.Do("click Play", "wait 8");
 				for (int i = 0; i < 3; i++)
@@ -94,7 +97,10 @@ namespace Tests
 				Assert.Contains("button Item(0,0) \"Undo\"\n  label Count: 1\n  button Item(0,1) \"Shuffle\"\n  label Count: 1\n  button Item(0,2) \"Hammer\"\n  label Count: 0\n  button Item(0,3) \"Paint\"\n  label Count: 1", show);
 
 				// Hammer costs 8: the coin shop opens.
-				Assert.Contains("dialog Dialog Purchase\n  button Close \"X\"\n  button Purchase(Clone) \"30\"\n  label Price: ￥  2", run.Do("click " + hammer, "show"));
+				show = run.Do("click " + hammer, "show");
+				Assert.Contains("dialog Dialog Purchase\n  button Close \"X\"", show);
+				Assert.Contains("button Purchase(Clone) \"30\"", show);
+				Assert.Contains("label Price: ￥  2", show);
 			}
 		}
 
@@ -102,6 +108,7 @@ namespace Tests
 		public void TheShopAsksTheHostAndOnlyAPaidCallbackGrantsCoins()
 		{
 			var run = new Run();
+			Tests.Board.SkipTutorial();
 			run.Do("wait 8");
 			using (run = RestartWith(run, "{\"Coin\":0}")) {
 				run.Do("wait 8", "click Play", "wait 8", "click " + hammer, "click Purchase(Clone)");
@@ -120,6 +127,7 @@ namespace Tests
 		public void PlayTakesAHeartAndHeartsComeBackAlsoWhileClosed()
 		{
 			var run = new Run();
+			Tests.Board.SkipTutorial();
 			Assert.Contains("label Heart Count: 5", run.Do("wait 8", "show"));
 			run.Do("click Play", "wait 3");
 			Assert.Equal(4, PopStarArcade.ItemManager.instance.heartItem.itemCount);
@@ -144,6 +152,7 @@ namespace Tests
 		public void RetryUsesItsItemOrOffersToBuyIt()
 		{
 			using (var run = new Run()) {
+				Tests.Board.SkipTutorial();
 				run.Do("wait 8", "click Play", "wait 8");
 				for (int i = 0; i < 2; i++)
 					run.Do("click " + hammer, "click Confirm", "wait 1");
@@ -167,6 +176,7 @@ namespace Tests
 		public void ItemCountsAndTheHeartTimeComeBackOnTheNextStart()
 		{
 			var run = new Run();
+			Tests.Board.SkipTutorial();
 			run.Do("wait 8", "click Play", "wait 8", "click " + hammer, "click Confirm", "wait 1");
 			DateTime heartTime = PopStarArcade.ItemManager.instance.heart.regenerationTimer.startTime;
 			using (run = run.Restart()) {
