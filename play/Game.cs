@@ -160,10 +160,16 @@ namespace Play
 				sStatics = new Dictionary<FieldInfo, object>();
 				foreach (Type t in typeof(NorneFen.Manager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
 					foreach (FieldInfo f in t.GetFields(flags).Where(f => !f.IsLiteral && !f.IsInitOnly))
-						sStatics[f] = f.GetValue(null);
+						sStatics[f] = Copy(f.GetValue(null));
 			}
 			foreach (KeyValuePair<FieldInfo, object> pair in sStatics)
-				pair.Key.SetValue(null, pair.Value);
+				pair.Key.SetValue(null, Copy(pair.Value));
+		}
+
+		/// <summary>A collection is copied, so what a run adds to it is not there in the next.</summary>
+		static object Copy(object value)
+		{
+			return value is System.Collections.ICollection && !(value is Array) ? Activator.CreateInstance(value.GetType(), value) : value;
 		}
 	}
 }
