@@ -63,6 +63,8 @@ namespace Play
 		{
 			UIDlgPurchaseItem dialog = Common<UIDlgPurchaseItem>("Dialog Purchase");
 			GameObject go = dialog.gameObject;
+			// Closing the shop tells the item bar to count its items again.
+			dialog.buttonClose.gameObject.AddComponent<UIBtnThrowGameEvent>().eventType = PopStarArcade.EventType.InventoryUpdate;
 			dialog.spriteItem = Build.Add<UISprite>(go, "Item");
 			GameObject button = Build.Child(go, "Purchase");
 			button.AddComponent<BoxCollider>();

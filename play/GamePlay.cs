@@ -84,6 +84,7 @@ namespace Play
 			fx.objectStageClear.SetActive(false);
 			fx.objectAllClear = Build.Label(hud, "All Clear", "All Clear").gameObject;
 			fx.objectAllClear.SetActive(false);
+			PlayControls(hud, game, factors, grid.itemTemplate as PSACell);
 		}
 
 		/// <summary>A label showing a data container's member.</summary>

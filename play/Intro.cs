@@ -26,6 +26,7 @@ namespace Play
 			intro.bootingAnimation = boot;
 			intro.labelCheck = Build.Label(ui, "Check", string.Empty);
 			intro.loginStarter = starter;
+			IntroControls(ui);
 		}
 	}
 }

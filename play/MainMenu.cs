@@ -30,6 +30,7 @@ namespace Play
 			menu.objectMailReceivable = Build.Child(menu.objectMailbox, "Mail Badge");
 			menu.objectRefreshingMail = Build.Child(menu.objectMailbox, "Refreshing Mail");
 			Build.Button(ui, "Buy Coins", menu, "OnBuyCoin");
+			MenuControls(ui);
 		}
 
 		static void PlayButton(GameObject parent, string name, bool resume, bool load)

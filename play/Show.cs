@@ -102,6 +102,9 @@ namespace Play
 			UIProgressBar bar = go.GetComponent<UIProgressBar>();
 			if (bar)
 				yield return "bar " + go.name + ": " + bar.value.ToString("0.##");
+			UISprite sprite = go.GetComponent<UISprite>();
+			if (sprite && go.GetComponent<UICellType>())
+				yield return "cell " + go.name + ": " + sprite.spriteName;
 			UILabel label = go.GetComponent<UILabel>();
 			if (label && label.text.Length > 0 && label.alpha > 0f && !shown.Contains(label))
 				yield return "label " + go.name + ": " + label.text.Replace("\n", " / ");

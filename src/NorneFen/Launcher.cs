@@ -38,9 +38,11 @@ namespace NorneFen {
 				return;
 			}
 			
-			Launch();
-			
+			// Set before Launch, whose return to the cache disables this launcher and so clears
+			// the flag for its next use.
 			mLaunched = true;
+			
+			Launch();
 		}
 		
 		protected virtual void OnDisable() {

@@ -21,7 +21,7 @@ namespace NorneFen.GDK
 		private int mItemCount = 0;
 		[DataObservable()]
 		[DataSerializable()]
-		public virtual int itemCount 	{ get { return Mathf.Max(0, mItemCount); } set { if(mItemCount == Mathf.Max(0, value)) return; mItemCount = Mathf.Max(0, value); UpdateData("itemCount", value); OnChangeItemCount(); } }
+		public virtual int itemCount 	{ get { return Mathf.Max(0, mItemCount); } set { if(mItemCount == Mathf.Max(0, value)) return; mItemCount = Mathf.Max(0, value); UpdateData("itemCount", mItemCount); OnChangeItemCount(); } }
 
 		[DataObservable()]
 		public virtual string itemName	{ get { return template == null ? null : template.name; } }

@@ -35,6 +35,17 @@ namespace NorneFen.UI
             Begin( true );
         }
 
+        /// <summary>
+        /// A copy taken again from the cache has run Start already, so it starts its fade over here.
+        /// </summary>
+        void OnEnable()
+        {
+            if( mWidgets != null )
+            {
+                Start();
+            }
+        }
+
         protected override void Update()
         {
             mRemain = Mathf.Max( 0f, mRemain - Time.deltaTime );

@@ -33,7 +33,7 @@ namespace NorneFen.Util {
 				Quaternion current = mTransform.parent.rotation;
 				// Undoes only the parent's rotation since last frame, leaving the world rotation
 				// as it was.
-				mTransform.rotation *= Quaternion.Inverse(current) * mParentRotation;
+				mTransform.rotation = mParentRotation * Quaternion.Inverse(current) * mTransform.rotation;
 				mParentRotation = current;			
 			}
 		}
