@@ -100,6 +100,7 @@ namespace Play
 			weatherScore.gameObject.SetActive(false);
 
 			Tutorial(ui, game);
+			PlayControls(hud, game, factors, grid.itemTemplate as PSACell);
 		}
 
 		/// <summary>A label showing a data container's member.</summary>

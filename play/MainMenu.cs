@@ -35,6 +35,7 @@ namespace Play
 			FreeCoins(ui);
 			Hearts(ui);
 			ItemCount(ui, "Coins", PopStarArcade.ItemManager.instance.coinItem.itemInstance);
+			MenuControls(ui);
 		}
 
 		static void PlayButton(GameObject parent, string name, bool resume, bool load)

@@ -120,7 +120,9 @@ namespace Play
 			if (mail && mail.mailData != null)
 				yield return "mail from " + (mail.snsUser != null ? mail.snsUser.name : mail.mailData.senderId) + ": " + mail.mailData.content.contentType + " " + mail.mailData.rawString;
 			UISprite sprite = go.GetComponent<UISprite>();
-			if (sprite && sprite.enabled && !string.IsNullOrEmpty(sprite.spriteName))
+			if (sprite && go.GetComponent<UICellType>())
+				yield return "cell " + go.name + ": " + sprite.spriteName;
+			else if (sprite && sprite.enabled && !string.IsNullOrEmpty(sprite.spriteName))
 				yield return "sprite " + go.name + ": " + sprite.spriteName;
 			UILabel label = go.GetComponent<UILabel>();
 			if (label && label.text.Length > 0 && label.alpha > 0f && !shown.Contains(label))
