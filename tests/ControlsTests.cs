@@ -87,6 +87,7 @@ namespace Tests
 		public void TheStageShowsItsBarCellGlowsBonusPopupAndColourSprites()
 		{
 			using (var run = new Run()) {
+				Tests.Board.SkipTutorial();
 				run.Do("wait 8", "click Play", "wait 6");
 				Assert.Contains("bar Progress: 0", run.Do("show"));
 				PSACellInfo first = Object.FindObjectOfType<PSAGrid>().GetCellInfo(0, 0);

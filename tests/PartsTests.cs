@@ -202,6 +202,7 @@ namespace Tests
 		public void AdminToolTurnsTheSelectionToLettersSwapsTheWeatherAndSetsTheStage()
 		{
 			using (var run = new Run()) {
+				Tests.Board.SkipTutorial();
 				run.Do("wait 8", "click Play", "wait 6");
 				GameObject panel = Build.Child(Game.Find("UI Root"), "Admin");
 				AdminTool admin = panel.AddComponent<AdminTool>();
