@@ -1,3 +1,4 @@
+// Stand-in for the game's NVP server: the program that runs it on 127.0.0.1.
 using System;
 using System.Threading;
 
