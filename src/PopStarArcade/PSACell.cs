@@ -176,18 +176,9 @@ namespace PopStarArcade
 		IEnumerator ProcessPop() {
 			PSALogic.instance.popping++;
 
-			StopFlash();
-
-			if (audioPop) {
-				NorneFen.ManagerBase<NorneFen.FX.SoundManager>.instance.PlaySound(audioPop, NorneFen.FX.SoundType.FX);
-			}
-
-			NorneFen.ManagerBase<NorneFen.EventManagerBase<EventType>>.instance.ThrowEvent(EventType.Game_CellPop, cellInfo);
-
-			for (float time = 0f; time < popDuration; time += Time.deltaTime) {
-				cellSprite.alpha = 1f - time / popDuration;
-
-				yield return null;
+			IEnumerator fade = Fade(audioPop, EventType.Game_CellPop);
+			while (fade.MoveNext()) {
+				yield return fade.Current;
 			}
 
 			PSACellInfo info = cellInfo;
@@ -203,21 +194,31 @@ namespace PopStarArcade
 		}
 
 		IEnumerator ProcessBonus() {
-			StopFlash();
-
-			if (audioBonus) {
-				NorneFen.ManagerBase<NorneFen.FX.SoundManager>.instance.PlaySound(audioBonus, NorneFen.FX.SoundType.FX);
+			IEnumerator fade = Fade(audioBonus, EventType.Game_CellBonus);
+			while (fade.MoveNext()) {
+				yield return fade.Current;
 			}
 
-			NorneFen.ManagerBase<NorneFen.EventManagerBase<EventType>>.instance.ThrowEvent(EventType.Game_CellBonus, cellInfo);
+			cellSprite.alpha = 0f;
+		}
+
+		/// <summary>
+		/// Plays the sound, throws the cell's event and fades the sprite out over popDuration.
+		/// </summary>
+		IEnumerator Fade(AudioClip audio, EventType eventType) {
+			StopFlash();
+
+			if (audio) {
+				NorneFen.ManagerBase<NorneFen.FX.SoundManager>.instance.PlaySound(audio, NorneFen.FX.SoundType.FX);
+			}
+
+			NorneFen.ManagerBase<NorneFen.EventManagerBase<EventType>>.instance.ThrowEvent(eventType, cellInfo);
 
 			for (float time = 0f; time < popDuration; time += Time.deltaTime) {
 				cellSprite.alpha = 1f - time / popDuration;
 
 				yield return null;
 			}
-
-			cellSprite.alpha = 0f;
 		}
 
 		/// <summary>

@@ -22,7 +22,7 @@ public class EventDelegate
 	public void Execute()
 	{
 		if (mTarget != null && !string.IsNullOrEmpty(mMethodName))
-			Messages.Invoke(mTarget, mMethodName, null, false);
+			Messages.Invoke(mTarget, mMethodName, null);
 	}
 
 	public static void Execute(List<EventDelegate> list)

@@ -51,10 +51,10 @@ namespace UnityEngine
 		{
 			if (!(c is MonoBehaviour))
 				return null;
-			return Invoke(c, name, value, false);
+			return Invoke(c, name, value);
 		}
 
-		internal static object Invoke(Component c, string name, object value, bool quiet)
+		internal static object Invoke(Component c, string name, object value)
 		{
 			MethodInfo m = Pick(Find(c.GetType(), name), value);
 			if (m == null)
@@ -81,7 +81,7 @@ namespace UnityEngine
 				if (c.destroyed || !Has(c, name))
 					continue;
 				received = true;
-				Invoke(c, name, value, false);
+				Invoke(c, name, value);
 			}
 			return received;
 		}

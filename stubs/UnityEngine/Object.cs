@@ -148,7 +148,7 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
-			var routine = Messages.Invoke(this, methodName, value, true) as System.Collections.IEnumerator;
+			var routine = Messages.Invoke(this, methodName, value) as System.Collections.IEnumerator;
 			if (routine == null)
 			{
 				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
@@ -167,7 +167,7 @@ namespace UnityEngine
 		System.Collections.IEnumerator Invoking(string methodName, float time)
 		{
 			yield return new WaitForSeconds(time);
-			Messages.Invoke(this, methodName, null, false);
+			Messages.Invoke(this, methodName, null);
 		}
 
 		public static void print(object message) { Debug.Log(message); }
