@@ -108,9 +108,9 @@ namespace Play
 			coin.saleData = new ItemSaleData[coins.Length];
 			for (int i = 0; i < coins.Length; i++)
 				coin.saleData[i] = new ItemSaleData { storeId = "com.popstar2.psaitem.coin." + (i + 1), count = coins[i], price = prices[i] };
-			Template<RetryItem>(go, "Retry", 0, 20);
-			Template<ResurrectItem>(go, "Resurrect", 0, 30);
-			Template<SaveItem>(go, "Save", 0, 10);
+			Template<RetryItem>(go, "Retry", 0, 6);
+			Template<ResurrectItem>(go, "Resurrect", 0, 15);
+			Template<SaveItem>(go, "Save", 0, 4);
 			// Items priced in coins are counted in coins: the player starts with the coin's count.
 			Template<GameItem>(go, "Undo", 0, 5).itemFunction = GameItemFunction.Undo;
 			Template<GameItem>(go, "Shuffle", 0, 4).itemFunction = GameItemFunction.Shuffle;

@@ -39,6 +39,9 @@ namespace Tests
 				Assert.True(input.enabled);
 				Assert.Contains("TalkingData: OnEvent(购买金币, {2元计费点=取消})", TalkingDataGA.calls);
 				Assert.Equal(before, coins);
+				// The host addresses only its own objects.
+				run.Do("host BillingManager OnProductPurchased com.popstar2.psaitem.coin.6", "host ItemManager OnProductPurchased com.popstar2.psaitem.coin.6");
+				Assert.Equal(before, coins);
 
 				AlvaraHelper.Instance.PurchaseCallBack("com.popstar2.psaitem.coin.1");
 				Assert.Equal(before + 30, coins);

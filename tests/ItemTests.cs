@@ -154,17 +154,11 @@ namespace Tests
 			using (var run = new Run()) {
 				Tests.Board.SkipTutorial();
 				run.Do("wait 8", "click Play", "wait 8");
-				for (int i = 0; i < 2; i++)
-					run.Do("click " + hammer, "click Confirm", "wait 1");
 				PlayOut(run);
-				// 14 coins are too few for a retry (20): yes offers the coin shop.
+				// A retry costs the 6 coins the code reports for it.
 				string show = run.Do("wait 10", "click Retry", "show");
 				Assert.Contains("dialog Dialog Use Item\n  button Close \"X\"\n  label Text: Use an item to play the stage again?", show);
-				show = run.Do("click Yes", "show");
-				Assert.Contains("dialog Dialog Purchase", show);
-				run.Do("click Purchase(Clone)");
-				AlvaraHelper.Instance.PurchaseCallBack("com.popstar2.psaitem.coin.1");
-				show = run.Do("click Dialog Purchase/Close", "click Yes", "wait 8", "show");
+				show = run.Do("click Yes", "wait 8", "show");
 				Assert.Contains("label Stage: 1\n  label Target: 1,000\n  label Score: 0", show);
 				Assert.Contains("label Coins: 24", show);
 				Assert.DoesNotContain("dialog", show);

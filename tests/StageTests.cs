@@ -59,11 +59,11 @@ namespace Tests
 				Board.StartGame(run);
 				Board.PlayStage(run, true);
 				int score = factors.score;
-				// The save item is bought with 10 coins as it is used.
-				PopStarArcade.ItemManager.instance.coinItem.itemCount = 10;
+				// The save item is bought with the 4 coins the code reports for it.
+				PopStarArcade.ItemManager.instance.coinItem.itemCount = 30;
 				Assert.Contains("Use an item to save the game?", run.Do("click Save", "show"));
 				run.Do("click Yes");
-				Assert.Equal(0, PopStarArcade.ItemManager.instance.coinItem.itemCount);
+				Assert.Equal(26, PopStarArcade.ItemManager.instance.coinItem.itemCount);
 
 				// The next stage is played a little and left: it could be resumed.
 				run.Do("click Next", "click Next", "wait 8");

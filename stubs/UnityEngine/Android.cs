@@ -65,12 +65,17 @@ namespace UnityEngine
 			Send("AlvaraOffterWallManager", "getOffterWallStatus", offerWallStatus);
 		}
 
-		/// <summary>A message as the host or one of its SDKs sends it. The host reports a purchase only
-		/// as its own answer to handlePurchase, and that answer is never paid.</summary>
+		/// <summary>The objects the host and its SDKs address.</summary>
+		static readonly string[] sHostObjects = { "AlvaraHelper", "AlvaraOffterWallManager", "LimeiManagerUnity", "DMOfferWallManagerUnity", "DianRuManagerUnity", "YouMiManagerUnity" };
+
+		/// <summary>A message as the host or one of its SDKs sends it, to one of their own objects. The host
+		/// reports a purchase only as its own answer to handlePurchase, and that answer is never paid.</summary>
 		public static void UnitySendMessage(string objectName, string methodName, string message)
 		{
 			if (methodName == "PurchaseCallBack")
 				Debug.Log("Android: the host reports a purchase only as its answer to handlePurchase");
+			else if (Array.IndexOf(sHostObjects, objectName) < 0)
+				Debug.Log("Android: the host sends no message to " + objectName);
 			else
 				Send(objectName, methodName, message);
 		}
