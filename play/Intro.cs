@@ -21,6 +21,10 @@ namespace Play
 			starter.labelStatus = Build.Label(ui, "Status", string.Empty);
 			starter.snsType = options.sns;
 			starter.clientType = options.client;
+			// The buttons it is made for: log in again, log in standalone, connect to the server.
+			Build.LocalizedLabel(Build.Button(ui, "Login", starter, "Login").gameObject, "Label", "Login");
+			Build.LocalizedLabel(Build.Button(ui, "StandAlone", starter, "StandAlone").gameObject, "Label", "StandAlone");
+			Build.LocalizedLabel(Build.Button(ui, "Connect", starter, "Play").gameObject, "Label", "Connect");
 
 			IntroLogic intro = Build.Add<IntroLogic>(ui, "Intro");
 			intro.bootingAnimation = boot;

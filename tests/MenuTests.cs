@@ -96,6 +96,16 @@ namespace Tests
 
 				Assert.Equal(string.Empty, run.Do("click Close"));
 				Assert.Null(Generic.topDialog);
+
+				// The intro's buttons: a new attempt (it fails again with this seed), then standalone.
+				Assert.Contains("button Login \"Log In\"", run.Do("show"));
+				Assert.Contains("label Text: Login failed: TestSNSError", run.Do("click Login", "show"));
+				Assert.Equal(LoginStatus.Failed, LoginManager.instance.status);
+				shown = run.Do("click Close", "click StandAlone", "wait 8", "show");
+				Assert.Equal("MainMenu", Application.loadedLevelName);
+				Assert.Equal(LoginStatus.Done, LoginManager.instance.status);
+				Assert.Equal("Dummy", NorneFen.SNS.SNSManager.instance.snsType);
+				Assert.DoesNotContain("dialog", shown);
 			}
 		}
 	}
