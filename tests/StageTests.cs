@@ -178,9 +178,29 @@ namespace Tests
 			Assert.Contains("label Tip Text: Welcome to Pop Star!", shown);
 			Assert.Contains("   3    G  Y  R  G  B  B  ?w Y  P  P", shown);
 
-			shown = run.Do("click Tutorial", "click Tutorial", "tap 0 0", "show");
+			// A press on a cell it does not mark is refused while it waits for one it marks.
+			string board = BoardOf(run.Do("click Tutorial", "click Tutorial", "show"));
+			shown = run.Do("tap 0 2", "tap 0 2", "show");
+			Assert.Equal(board, BoardOf(shown));
+			Assert.Equal(0, factors.score);
 			Assert.Contains("label Touch(4,4): tap here", shown);
 			Assert.Contains("label Tip Text: " + LocalizationManager.instance.Get("Tutorial_1_3"), shown);
+
+			// Left during the tutorial: the resumed stage plays on without it.
+			run.Do("tap 4 4", "tap 4 4", "wait 3");
+			board = BoardOf(run.Do("show"));
+			using (run = run.Restart()) {
+				shown = run.Do("wait 8", "click Resume", "wait 8", "show");
+				Assert.Equal(board, BoardOf(shown));
+				Assert.DoesNotContain("Tip Text", shown);
+				Board.Pop(run, true);
+				Assert.NotEqual(board, BoardOf(run.Do("wait 3", "show")));
+				run.Do("click Options", "click Give Up", "click Yes", "wait 5");
+			}
+			run = run.Restart();
+			shown = run.Do("wait 8", "click Play", "wait 8", "show");
+			Assert.Contains("   3    G  Y  R  G  B  B  ?w Y  P  P", shown);
+			run.Do("click Tutorial", "click Tutorial");
 			var texts = new HashSet<string>();
 			for (int i = 0; i < 40 && PlayerPrefs.GetInt("Tutorial_1") == 0; i++) {
 				texts.Add(Object.FindObjectOfType<PSATutorialLogic>().labelText.text);

@@ -13,7 +13,8 @@ namespace NorneFen
 		/// has one and the level's tutorial has not been finished before; a finished tutorial is
 		/// remembered in PlayerPrefs and not shown again. The script shows texts and cells to touch
 		/// and waits for the player: waitForTouch ends on any touch, mWaitingInput on a press of one
-		/// of the cells shown (or of any cell while mWaitForAllInputs is set).
+		/// of the cells shown (or of any cell while mWaitForAllInputs is set; while it is not, a
+		/// press on another cell is refused). A disabled tutorial does not start.
 		/// </summary>
 		public class TutorialLogic : MonoBehaviour
 		{
@@ -48,6 +49,7 @@ namespace NorneFen
 
 				gameLogic.onChangeStatus.Add(OnChangeGameStatus);
 				gameLogic.gameGrid.onProcessedInput.Add(OnProcessedInput);
+				gameLogic.gameGrid.acceptInput = itemData => mWaitingInput == TutorialInputType.None || mWaitForAllInputs || mTouchCells.Contains(itemData);
 			}
 
 			protected virtual void OnDestroy()
@@ -72,7 +74,7 @@ namespace NorneFen
 				if (nextStatus == GameLogicStatus.Playing) {
 					string level = gameLogic.level;
 					string name = "ProcessTutorial_Level_" + level;
-					if (mTutorial == null && !IsLevelTutorialSkip(level) && GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null)
+					if (mTutorial == null && enabled && !IsLevelTutorialSkip(level) && GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null)
 						mTutorial = StartCoroutine(ProcessTutorial(level, StartCoroutine(name)));
 				} else if (mTutorial != null && prevStatus == GameLogicStatus.Playing) {
 					// The stage ended before the script did.

@@ -32,6 +32,11 @@ namespace NorneFen
 		public EventDelegates2<bool, UIGridItemData> onProcessedInput = new EventDelegates2<bool, UIGridItemData>();
 
 		/// <summary>
+		/// When set, asked before a game grid takes a press on a slot: false refuses the press.
+		/// </summary>
+		public Func<UIGridItemData, bool> acceptInput;
+
+		/// <summary>
 		/// While set, the items ignore clicks.
 		/// </summary>
 		public bool ignoreInput {

@@ -69,7 +69,7 @@ namespace PopStarArcade
 		}
 
 		void OnPress(bool pressed) {
-			if (pressed && !grid.paused) {
+			if (pressed && !grid.paused && (grid.acceptInput == null || grid.acceptInput(cellInfo))) {
 				PSALogic.instance.OnPressCell(cellInfo);
 			}
 		}

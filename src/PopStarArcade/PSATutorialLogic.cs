@@ -65,6 +65,9 @@ namespace PopStarArcade
 			// the scripted cell coordinates below would not match the board.
 			if(nextStatus == GameLogicStatus.Init)
 				PSALogic.instance.cellInfoValues = tutorialCellInfo;
+			// A resumed stage keeps its own board, which the script's cells do not match.
+			if(nextStatus == GameLogicStatus.Init)
+				enabled = !GameManager.instance.resumeGame;
 
 			base.OnChangeGameStatus(prevStatus, nextStatus);
 		}
