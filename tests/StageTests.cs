@@ -53,6 +53,38 @@ namespace Tests
 		}
 
 		[Fact]
+		public void LeavingDuringAPopOrTheBonusCountKeepsTheLastSaveOnASettledBoard()
+		{
+			// With this seed the stage ends with 7 stars left, a bonus of 600.
+			var run = new Run(null, 7);
+			Board.StartGame(run);
+			string before = BoardOf(run.Do("show"));
+			var (row, column) = Board.Star(Board.Groups().OrderBy(g => -g.Count).First());
+			run.Do("tap " + row + " " + column, "tap " + row + " " + column);
+			Assert.True(PSALogic.instance.isPopping || Board.grid.isBusy);
+			int left, score;
+			using (run = run.Restart()) {
+				Assert.Equal(before, BoardOf(run.Do("wait 8", "click Resume", "wait 8", "show")));
+				Assert.Equal(0, factors.score);
+
+				for (int i = 0; i < 200 && PSALogic.instance.status == NorneFen.GGame.GameLogicStatus.Playing; i++)
+					if (!Board.Pop(run, true))
+						run.Do("wait 1");
+				left = Board.Groups().Sum(g => g.Count);
+				score = factors.finalScore;
+				run.Do("click Options");
+				Assert.Contains(Board.grid.dataArray.Cast<PSACellInfo>(), c => c.cellStatus == GameCellStatus.Bonus);
+				run.Do("click Main Menu", "wait 5");
+			}
+			using (run = run.Restart()) {
+				run.Do("wait 8", "click Resume", "wait 8");
+				for (int i = 0; i < 30 && PSALogic.instance.status < NorneFen.GGame.GameLogicStatus.Success; i++)
+					run.Do("wait 1");
+				Assert.Equal(score + PSALogic.instance.CalculateBonus(left), factors.score);
+			}
+		}
+
+		[Fact]
 		public void TheSaveItemOnAStageResultKeepsTheGameAndLoadContinuesAfterItWhenConfirmed()
 		{
 			using (var run = new Run()) {

@@ -20,11 +20,14 @@ namespace PopStarArcade
 
 		/// <summary>
 		/// While the stage is played the data is saved on this device only; on leaving it is saved
-		/// to every storage.
+		/// to every storage. While cells pop or fall, or the stage is being scored, the board is no
+		/// stage to stand in: the last save, made on a settled board, stays.
 		/// </summary>
 		public void SaveData(bool localOnly)
 		{
 			PSALogic gameLogic = PSALogic.instance;
+			if (gameLogic.isPopping || gameLogic.gameGrid.isBusy || gameLogic.status >= NorneFen.GGame.GameLogicStatus.Scoring)
+				return;
 			MissionData stageMission = MissionManager.instance.stageMission;
 			stageMission.Validate();
 
