@@ -31,6 +31,31 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AMissionCountedShortOfItsNextLevelShowsNoAlertAndLaterLevelsAreStillAnnounced()
+		{
+			using (var run = new Run()) {
+				Tests.Board.SkipTutorial();
+				run.Do("wait 8", "click Play", "wait 8");
+				// "Mission Done" met once, its flag cleared as the achievement screen clears it on closing.
+				List<MissionLevel> levels = MissionManager.instance.achievements.First(m => m.missionName == "Achievement_MissionClear").missionLevels;
+				MissionLevel done = levels[0];
+				done.accomCount = 1;
+				done.justAccomplished = false;
+				// The pop that reaches "Big Pop" also clears the stage mission: a progress step of "Mission Done".
+				MissionData mission = MissionManager.instance.stageMission;
+				mission.missionType = MissionType.PopCount;
+				mission.missionLevels[0].targetValue = 2;
+				var biggest = Tests.Board.Groups().OrderBy(g => -g.Count).First();
+				mission.cellSubType = Tests.Board.Cell(biggest[0].row, biggest[0].column).starType;
+				Assert.Equal(6, Pop(run));
+				Assert.Equal(1, levels[1].count);
+				Assert.Contains("label Achievement: Big Pop", run.Do("show"));
+				Assert.Equal("Medal_1", Play.Game.Find("Achievement Alert(Clone)").GetComponent<UIAchievementAlert>().spriteLevel.spriteName);
+				Assert.DoesNotContain("Achievement Alert(Clone)", run.Do("wait 3", "show"));
+			}
+		}
+
+		[Fact]
 		public void TheAchievementScreenListsLevelsAndStatesAndOpensARowOnAClick()
 		{
 			using (var run = new Run()) {

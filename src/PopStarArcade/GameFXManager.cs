@@ -357,7 +357,8 @@ namespace PopStarArcade
 		}
 
 		/// <summary>
-		/// Queues an alert for each accomplished achievement; the alerts show one after another.
+		/// Queues an alert for each achievement reported; the alerts show one after another, for
+		/// those with a level just accomplished.
 		/// </summary>
 		public void AddAchievement(List<MissionData> achievements)
 		{
@@ -378,7 +379,8 @@ namespace PopStarArcade
 				MissionData achievement = mAchievements[0];
 				mAchievements.RemoveAt(0);
 
-				if (achievementAlert)
+				// A mission counted up short of its next level has no level to announce.
+				if (achievementAlert && achievement.missionLevels.Exists(level => level.justAccomplished))
 				{
 					UIAchievementAlert alert = NorneFen.Util.Generic.Instantiate<UIAchievementAlert>(achievementAlert, achievementAlert.transform.parent);
 					alert.gameObject.SetActive(true);
