@@ -15,7 +15,7 @@ namespace GameServer
 {
 	/// <summary>
 	/// The game-server stand-in: listens on 127.0.0.1 at a port (0: a free one) until disposed,
-	/// and keeps users' data, mails and evaluations in memory for as long as it runs.
+	/// and keeps users' data and mails in memory for as long as it runs.
 	/// </summary>
 	public sealed class Server : IDisposable
 	{

@@ -7,7 +7,7 @@ using System.Text.Json;
 namespace GameServer
 {
 	/// <summary>
-	/// Users' data, mails, evaluations and usage logs, kept in memory. Answer turns one packet
+	/// Users' data, mails and usage logs, kept in memory. Answer turns one packet
 	/// unit into its result: {PacketId, Type, Result: "OK", ...}, Type being the request's type.
 	/// </summary>
 	public class Store
@@ -15,33 +15,22 @@ namespace GameServer
 		/// <summary>The packet types the client sends (the wire numbers of NorneFen.Network.PacketType).</summary>
 		enum Type
 		{
-			RequestUserData = 1, RequestGlobalData = 3, RequestFriendData = 11, UploadUserData = 21, DeleteUserData = 31,
-			UploadFile = 41, DeleteFile = 43, UploadEvaluation = 51, Evaluate = 53, RequestEvaluationData = 61,
-			RequestEvaluationDatas = 63, RequestMails = 71, UploadMail = 73, SendMail = 75, DeleteMail = 77,
-			RequestMailCount = 83, UploadLogCount = 501,
+			RequestUserData = 1, RequestFriendData = 11, UploadUserData = 21, RequestMails = 71, UploadMail = 73,
+			SendMail = 75, RequestMailCount = 83, UploadLogCount = 501,
 		}
 
-		const int PublicFriends = 10, PublicAll = 20, ContentReceived = 3;
+		const int PublicFriends = 10, ContentReceived = 3;
 		const string DateFormat = "yyyy-MM-dd HH:mm:ss";
 
 		class Value { public string value; public int access; }
 
 		class Mail { public string name, senderId, receiverId, contentType, value; public int status; }
 
-		class Evaluation
-		{
-			public string name, userId;
-			public int evalType;
-			public DateTime regDt;
-			public Dictionary<string, float> values = new Dictionary<string, float>();
-		}
-
 		readonly Server mServer;
 		readonly Dictionary<string, Dictionary<string, Value>> mUsers = new Dictionary<string, Dictionary<string, Value>>();
 		readonly List<Mail> mMails = new List<Mail>();
 		/// <summary>When a sender last sent a receiver mail of a content type.</summary>
 		readonly Dictionary<(string, string, string), DateTime> mSendDates = new Dictionary<(string, string, string), DateTime>();
-		readonly List<Evaluation> mEvaluations = new List<Evaluation>();
 		readonly List<Dictionary<string, JsonElement>> mLogs = new List<Dictionary<string, JsonElement>>();
 
 		public Store(Server server)
@@ -62,46 +51,12 @@ namespace GameServer
 			case Type.RequestUserData:
 				result["Datas"] = new List<object> { UserDatas(userId, Str(unit, "Keys"), 0) };
 				break;
-			case Type.RequestGlobalData:
-				result["Datas"] = Ids(Str(unit, "UserIds")).Select(id => UserDatas(id, Str(unit, "Keys"), PublicAll)).ToList();
-				break;
 			case Type.RequestFriendData:
 				result["Datas"] = Ids(Str(unit, "Friends")).Select(id => FriendDatas(userId, id, Str(unit, "Keys"))).ToList();
 				break;
 			case Type.UploadUserData:
 				foreach (JsonProperty data in unit["Datas"].EnumerateObject())
 					User(userId)[data.Name] = new Value { value = data.Value.GetProperty("Value").GetString(), access = data.Value.GetProperty("Access").GetInt32() };
-				break;
-			case Type.DeleteUserData:
-				if (Str(unit, "Keys") == null)
-					User(userId).Clear();
-				foreach (string key in Ids(Str(unit, "Keys")))
-					User(userId).Remove(key);
-				break;
-			case Type.UploadFile:
-				result["Url"] = Str(unit, "Url") ?? mServer.url + "files/" + Guid.NewGuid().ToString("N");
-				break;
-			case Type.DeleteFile:
-				break;
-			case Type.UploadEvaluation:
-				if (FindEvaluation(unit) == null)
-					mEvaluations.Add(new Evaluation { name = Str(unit, "Name"), userId = userId, evalType = Int(unit, "EvalType"), regDt = mServer.utcNow });
-				break;
-			case Type.Evaluate:
-				if (FindEvaluation(unit) == null)
-					return Fail(result, "no evaluation " + Str(unit, "Name"));
-				FindEvaluation(unit).values[userId] = unit["EvalValue"].GetSingle();
-				break;
-			case Type.RequestEvaluationData:
-				if (FindEvaluation(unit) == null)
-					return Fail(result, "no evaluation " + Str(unit, "Name"));
-				foreach (KeyValuePair<string, object> field in EvaluationDatas(FindEvaluation(unit), userId))
-					result[field.Key] = field.Value;
-				break;
-			case Type.RequestEvaluationDatas:
-				result["EvalType"] = Int(unit, "EvalType");
-				result["Datas"] = SortEvaluations(mEvaluations.Where(e => e.evalType == Int(unit, "EvalType")), Int(unit, "Order"))
-					.Skip(Int(unit, "Start")).Take(Int(unit, "Count")).Select(e => EvaluationDatas(e, userId)).ToList();
 				break;
 			case Type.RequestMails:
 				result["Datas"] = mMails.Where(m => m.receiverId == userId).Select(m => new Dictionary<string, object> {
@@ -121,10 +76,6 @@ namespace GameServer
 				mMails.RemoveAll(m => m.name == Str(unit, "Name"));
 				mMails.Add(new Mail { name = Str(unit, "Name"), senderId = userId, receiverId = Str(unit, "ReceiverId"), contentType = Str(unit, "ContentType"), value = Str(unit, "MailValue"), status = Int(unit, "Status") });
 				mSendDates[(userId, Str(unit, "ReceiverId"), Str(unit, "ContentType"))] = mServer.utcNow;
-				result["Name"] = Str(unit, "Name");
-				break;
-			case Type.DeleteMail:
-				mMails.RemoveAll(m => m.name == Str(unit, "Name") && m.receiverId == userId);
 				result["Name"] = Str(unit, "Name");
 				break;
 			case Type.RequestMailCount:
@@ -171,37 +122,6 @@ namespace GameServer
 			datas["MailSendInfos"] = mSendDates.Where(p => p.Key.Item1 == userId && p.Key.Item2 == friendId)
 				.Select(p => new Dictionary<string, object> { { "ContentType", p.Key.Item3 }, { "SendDate", p.Value.ToString(DateFormat) } }).ToList();
 			return datas;
-		}
-
-		Evaluation FindEvaluation(Dictionary<string, JsonElement> unit)
-		{
-			return mEvaluations.Find(e => e.name == Str(unit, "Name") && e.evalType == Int(unit, "EvalType"));
-		}
-
-		static IEnumerable<Evaluation> SortEvaluations(IEnumerable<Evaluation> evaluations, int order)
-		{
-			// EvaluationOrder: Time (newest first), Descent, Ascent (by average).
-			if (order == 0)
-				return evaluations.OrderByDescending(e => e.regDt);
-			if (order == 1)
-				return evaluations.OrderByDescending(Average);
-			return evaluations.OrderBy(Average);
-		}
-
-		static float Average(Evaluation evaluation)
-		{
-			return evaluation.values.Count == 0 ? 0f : evaluation.values.Values.Average();
-		}
-
-		static Dictionary<string, object> EvaluationDatas(Evaluation evaluation, string userId)
-		{
-			float self;
-			evaluation.values.TryGetValue(userId, out self);
-			return new Dictionary<string, object> {
-				{ "Name", evaluation.name }, { "UserId", evaluation.userId }, { "EvalType", evaluation.evalType },
-				{ "SelfValue", self }, { "AverageValue", Average(evaluation) }, { "Count", evaluation.values.Count },
-				{ "RegDt", evaluation.regDt.ToString(DateFormat) },
-			};
 		}
 
 		/// <summary>The ids of a comma-separated list, empty ones left out.</summary>

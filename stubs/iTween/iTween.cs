@@ -1,5 +1,5 @@
 // Stand-in for the iTween library: each call adds an iTween component that moves, scales or punches
-// its object's transform over simulated time (keys "position", "scale", "time", "delay", "islocal",
+// its object's transform over simulated time (keys "position", "scale", "time", "islocal",
 // "easetype") and destroys itself when done. A newer tween of the same kind on an object replaces
 // the older one, unless both were asked with the same arguments: then the older one goes on.
 using System;
@@ -10,12 +10,7 @@ public class iTween : MonoBehaviour
 {
 	public enum EaseType
 	{
-		easeInQuad, easeOutQuad, easeInOutQuad, easeInCubic, easeOutCubic, easeInOutCubic,
-		easeInQuart, easeOutQuart, easeInOutQuart, easeInQuint, easeOutQuint, easeInOutQuint,
-		easeInSine, easeOutSine, easeInOutSine, easeInExpo, easeOutExpo, easeInOutExpo,
-		easeInCirc, easeOutCirc, easeInOutCirc, linear, spring,
-		easeInBounce, easeOutBounce, easeInOutBounce, easeInBack, easeOutBack, easeInOutBack,
-		easeInElastic, easeOutElastic, easeInOutElastic, punch
+		easeOutQuart, easeOutExpo, easeInOutExpo, easeOutCirc, linear, easeOutBounce, easeInBack
 	}
 
 	enum Kind { None, Move, Scale, Punch }
@@ -25,7 +20,7 @@ public class iTween : MonoBehaviour
 	Hashtable mArgs;
 	bool mLocal, mFrom, mBegun, mStopped;
 	Vector3 mStart, mEnd, mAmount;
-	float mTime = 1f, mDelay, mElapsed;
+	float mTime = 1f, mElapsed;
 	EaseType mEase = EaseType.easeOutExpo;
 
 	#region calls
@@ -105,7 +100,6 @@ public class iTween : MonoBehaviour
 		t.mType = type;
 		t.mArgs = args;
 		t.mTime = Mathf.Max(0f, Get(args, "time", 1f));
-		t.mDelay = Get(args, "delay", 0f);
 		object ease = Find(args, "easetype");
 		EaseType e;
 		if (ease is EaseType et)
@@ -178,15 +172,13 @@ public class iTween : MonoBehaviour
 			return;
 		}
 		mElapsed += Time.deltaTime;
-		if (mElapsed < mDelay - 1e-4f)
-			return;
 		if (!mBegun)
 		{
 			mBegun = true;
 			if (!mFrom)
 				mStart = current;
 		}
-		float t = mTime > 0f ? Mathf.Clamp01((mElapsed - mDelay) / mTime) : 1f;
+		float t = mTime > 0f ? Mathf.Clamp01(mElapsed / mTime) : 1f;
 		if (t > 1f - 1e-4f)
 			t = 1f;
 		if (mKind == Kind.Punch)
@@ -201,15 +193,6 @@ public class iTween : MonoBehaviour
 
 	#region easing
 
-	static float Power(float t, float p, int mode)
-	{
-		if (mode == 0)
-			return Mathf.Pow(t, p);
-		if (mode == 1)
-			return 1f - Mathf.Pow(1f - t, p);
-		return t < 0.5f ? Mathf.Pow(2f, p - 1f) * Mathf.Pow(t, p) : 1f - Mathf.Pow(2f - 2f * t, p) / 2f;
-	}
-
 	static float BounceOut(float t)
 	{
 		const float n = 7.5625f, d = 2.75f;
@@ -222,62 +205,27 @@ public class iTween : MonoBehaviour
 		return n * (t -= 2.625f / d) * t + 0.984375f;
 	}
 
-	static float Elastic(float t, int mode)
+	static float Back(float t)
 	{
-		if (t <= 0f || t >= 1f)
-			return t <= 0f ? 0f : 1f;
-		const float c4 = 2f * Mathf.PI / 3f, c5 = 2f * Mathf.PI / 4.5f;
-		if (mode == 0)
-			return -Mathf.Pow(2f, 10f * t - 10f) * Mathf.Sin((10f * t - 10.75f) * c4);
-		if (mode == 1)
-			return Mathf.Pow(2f, -10f * t) * Mathf.Sin((10f * t - 0.75f) * c4) + 1f;
-		return t < 0.5f
-			? -(Mathf.Pow(2f, 20f * t - 10f) * Mathf.Sin((20f * t - 11.125f) * c5)) / 2f
-			: Mathf.Pow(2f, -20f * t + 10f) * Mathf.Sin((20f * t - 11.125f) * c5) / 2f + 1f;
-	}
-
-	static float Back(float t, int mode)
-	{
-		const float c1 = 1.70158f, c3 = c1 + 1f, c2 = c1 * 1.525f;
-		if (mode == 0)
-			return c3 * t * t * t - c1 * t * t;
-		if (mode == 1)
-			return 1f + c3 * Mathf.Pow(t - 1f, 3f) + c1 * Mathf.Pow(t - 1f, 2f);
-		return t < 0.5f
-			? Mathf.Pow(2f * t, 2f) * ((c2 + 1f) * 2f * t - c2) / 2f
-			: (Mathf.Pow(2f * t - 2f, 2f) * ((c2 + 1f) * (t * 2f - 2f) + c2) + 2f) / 2f;
+		const float c1 = 1.70158f, c3 = c1 + 1f;
+		return c3 * t * t * t - c1 * t * t;
 	}
 
 	/// <summary>Progress (0 at the start, 1 at the end) of an ease at time t in 0..1.</summary>
 	static float Ease(EaseType ease, float t)
 	{
-		int mode = (int)ease % 3;
 		switch (ease)
 		{
 			case EaseType.linear: return t;
-			case EaseType.spring: return 1f - Mathf.Cos(t * Mathf.PI * 2.5f) * (1f - t) * (1f - t);
-			case EaseType.punch: return Mathf.Sin(t * Mathf.PI) * (1f - t);
-			case EaseType.easeInSine: return 1f - Mathf.Cos(t * Mathf.PI / 2f);
-			case EaseType.easeOutSine: return Mathf.Sin(t * Mathf.PI / 2f);
-			case EaseType.easeInOutSine: return (1f - Mathf.Cos(t * Mathf.PI)) / 2f;
-			case EaseType.easeInExpo: return t <= 0f ? 0f : Mathf.Pow(2f, 10f * t - 10f);
 			case EaseType.easeOutExpo: return t >= 1f ? 1f : 1f - Mathf.Pow(2f, -10f * t);
 			case EaseType.easeInOutExpo:
 				return t <= 0f || t >= 1f ? t : (t < 0.5f ? Mathf.Pow(2f, 20f * t - 10f) / 2f : (2f - Mathf.Pow(2f, -20f * t + 10f)) / 2f);
-			case EaseType.easeInCirc: return 1f - Mathf.Sqrt(1f - t * t);
 			case EaseType.easeOutCirc: return Mathf.Sqrt(1f - (t - 1f) * (t - 1f));
-			case EaseType.easeInOutCirc:
-				return t < 0.5f ? (1f - Mathf.Sqrt(1f - 4f * t * t)) / 2f : (Mathf.Sqrt(1f - Mathf.Pow(2f - 2f * t, 2f)) + 1f) / 2f;
-			case EaseType.easeInBounce: return 1f - BounceOut(1f - t);
 			case EaseType.easeOutBounce: return BounceOut(t);
-			case EaseType.easeInOutBounce: return t < 0.5f ? (1f - BounceOut(1f - 2f * t)) / 2f : (1f + BounceOut(2f * t - 1f)) / 2f;
-			case EaseType.easeInBack: case EaseType.easeOutBack: case EaseType.easeInOutBack:
-				return Back(t, (int)(ease - EaseType.easeInBack));
-			case EaseType.easeInElastic: case EaseType.easeOutElastic: case EaseType.easeInOutElastic:
-				return Elastic(t, (int)(ease - EaseType.easeInElastic));
+			case EaseType.easeInBack: return Back(t);
 			default:
-				// Quad, cubic, quart and quint: in, out and in-out of the powers 2 to 5.
-				return Power(t, 2 + (int)ease / 3, mode);
+				// easeOutQuart.
+				return 1f - Mathf.Pow(1f - t, 4f);
 		}
 	}
 
