@@ -1,4 +1,3 @@
-using UnityEngine;
 using System;
 using System.Collections.Generic;
 
@@ -36,17 +35,11 @@ namespace NorneFen
 			}
 
 			/// <summary>
-			/// The store's report that the product is paid. An unknown product id is logged and
-			/// grants nothing.
+			/// The store's report that the product is paid.
 			/// </summary>
 			public void OnProductPurchased(string productId)
 			{
-				IProduct product;
-				if (!mProducts.TryGetValue(productId, out product))
-				{
-					Debug.LogError("BillingManager.OnProductPurchased() error : unknown product '" + productId + "' !!!");
-					return;
-				}
+				IProduct product = mProducts[productId];
 
 				// Only a product that is not used up stays purchased.
 				if (!product.isConsumable)

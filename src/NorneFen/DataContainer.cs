@@ -51,11 +51,5 @@ namespace NorneFen
 			if (ManagerBase<DataManager>.instance)
 				ManagerBase<DataManager>.instance.RegisterObserver(this, dataName, observer);
 		}
-
-		public void UnregisterObserver(string dataName, IDataObserver observer)
-		{
-			if (ManagerBase<DataManager>.instance)
-				ManagerBase<DataManager>.instance.UnregisterObserver(this, dataName, observer);
-		}
 	}
 }

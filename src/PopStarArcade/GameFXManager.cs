@@ -23,8 +23,6 @@ namespace PopStarArcade
 
 		public UIPanel fxPanelCell;
 
-		public GameFX rainFX = new GameFX();
-		public GameFX snowFX = new GameFX();
 		public PSAWeather rainToken;
 		public PSAWeather snowToken;
 		public UIWeatherScore weatherScoreTemplate;
@@ -36,11 +34,9 @@ namespace PopStarArcade
 		/// </summary>
 		public GameCellScore scoreTemplate;
 
-		public GameFX stageClearFX = new GameFX();
 		public GameObject objectStageClear;
 		public float stageClearDuration = 1.5f;
 
-		public GameFX allClearFX = new GameFX();
 		public GameObject objectAllClear;
 		public float allClearDuration = 2.0f;
 
@@ -106,8 +102,6 @@ namespace PopStarArcade
 					StopCoroutine(mWeatherProcess);
 					mWeatherProcess = null;
 				}
-				rainFX.Stop();
-				snowFX.Stop();
 				mWeather = WeatherEffect.None;
 				weatherScore = 0;
 				mStageCleared = false;
@@ -148,17 +142,10 @@ namespace PopStarArcade
 		}
 
 		/// <summary>
-		/// Points predicted already are applied once their pop-up has flown to the score; without a
-		/// pop-up they are applied at once.
+		/// Points predicted already are applied once their pop-up has flown to the score.
 		/// </summary>
 		void SpawnScore(Component from, int score, PSAScoreType scoreType)
 		{
-			if (!scoreTemplate)
-			{
-				PSALogic.instance.gameFactors.AddScore(score, scoreType);
-				return;
-			}
-
 			GameCellScore popup = ManagerBase<ObjectCacheManager>.instance.Instantiate<GameCellScore>(scoreTemplate);
 			popup.scoreType = scoreType;
 			popup.transform.position = from.transform.position;
@@ -175,10 +162,7 @@ namespace PopStarArcade
 
 			yield return new WaitForSeconds(gameLogic.bonusDisplay);
 
-			if (gameLogic.objectBonus)
-			{
-				gameLogic.objectBonus.SetActive(false);
-			}
+			gameLogic.objectBonus.SetActive(false);
 		}
 
 		/// <summary>
@@ -191,12 +175,9 @@ namespace PopStarArcade
 			{
 				StopCoroutine(mWeatherProcess);
 			}
-			rainFX.Stop();
-			snowFX.Stop();
 
 			mWeather = weather;
 			mWeatherEnd = loop ? float.MaxValue : Time.time + duration;
-			(weather == WeatherEffect.Snow ? snowFX : rainFX).Play(this);
 
 			List<MissionData> achievements = new List<MissionData>();
 			MissionManager.instance.StartWeather(achievements);
@@ -225,9 +206,6 @@ namespace PopStarArcade
 					yield return null;
 				}
 			}
-
-			rainFX.Stop();
-			snowFX.Stop();
 
 			while (mWeatherScores > 0 || UIWeatherScore.playingInstances > 0)
 			{
@@ -270,28 +248,17 @@ namespace PopStarArcade
 			Vector3 position = cells[Random.Range(0, cells.Count)].cell.transform.position;
 
 			PSAWeather token = mWeather == WeatherEffect.Snow ? snowToken : rainToken;
-			if (token)
-			{
-				PSAWeather drop = ManagerBase<ObjectCacheManager>.instance.Instantiate<PSAWeather>(token);
-				drop.transform.position = position;
-				drop.gameObject.SetActive(true);
-				drop.Play();
-			}
+			PSAWeather drop = ManagerBase<ObjectCacheManager>.instance.Instantiate<PSAWeather>(token);
+			drop.transform.position = position;
+			drop.gameObject.SetActive(true);
+			drop.Play();
 
 			gameLogic.gameFactors.AddScore(weatherPoint, PSAScoreType.Weather, true);
 
-			if (weatherScoreTemplate)
-			{
-				// The label adds its points to weatherScore when it lands.
-				UIWeatherScore label = ManagerBase<ObjectCacheManager>.instance.Instantiate<UIWeatherScore>(weatherScoreTemplate);
-				label.Play(position, weatherPoint);
-				StartCoroutine(ProcessWeatherScore(weatherPoint, label.moveDuration));
-			}
-			else
-			{
-				weatherScore += weatherPoint;
-				gameLogic.gameFactors.AddScore(weatherPoint, PSAScoreType.Weather);
-			}
+			// The label adds its points to weatherScore when it lands.
+			UIWeatherScore label = ManagerBase<ObjectCacheManager>.instance.Instantiate<UIWeatherScore>(weatherScoreTemplate);
+			label.Play(position, weatherPoint);
+			StartCoroutine(ProcessWeatherScore(weatherPoint, label.moveDuration));
 		}
 
 		IEnumerator ProcessWeatherScore(int score, float delay)
@@ -306,18 +273,11 @@ namespace PopStarArcade
 
 		public IEnumerator ProcessAllClear()
 		{
-			allClearFX.Play(this);
-			if (objectAllClear)
-			{
-				objectAllClear.SetActive(true);
-			}
+			objectAllClear.SetActive(true);
 
 			yield return new WaitForSeconds(allClearDuration);
 
-			if (objectAllClear)
-			{
-				objectAllClear.SetActive(false);
-			}
+			objectAllClear.SetActive(false);
 		}
 
 		/// <summary>
@@ -338,18 +298,11 @@ namespace PopStarArcade
 				gameLogic.waitGameEnd++;
 			}
 
-			stageClearFX.Play(this);
-			if (objectStageClear)
-			{
-				objectStageClear.SetActive(true);
-			}
+			objectStageClear.SetActive(true);
 
 			yield return new WaitForSeconds(stageClearDuration);
 
-			if (objectStageClear)
-			{
-				objectStageClear.SetActive(false);
-			}
+			objectStageClear.SetActive(false);
 			if (!stageEnd)
 			{
 				gameLogic.waitGameEnd--;
@@ -380,7 +333,7 @@ namespace PopStarArcade
 				mAchievements.RemoveAt(0);
 
 				// A mission counted up short of its next level has no level to announce.
-				if (achievementAlert && achievement.missionLevels.Exists(level => level.justAccomplished))
+				if (achievement.missionLevels.Exists(level => level.justAccomplished))
 				{
 					UIAchievementAlert alert = NorneFen.Util.Generic.Instantiate<UIAchievementAlert>(achievementAlert, achievementAlert.transform.parent);
 					alert.gameObject.SetActive(true);

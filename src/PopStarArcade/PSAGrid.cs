@@ -41,12 +41,6 @@ namespace PopStarArcade
 		private int mLeftingColumn = -1;
 		private bool mPaused;
 
-		public PSAGrid() {
-			rows = 10;
-			columns = 10;
-			itemSize = new Vector2(48f, 48f);
-		}
-
 		/// <summary>
 		/// The first column whose views are sliding left, or -1.
 		/// </summary>
