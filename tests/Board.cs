@@ -56,15 +56,18 @@ namespace Tests
 			return group.Count > 1 && group.Any(p => Cell(p.row, p.column).cellType == GameCellType.Star);
 		}
 
-		/// <summary>Pops a group (the largest, or the smallest) and waits for it to settle; false when none is left.</summary>
-		public static bool Pop(Run run, bool largest)
+		/// <summary>
+		/// Pops a group (the first largest, or the first smallest) and returns its size; with none left,
+		/// recolours a weather or letter cell and returns 1, or returns 0 when there is none either.
+		/// </summary>
+		public static int Pop(Run run, bool largest)
 		{
 			var groups = Groups().Where(Poppable).OrderBy(g => largest ? -g.Count : g.Count).ToList();
 			if (groups.Count == 0)
-				return Recolour(run);
+				return Recolour(run) ? 1 : 0;
 			var (row, column) = Star(groups[0]);
 			run.Do("tap " + row + " " + column, "tap " + row + " " + column);
-			return true;
+			return groups[0].Count;
 		}
 
 		static int sTurn;
@@ -88,11 +91,19 @@ namespace Tests
 		public static void PlayStage(Run run, bool largest)
 		{
 			for (int i = 0; i < 200 && PSALogic.instance.status == GameLogicStatus.Playing; i++)
-				if (!Pop(run, largest))
+				if (Pop(run, largest) == 0)
 					run.Do("wait 1");
 			for (int i = 0; i < 30 && PSALogic.instance.status != GameLogicStatus.Success && PSALogic.instance.status != GameLogicStatus.Failure; i++)
 				run.Do("wait 1");
 			run.Do("wait 2");
+		}
+
+		/// <summary>The board's rows as show prints them.</summary>
+		public static string Of(string shown)
+		{
+			int start = shown.IndexOf("board");
+			int end = shown.IndexOf("cursor", start);
+			return shown.Substring(start, (end < 0 ? shown.Length : end) - start).TrimEnd();
 		}
 
 		/// <summary>
@@ -102,6 +113,7 @@ namespace Tests
 		public static void StartGame(Run run)
 		{
 			SkipTutorial();
+			sTurn = 0;
 			run.Do("wait 8", "click Play", "wait 8");
 		}
 

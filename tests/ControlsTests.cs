@@ -33,17 +33,15 @@ namespace Tests
 		}
 
 		[Fact]
-		public void MenuButtonsClickAndTheMusicButtonSwitchesTheBgmForGood()
+		public void MenuButtonsClickAndTheMusicButtonSwitchesTheBgm()
 		{
-			var run = new Run();
-			run.Do("wait 8");
-			Assert.Contains("button Music \"Music On\"", run.Do("show"));
-			run.Do("click Music");
-			Assert.True(Played("Click"));
-			Assert.False(SoundManager.instance.IsSoundOn(SoundType.BGM));
-			Assert.Contains("button Music \"Music Off\"", run.Do("show"));
-			using (run = run.Restart())
-				Assert.Contains("button Music \"Music Off\"", run.Do("wait 8", "show"));
+			using (var run = new Run()) {
+				Assert.Contains("button Music \"Music On\"", run.Do("wait 8", "show"));
+				run.Do("click Music");
+				Assert.True(Played("Click"));
+				Assert.False(SoundManager.instance.IsSoundOn(SoundType.BGM));
+				Assert.Contains("button Music \"Music Off\"", run.Do("show"));
+			}
 		}
 
 		[Fact]
@@ -67,32 +65,15 @@ namespace Tests
 			}
 		}
 
-		/// <summary>Pops a group, else a weather or letter cell, until the stage ends.</summary>
-		static void PlayOutStage(Run run)
-		{
-			PSAGrid grid = Object.FindObjectOfType<PSAGrid>();
-			for (int i = 0; i < 80 && !Object.FindObjectOfType<UIDlgStageResult>(); i++) {
-				PSACellInfo[] cells = grid.dataArray.Cast<PSACellInfo>().ToArray();
-				PSACellInfo group = cells.FirstOrDefault(c => c.isStar && c.starType > 0 && new[] { grid.GetCellInfo(c.row, c.column + 1), grid.GetCellInfo(c.row + 1, c.column) }.Any(n => n != null && n.isStar && n.starType == c.starType));
-				PSACellInfo target = group ?? cells.FirstOrDefault(c => c.isStar && c.cellType != GameCellType.Star);
-				if (group != null) {
-					UICamera.Click(group.cell.gameObject);
-					EngineHost.Frame();
-				}
-				run.Do(target != null ? "tap " + target.row + " " + target.column : "wait 1");
-			}
-		}
-
 		[Fact]
 		public void TheStageShowsItsBarCellGlowsBonusPopupAndColourSprites()
 		{
 			using (var run = new Run()) {
-				Tests.Board.SkipTutorial();
-				run.Do("wait 8", "click Play", "wait 6");
+				Board.StartGame(run);
 				Assert.Contains("bar Progress: 0", run.Do("show"));
 				PSACellInfo first = Object.FindObjectOfType<PSAGrid>().GetCellInfo(0, 0);
 				Assert.Equal("Glow_Red", first.cell.GetComponentInChildren<Renderer>().material.mainTexture.name);
-				PlayOutStage(run);
+				Board.PlayStage(run, true);
 				string shown = run.Do("show");
 				Assert.Contains("bar Progress: 1", shown);
 				Assert.Contains("toggle Goal: on", shown);

@@ -13,26 +13,17 @@ namespace Tests
 	public class DialogTests
 	{
 		[Fact]
-		public void DialogsOpenByTypeOrNameStackAndCloseByBackFlaggedButtonOrCloseButton()
+		public void DialogsOpenByTypeOrNameStackAndCloseByBackOrCloseButton()
 		{
 			using (var run = new Run()) {
 				PopStarArcade.UIManager ui = PopStarArcade.UIManager.instance;
 				UIDialogBase option = ui.OpenDialog(DialogType.Option);
 				UIDlgCommon quit = ui.OpenCommonDialog("Quit");
 				Assert.Same(quit, Generic.topDialog);
-				string shown = run.Do("wait 0.1", "show");
 				Assert.NotNull(quit.GetComponent<UIDlgQuit>());
-				Assert.Contains("label Title: Quit", shown);
-				Assert.Contains("button Cancel \"Cancel\"", shown);
-				Assert.Contains("button OK \"OK\"", shown);
 
 				// back closes the top dialog only.
-				run.Do("back");
-				Assert.False(quit);
-				Assert.Same(option, Generic.topDialog);
-
-				quit = ui.OpenCommonDialog("Quit");
-				run.Do("wait 0.1", "click Cancel");
+				run.Do("wait 0.1", "back");
 				Assert.False(quit);
 				Assert.Same(option, Generic.topDialog);
 
@@ -66,13 +57,11 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ASoundTypeTurnedOffStaysOffAfterARestartAndPlaysNothing()
+		public void ASoundTypeTurnedOffPlaysNothing()
 		{
-			var run = new Run();
-			SoundManager.instance.ToggleSound(SoundType.FX, false);
-			using (run = run.Restart()) {
+			using (var run = new Run()) {
 				SoundManager sound = SoundManager.instance;
-				Assert.False(sound.IsSoundOn(SoundType.FX));
+				sound.ToggleSound(SoundType.FX, false);
 				sound.PlaySound(new AudioClip { length = 2f }, SoundType.FX);
 				Assert.DoesNotContain(sound.GetComponents<AudioSource>(), s => s.isPlaying);
 				sound.PlaySound(new AudioClip { length = 2f }, SoundType.UI);

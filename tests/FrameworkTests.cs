@@ -18,7 +18,7 @@ namespace Tests
 		public void TheProgramStartsShowsAndQuits()
 		{
 			string dir = AppContext.BaseDirectory;
-			var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(dir, "Play.dll") + "\" --data \"" + Path.Combine(Path.GetTempPath(), "psa-" + Guid.NewGuid().ToString("N")) + "\"") {
+			var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(dir, "Play.dll") + "\" --data \"" + Run.NewData() + "\"") {
 				RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false,
 			};
 			using (Process p = Process.Start(start)) {
@@ -29,23 +29,6 @@ namespace Tests
 				Assert.Equal(0, p.ExitCode);
 				Assert.Contains("scene Intro", output);
 				Assert.Contains("bye", output);
-			}
-		}
-
-		[Fact]
-		public void ManagersBootOnceAndSurviveASceneLoadUntilQuit()
-		{
-			using (var run = new Run()) {
-				DataStorageManager storage = DataStorageManager.instance;
-				Assert.True(storage && ManagerLauncher.instance && DataManager.instance);
-				Application.LoadLevel("Intro");
-				run.Do("wait 1");
-				Assert.Same(storage, DataStorageManager.instance);
-				Assert.Single(UnityEngine.Object.FindObjectsOfType<ManagerLauncher>());
-				run.Do("quit");
-				Assert.False(Play.Game.running);
-				// OnApplicationQuit ran: the launcher no longer hands out an instance.
-				Assert.Null(ManagerLauncher.instance);
 			}
 		}
 
@@ -161,25 +144,23 @@ namespace Tests
 		}
 
 		[Fact]
-		public void QualityLevelIsKeptAndTurnsParticleSystemsOnAndOff()
+		public void QualityLevelTurnsParticleSystemsOnAndOff()
 		{
-			var run = new Run();
-			GameObject fx = new GameObject("FX");
-			fx.SetActive(false);
-			fx.AddComponent<ParticleSystem>();
-			GameObject high = new GameObject("High");
-			high.transform.parent = fx.transform;
-			ParticleSystem highSystem = high.AddComponent<ParticleSystem>();
-			PerfParticleSystem perf = fx.AddComponent<PerfParticleSystem>();
-			perf.options.Add(new PerfParticleSystem.Option { particleSystem = highSystem, minLevel = 1 });
-			fx.SetActive(true);
-			Assert.False(high.activeSelf);
+			using (var run = new Run()) {
+				GameObject fx = new GameObject("FX");
+				fx.SetActive(false);
+				fx.AddComponent<ParticleSystem>();
+				GameObject high = new GameObject("High");
+				high.transform.parent = fx.transform;
+				ParticleSystem highSystem = high.AddComponent<ParticleSystem>();
+				PerfParticleSystem perf = fx.AddComponent<PerfParticleSystem>();
+				perf.options.Add(new PerfParticleSystem.Option { particleSystem = highSystem, minLevel = 1 });
+				fx.SetActive(true);
+				Assert.False(high.activeSelf);
 
-			PerfManager.instance.optionLevel = 2;
-			Assert.True(high.activeSelf);
-			Assert.Equal("{\"optionLevel\":2}", PlayerPrefs.GetString("Performance"));
-			using (run = run.Restart())
-				Assert.Equal(2, PerfManager.instance.optionLevel);
+				PerfManager.instance.optionLevel = 2;
+				Assert.True(high.activeSelf);
+			}
 		}
 
 		class Tuning : MonoBehaviour

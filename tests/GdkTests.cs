@@ -18,13 +18,6 @@ namespace Tests
 			public override bool AddItem(NorneFen.ItemTemplate template, int count) { return false; }
 		}
 
-		static GameObject Off(string name)
-		{
-			GameObject go = new GameObject(name);
-			go.SetActive(false);
-			return go;
-		}
-
 		static UILabel Label(GameObject parent, NorneFen.DataContainer container, string dataName)
 		{
 			UILabel label = Build.Label(parent, dataName, string.Empty);
@@ -38,7 +31,7 @@ namespace Tests
 		public void PointsFollowStatsAndOptionsRefuseCyclesAndWrongTypesAndKeepAsJson()
 		{
 			using (var run = new Run()) {
-				GameObject hero = Off("Hero");
+				GameObject hero = Run.Off("Hero");
 				TestStatContainer stats = Build.Add<TestStatContainer>(hero, "Stats");
 				TestOptionContainer options = Build.Add<TestOptionContainer>(hero, "Options");
 				TestPointContainer points = Build.Add<TestPointContainer>(hero, "Points");
@@ -84,7 +77,7 @@ namespace Tests
 				Object.DestroyImmediate(NorneFen.ManagerBase<NorneFen.ItemManager>.instance);
 				managers.AddComponent<SampleItemManager>();
 
-				GameObject hero = Off("Hero");
+				GameObject hero = Run.Off("Hero");
 				TestItemEquipments equipments = Build.Add<TestItemEquipments>(hero, "Equipments");
 				TestOptionContainer worn = Build.Add<TestOptionContainer>(hero, "Worn");
 				equipments.optionContainer = worn;

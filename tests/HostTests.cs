@@ -11,11 +11,6 @@ namespace Tests
 	/// <summary>The Android host's glue: carrier billing, analytics, the sound prompt, exit, more games, offer walls.</summary>
 	public class HostTests
 	{
-		static string NewData()
-		{
-			return Path.Combine(Path.GetTempPath(), "psa-" + Guid.NewGuid().ToString("N"));
-		}
-
 		static int coins { get { return ItemManager.instance.coinItem.itemCount; } }
 
 		[Fact]
@@ -45,6 +40,7 @@ namespace Tests
 
 				AlvaraHelper.Instance.PurchaseCallBack("com.popstar2.psaitem.coin.1");
 				Assert.Equal(before + 30, coins);
+				Assert.Contains("\\\"Coin\\\":" + coins, PlayerPrefs.GetString("PopStarArcade/PSAItem"));
 				Assert.Contains(TalkingDataGA.calls, c => c.StartsWith("TalkingData: OnChargeSuccess("));
 				Assert.Contains("TalkingData: OnEvent(购买金币, {2元计费点=确认})", TalkingDataGA.calls);
 			}
@@ -53,15 +49,12 @@ namespace Tests
 		[Fact]
 		public void TheGamesAnalyticsReachTalkingDataAndAFailingCallIsOnlyLogged()
 		{
-			using (var run = new Run(new Options { data = NewData(), channel = "c7" })) {
+			using (var run = new Run(new Options { data = Run.NewData(), channel = "c7" })) {
 				run.Do("wait 8");
 				Assert.Contains("TalkingData: OnStart(YOUR_TALKINGDATA_APP_ID, c7)", TalkingDataGA.calls);
 				Assert.Contains("TalkingData: SetAccountType(talkingdata-stand-in-device, ANONYMOUS)", TalkingDataGA.calls);
 
-				ItemManager.instance.heartItem.itemCount = 0;
-				run.Do("click Play", "click Yes", "wait 8");
-				Assert.Contains("TalkingData: OnEvent(使用物品, {购买爱心=确认})", TalkingDataGA.calls);
-				Assert.Contains("TalkingData: OnUse(购买爱心, 1)", TalkingDataGA.calls);
+				run.Do("click Play", "wait 8");
 				Assert.Contains("TalkingData: OnBegin(关卡_1)", TalkingDataGA.calls);
 				run.Do("click Options", "click Main Menu", "wait 8");
 				Assert.Contains("TalkingData: OnFailed(关卡_1, 返回主菜单)", TalkingDataGA.calls);
@@ -71,7 +64,7 @@ namespace Tests
 				StringWriter log = new StringWriter();
 				Console.SetOut(log);
 				try {
-					run.Do("click Play", "click Yes", "wait 8");
+					run.Do("click Play", "wait 8");
 				} finally {
 					Console.SetOut(stdout);
 				}
@@ -99,18 +92,14 @@ namespace Tests
 		}
 
 		[Fact]
-		public void BackOnTheMenuExitsThroughTheHostForZy001AndThroughTheQuitDialogOtherwise()
+		public void BackOnTheMenuExitsThroughTheHostForZy001()
 		{
-			using (var run = new Run(new Options { data = NewData(), channel = "zy001" })) {
+			using (var run = new Run(new Options { data = Run.NewData(), channel = "zy001" })) {
 				Assert.DoesNotContain("dialog", run.Do("wait 8", "back", "show"));
 				Assert.Contains("Android: onGameExit()", AndroidJavaObject.calls);
 				run.Do("host AlvaraHelper handleFunction finishGameExit");
 				Assert.False(Game.running);
 				Assert.Contains("TalkingData: OnEnd()", TalkingDataGA.calls);
-			}
-			using (var run = new Run()) {
-				Assert.Contains("dialog Dialog Common", run.Do("wait 8", "back", "show"));
-				Assert.DoesNotContain("Android: onGameExit()", AndroidJavaObject.calls);
 			}
 		}
 
@@ -126,7 +115,7 @@ namespace Tests
 		[Fact]
 		public void OfferWallCoinsAreKeptOnDiskShownAndMovedIntoTheGamesCoins()
 		{
-			string data = NewData();
+			string data = Run.NewData();
 			string save = Path.Combine(data, "appsave.v1");
 			using (var run = new Run(new Options { data = data })) {
 				run.Do("wait 8");

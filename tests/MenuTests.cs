@@ -15,9 +15,11 @@ namespace Tests
 	public class MenuTests
 	{
 		[Fact]
-		public void TheStartShowsTheBootCheckLogsInAndLoadsTheMenuOnce()
+		public void TheStartBootsTheManagersOnceShowsTheBootCheckLogsInAndLoadsTheMenuOnce()
 		{
 			using (var run = new Run()) {
+				DataStorageManager storage = DataStorageManager.instance;
+				Assert.True(storage && ManagerLauncher.instance && DataManager.instance);
 				StringBuilder intro = new StringBuilder();
 				for (int i = 0; i < 100 && Application.loadedLevelName == "Intro"; i++)
 					intro.AppendLine(run.Do("wait 0.1", "show"));
@@ -40,6 +42,14 @@ namespace Tests
 				Assert.Contains("button Options", shown);
 				Assert.Contains("button Buy Coins", shown);
 				Assert.Empty(EngineHost.errors);
+
+				// The managers outlived the scene loads.
+				Assert.Same(storage, DataStorageManager.instance);
+				Assert.Single(Object.FindObjectsOfType<ManagerLauncher>());
+				run.Do("quit");
+				Assert.False(Play.Game.running);
+				// OnApplicationQuit ran: the launcher no longer hands out an instance.
+				Assert.Null(ManagerLauncher.instance);
 			}
 		}
 
@@ -50,6 +60,7 @@ namespace Tests
 				string shown = run.Do("wait 8", "back", "show");
 				Assert.NotNull(Object.FindObjectOfType<UIDlgQuit>());
 				Assert.Contains("label Text: Do you want to quit the game?", shown);
+				Assert.DoesNotContain("Android: onGameExit()", AndroidJavaObject.calls);
 				run.Do("click Cancel");
 				Assert.Null(Generic.topDialog);
 

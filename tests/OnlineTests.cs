@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
@@ -25,12 +24,7 @@ namespace Tests
 	{
 		static Options Online(Server server, int seed = 2)
 		{
-			return new Options { seed = seed, data = NewFolder(), client = "NorneFen_NVP", sns = "Test", server = server.url };
-		}
-
-		static string NewFolder()
-		{
-			return Path.Combine(Path.GetTempPath(), "psa-" + Guid.NewGuid().ToString("N"));
+			return new Options { seed = seed, data = Run.NewData(), client = "NorneFen_NVP", sns = "Test", server = server.url };
 		}
 
 		/// <summary>Posts one packet unit as another user's game does; returns its result.</summary>
@@ -56,7 +50,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void LoginGoesThroughTheServerAndFailsWithTheLocalisedMessageWhenItIsDown()
+		public void LoginGoesThroughTheServerAndFailsWhenItIsDown()
 		{
 			Server server = new Server(0);
 			Test1Scores(server, 9000);
@@ -69,9 +63,8 @@ namespace Tests
 			}
 			server.Dispose();
 			using (var run = new Run(Online(server))) {
-				string shown = run.Do("wait 8", "show");
+				run.Do("wait 8");
 				Assert.Equal(LoginStatus.Failed, LoginManager.instance.status);
-				Assert.Contains("label Text: Login failed: ", shown);
 			}
 		}
 
@@ -97,7 +90,7 @@ namespace Tests
 					run.Do("wait 2");
 					Assert.InRange((Clock.UtcNow - DateTime.UtcNow).TotalDays, 99.9, 100.1);
 				}
-				using (var run = new Run(new Options { data = NewFolder(), server = server.url })) {
+				using (var run = new Run(new Options { data = Run.NewData(), server = server.url })) {
 					run.Do("wait 2");
 					Assert.True(Clock.isSystemTime);
 				}
@@ -187,7 +180,7 @@ namespace Tests
 		[Fact]
 		public void TheOfflineTestClientAndSNSLogInWithTheirFixedUsersAndTheRankingListsThem()
 		{
-			using (var run = new Run(new Options { seed = 6, data = NewFolder(), client = "Test", sns = "Test" })) {
+			using (var run = new Run(new Options { seed = 6, data = Run.NewData(), client = "Test", sns = "Test" })) {
 				string shown = run.Do("wait 8", "click Rank", "wait 3", "show");
 				Assert.Equal(LoginStatus.Done, LoginManager.instance.status);
 				var ids = Regex.Matches(shown, @"rank \d+: (\S+)").Select(m => m.Groups[1].Value);

@@ -17,14 +17,6 @@ namespace Tests
 	/// </summary>
 	public class PartsTests
 	{
-		/// <summary>An inactive object, so its components wake only once their fields are set.</summary>
-		static GameObject Off(string name)
-		{
-			GameObject go = new GameObject(name);
-			go.SetActive(false);
-			return go;
-		}
-
 		static UIDisplayData Display(GameObject go, DataContainer container, string dataName, UIDisplayData.DisplayType type)
 		{
 			UIDisplayData display = go.AddComponent<UIDisplayData>();
@@ -39,7 +31,7 @@ namespace Tests
 		{
 			using (var run = new Run()) {
 				PSAFactors factors = new GameObject("Factors").AddComponent<PSAFactors>();
-				GameObject ui = Off("UI");
+				GameObject ui = Run.Off("UI");
 				var labels = new Dictionary<UIDisplayData.DisplayType, UILabel>();
 				foreach (var type in new[] { UIDisplayData.DisplayType.Ordinal, UIDisplayData.DisplayType.NumericWithSign, UIDisplayData.DisplayType.DistanceWithUnit, UIDisplayData.DisplayType.Speed, UIDisplayData.DisplayType.Par })
 					Display((labels[type] = Build.Label(ui, type.ToString(), string.Empty)).gameObject, factors, "targetScore", type);
@@ -79,7 +71,7 @@ namespace Tests
 		public void GaugeFillsShowsRoundedUpAndDrainsToZero()
 		{
 			using (var run = new Run()) {
-				GameObject go = Off("Timer");
+				GameObject go = Run.Off("Timer");
 				UIGauge gauge = go.AddComponent<UIGauge>();
 				gauge.sprite = Build.Add<UISprite>(go, "Fill");
 				gauge.label = Build.Label(go, "Seconds", string.Empty);
@@ -102,7 +94,7 @@ namespace Tests
 		public void SliderSnapsToItsStepsAndShowsTheValue()
 		{
 			using (var run = new Run()) {
-				GameObject go = Off("Volume");
+				GameObject go = Run.Off("Volume");
 				UISlider slider = go.AddComponent<UISlider>();
 				UISliderController controller = go.AddComponent<UISliderController>();
 				controller.valueRange = new Vector2(0f, 100f);
@@ -119,7 +111,7 @@ namespace Tests
 		public void PushButtonFlipsItsStateAndColourOnEachClick()
 		{
 			using (var run = new Run()) {
-				GameObject go = Off("Push");
+				GameObject go = Run.Off("Push");
 				UISprite sprite = go.AddComponent<UISprite>();
 				go.AddComponent<BoxCollider>();
 				UIPushButton button = go.AddComponent<UIPushButton>();
@@ -140,7 +132,7 @@ namespace Tests
 		public void ClockShowsTheTimeAndADevelopmentClockHidesInARelease()
 		{
 			using (var run = new Run()) {
-				GameObject ui = Off("UI");
+				GameObject ui = Run.Off("UI");
 				UIClock clock = Build.Add<UIClock>(ui, "Clock");
 				clock.labelClock = Build.Label(clock.gameObject, "Time", string.Empty);
 				clock.displayFormat = "yyyy-MM-dd";
@@ -156,7 +148,7 @@ namespace Tests
 		public void FramesPerSecondShowsTheRateOnlyWhereAReleaseAllowsIt()
 		{
 			using (var run = new Run()) {
-				GameObject ui = Off("UI");
+				GameObject ui = Run.Off("UI");
 				UILabel fps = Build.Label(ui, "FPS", string.Empty);
 				fps.gameObject.AddComponent<UIFramesPerSecond>().showReleaseBuild = true;
 				Build.Label(ui, "Debug FPS", string.Empty).gameObject.AddComponent<UIFramesPerSecond>();
@@ -182,7 +174,7 @@ namespace Tests
 		public void RandomTransformMakesItsClonesJumpAroundWhileTheOriginalStays()
 		{
 			using (var run = new Run()) {
-				GameObject go = Off("Star");
+				GameObject go = Run.Off("Star");
 				RandomTransform random = go.AddComponent<RandomTransform>();
 				random.cloneCount = 3;
 				go.SetActive(true);
@@ -223,12 +215,12 @@ namespace Tests
 		[Fact]
 		public void FileListBrowsesFoldersPicksAFileAndFallsBackFromABadPath()
 		{
-			string root = Path.Combine(Path.GetTempPath(), "psa-files-" + System.Guid.NewGuid().ToString("N"));
+			string root = Run.NewData();
 			Directory.CreateDirectory(Path.Combine(root, "saves"));
 			foreach (string name in new[] { "b.txt", "a.txt", "c.log" })
 				File.WriteAllText(Path.Combine(root, name), name);
 			using (var run = new Run()) {
-				GameObject ui = Off("Files");
+				GameObject ui = Run.Off("Files");
 				UIFileList list = ui.AddComponent<UIFileList>();
 				list.labelPath = Build.Label(ui, "Path", string.Empty);
 				list.searchPatterns.Add("*.txt");
@@ -264,7 +256,7 @@ namespace Tests
 			using (var run = new Run()) {
 				run.Do("wait 8");
 				SNSUser friend = SNSManager.instance.AddFriend(new Dictionary<string, object> { { "id", "f1" }, { "name", "Ann" }, { "picture", "http://127.0.0.1:9/ann.png" } }, true);
-				GameObject go = Off("Friend");
+				GameObject go = Run.Off("Friend");
 				UISNSUser user = go.AddComponent<UISNSUser>();
 				user.label = Build.Label(go, "Name", string.Empty);
 				user.texture = Build.Add<UITexture>(go, "Picture");
@@ -285,7 +277,7 @@ namespace Tests
 				run.Do("wait 8");
 				foreach (string id in new[] { "f1", "f2" })
 					SNSManager.instance.AddFriend(new Dictionary<string, object> { { "id", id }, { "name", id }, { "picture", "http://127.0.0.1:9/" + id } }, true);
-				GameObject go = Off("Friends");
+				GameObject go = Run.Off("Friends");
 				go.AddComponent<BoxCollider>();
 				UISNSUserContainer container = go.AddComponent<UISNSUserContainer>();
 				container.labelContainer = Build.Child(go, "Count");

@@ -20,7 +20,7 @@ namespace Tests
 		/// <summary>A run on data (null: a new folder), with the seed and the SNS type the start options give.</summary>
 		public Run(string data, int seed = 1, string sns = "Dummy")
 		{
-			this.data = data ?? Path.Combine(Path.GetTempPath(), "psa-" + Guid.NewGuid().ToString("N"));
+			this.data = data ?? NewData();
 			Game.Start(new Options { seed = seed, data = this.data, sns = sns });
 		}
 
@@ -45,6 +45,20 @@ namespace Tests
 		{
 			Game.Stop();
 			return new Run(data);
+		}
+
+		/// <summary>A new folder's path, as a run's data folder.</summary>
+		public static string NewData()
+		{
+			return Path.Combine(Path.GetTempPath(), "psa-" + Guid.NewGuid().ToString("N"));
+		}
+
+		/// <summary>An inactive object, so its components wake only once their fields are set.</summary>
+		public static GameObject Off(string name)
+		{
+			GameObject go = new GameObject(name);
+			go.SetActive(false);
+			return go;
 		}
 
 		public void Dispose()

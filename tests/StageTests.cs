@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using NorneFen;
 using Play;
@@ -12,16 +11,6 @@ namespace Tests
 	/// <summary>Resume and load, weather, letters, the stage mission and the first-stage tutorial (issue 7).</summary>
 	public class StageTests
 	{
-		static string NewData()
-		{
-			return Path.Combine(Path.GetTempPath(), "psa-" + System.Guid.NewGuid().ToString("N"));
-		}
-
-		static string BoardOf(string shown)
-		{
-			return shown.Substring(shown.IndexOf("board"));
-		}
-
 		static PSAFactors factors { get { return PSALogic.instance.gameFactors; } }
 
 		[Fact]
@@ -29,9 +18,9 @@ namespace Tests
 		{
 			var run = new Run();
 			Board.StartGame(run);
-			string start = BoardOf(run.Do("show"));
+			string start = Board.Of(run.Do("show"));
 			Board.Pop(run, true);
-			string popped = BoardOf(run.Do("wait 3", "show"));
+			string popped = Board.Of(run.Do("wait 3", "show"));
 			int score = factors.score;
 
 			using (run = run.Restart()) {
@@ -39,12 +28,12 @@ namespace Tests
 				Assert.Contains("button Resume \"Resume\"", menu);
 				Assert.DoesNotContain("\"Resume\" (disabled)", menu);
 				string shown = run.Do("click Resume", "wait 8", "show");
-				Assert.Equal(popped, BoardOf(shown));
+				Assert.Equal(popped, Board.Of(shown));
 				Assert.Contains("label Score: " + score.ToString("N0"), shown);
 
 				// The pop came back with the board: undoing it gives the first board.
 				Assert.True(PSALogic.instance.UndoGameActions());
-				Assert.Equal(start, BoardOf(run.Do("wait 3", "show")));
+				Assert.Equal(start, Board.Of(run.Do("wait 3", "show")));
 				Assert.Equal(0, factors.score);
 
 				run.Do("click Options", "click Give Up", "click Yes", "wait 5");
@@ -58,17 +47,17 @@ namespace Tests
 			// With this seed the stage ends with 7 stars left, a bonus of 600.
 			var run = new Run(null, 7);
 			Board.StartGame(run);
-			string before = BoardOf(run.Do("show"));
+			string before = Board.Of(run.Do("show"));
 			var (row, column) = Board.Star(Board.Groups().OrderBy(g => -g.Count).First());
 			run.Do("tap " + row + " " + column, "tap " + row + " " + column);
 			Assert.True(PSALogic.instance.isPopping || Board.grid.isBusy);
 			int left, score;
 			using (run = run.Restart()) {
-				Assert.Equal(before, BoardOf(run.Do("wait 8", "click Resume", "wait 8", "show")));
+				Assert.Equal(before, Board.Of(run.Do("wait 8", "click Resume", "wait 8", "show")));
 				Assert.Equal(0, factors.score);
 
 				for (int i = 0; i < 200 && PSALogic.instance.status == NorneFen.GGame.GameLogicStatus.Playing; i++)
-					if (!Board.Pop(run, true))
+					if (Board.Pop(run, true) == 0)
 						run.Do("wait 1");
 				left = Board.Groups().Sum(g => g.Count);
 				score = factors.finalScore;
@@ -151,7 +140,7 @@ namespace Tests
 		public void PoppingALetterLightsItsSlotForLaterGamesUntilAllSevenAreLit()
 		{
 			// With this seed the first board holds a letter cell.
-			var run = new Run(NewData(), 2);
+			var run = new Run(null, 2);
 			Board.StartGame(run);
 			var (row, column) = Enumerable.Range(0, 100).Select(i => (i / 10, i % 10)).First(p => Board.Cell(p.Item1, p.Item2).cellType == GameCellType.Letter);
 			PSACellInfo letter = Board.Cell(row, column);
@@ -176,10 +165,10 @@ namespace Tests
 		}
 
 		[Fact]
-		public void EachStageHasAMissionAndPoppingEnoughOfItsColourAccomplishesItForItsPoints()
+		public void AStagesMissionScoresWhenEnoughOfItsColourPopsAndTheStageEndsWithItsBonusAndAResultGoingOnToTheNextStage()
 		{
 			// With this seed the mission is 5 green stars and the first board has 7 together.
-			using (var run = new Run(NewData(), 12)) {
+			using (var run = new Run(null, 12)) {
 				Board.StartGame(run);
 				string shown = run.Do("show");
 				Assert.Contains("sprite Mission Colour: Icon_Block_Green", shown);
@@ -194,10 +183,26 @@ namespace Tests
 				Assert.Contains("label Score: " + (5 * greens.Count * greens.Count + 500).ToString("N0"), run.Do("show"));
 
 				Board.PlayStage(run, true);
+				int rest = PSALogic.instance.restCellCount;
+				int bonus = rest == 0 ? 2500 : System.Math.Max(0, 2000 - 200 * rest);
+				Assert.True(PSALogic.instance.gameSuccess);
+				Assert.Equal(bonus, factors.typedScores[(int)PSAScoreType.ClearBonus]);
+
 				shown = run.Do("click Next", "show");
 				Assert.Contains("label Mission Score: 500", shown);
 				Assert.Contains("label Mission Done", shown);
+				Assert.Contains("Stars Left: " + rest, shown);
+				Assert.Contains("Bonus: " + bonus.ToString("N0"), shown);
+				int score = factors.score;
+				Assert.Contains("Stage Total: " + score.ToString("N0"), shown);
+				Assert.Contains("button Next \"Next Stage\"", shown);
+
 				run.Do("click Next", "wait 8");
+				Assert.Equal(2, StageLogic.instance.stage);
+				Assert.Equal(3000, factors.targetScore);
+				Assert.Equal(score, factors.score);
+				Assert.Equal(NorneFen.GGame.GameLogicStatus.Playing, PSALogic.instance.status);
+				Assert.True(Board.Groups().Sum(g => g.Count) > 90);
 				Assert.False(MissionManager.instance.stageMissionCleared);
 			}
 		}
@@ -211,22 +216,22 @@ namespace Tests
 			Assert.Contains("   3    G  Y  R  G  B  B  ?w Y  P  P", shown);
 
 			// A press on a cell it does not mark is refused while it waits for one it marks.
-			string board = BoardOf(run.Do("click Tutorial", "click Tutorial", "show"));
+			string board = Board.Of(run.Do("click Tutorial", "click Tutorial", "show"));
 			shown = run.Do("tap 0 2", "tap 0 2", "show");
-			Assert.Equal(board, BoardOf(shown));
+			Assert.Equal(board, Board.Of(shown));
 			Assert.Equal(0, factors.score);
 			Assert.Contains("label Touch(4,4): tap here", shown);
 			Assert.Contains("label Tip Text: " + LocalizationManager.instance.Get("Tutorial_1_3"), shown);
 
 			// Left during the tutorial: the resumed stage plays on without it.
 			run.Do("tap 4 4", "tap 4 4", "wait 3");
-			board = BoardOf(run.Do("show"));
+			board = Board.Of(run.Do("show"));
 			using (run = run.Restart()) {
 				shown = run.Do("wait 8", "click Resume", "wait 8", "show");
-				Assert.Equal(board, BoardOf(shown));
+				Assert.Equal(board, Board.Of(shown));
 				Assert.DoesNotContain("Tip Text", shown);
 				Board.Pop(run, true);
-				Assert.NotEqual(board, BoardOf(run.Do("wait 3", "show")));
+				Assert.NotEqual(board, Board.Of(run.Do("wait 3", "show")));
 				run.Do("click Options", "click Give Up", "click Yes", "wait 5");
 			}
 			run = run.Restart();
