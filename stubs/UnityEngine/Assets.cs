@@ -25,7 +25,6 @@ namespace UnityEngine
 		public int renderQueue = 3000;
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public Vector2 mainTextureOffset;
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public void SetColor(string name, Color value) { mProperties[name] = value; }
 		public Color GetColor(string name) { object v; return mProperties.TryGetValue(name, out v) ? (Color)v : Color.white; }
 		public void SetTexture(string name, Texture value) { mProperties[name] = value; }
@@ -40,10 +39,7 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		Material mMaterial;
-		public bool enabled = true;
-		public Material material { get { return mMaterial ?? (mMaterial = new Material()); } set { mMaterial = value; } }
-		public Material sharedMaterial { get { return material; } set { material = value; } }
-		public Material[] materials { get { return new[] { material }; } }
+		public Material material { get { return mMaterial ?? (mMaterial = new Material()); } }
 	}
 
 	public class Collider : Component
@@ -53,7 +49,6 @@ namespace UnityEngine
 
 	public class BoxCollider : Collider
 	{
-		public Vector3 center;
 		public Vector3 size = Vector3.one;
 	}
 

@@ -6,10 +6,8 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float orthographicSize = 1f;
-		public bool orthographic = true;
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 		public int cullingMask = -1;
-		public float depth;
 
 		public float aspect { get { return mAspect > 0f ? mAspect : (float)Screen.width / Screen.height; } set { mAspect = value; } }
 		float mAspect;
@@ -57,11 +55,9 @@ namespace UnityEngine
 		float mStart = float.NegativeInfinity, mStop = float.NegativeInfinity;
 
 		public bool isPlaying { get { return mPlaying && (loop || Time.time < mStart + duration); } }
-		public bool isStopped { get { return !isPlaying; } }
 
 		ParticleSystem[] Systems(bool withChildren) { return withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this }; }
 
-		public void Play() { Play(true); }
 		public void Play(bool withChildren)
 		{
 			foreach (ParticleSystem ps in Systems(withChildren))
@@ -71,7 +67,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void Stop() { Stop(true); }
 		public void Stop(bool withChildren)
 		{
 			foreach (ParticleSystem ps in Systems(withChildren))
@@ -89,7 +84,6 @@ namespace UnityEngine
 				ps.mStop = float.NegativeInfinity;
 		}
 
-		public bool IsAlive() { return IsAlive(true); }
 		public bool IsAlive(bool withChildren)
 		{
 			foreach (ParticleSystem ps in Systems(withChildren))
@@ -109,7 +103,6 @@ namespace UnityEngine
 		public float volume = 1f;
 		public float pitch = 1f;
 		public bool loop;
-		public bool mute;
 		public bool playOnAwake = true;
 		float mStart = float.NegativeInfinity;
 		bool mPlaying;
@@ -118,7 +111,5 @@ namespace UnityEngine
 		public void Play() { PlayDelayed(0f); }
 		public void PlayDelayed(float delay) { mPlaying = true; mStart = Time.time + delay; }
 		public void Stop() { mPlaying = false; }
-		public void PlayOneShot(AudioClip clip) { }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 	}
 }

@@ -14,8 +14,6 @@ namespace UnityEngine
 
 		public virtual string name { get { return mName; } set { mName = value; } }
 
-		public int GetInstanceID() { return mId; }
-
 		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
 
 		public static implicit operator bool(Object o) { return !IsNull(o); }
@@ -38,8 +36,6 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj) { EngineHost.Destroy(obj, false); }
 
-		public static void Destroy(Object obj, float t) { EngineHost.Destroy(obj, false); }
-
 		public static void DestroyImmediate(Object obj) { EngineHost.Destroy(obj, true); }
 
 		/// <summary>Only a root object is kept across scene loads; one with a parent goes with it.</summary>
@@ -53,18 +49,6 @@ namespace UnityEngine
 		}
 
 		public static Object Instantiate(Object original) { return Serializer.Instantiate(original); }
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			Object clone = Serializer.Instantiate(original);
-			Transform t = clone is GameObject g ? g.transform : (clone as Component)?.transform;
-			if (t != null)
-			{
-				t.position = position;
-				t.rotation = rotation;
-			}
-			return clone;
-		}
 
 		public static Object FindObjectOfType(Type type)
 		{
@@ -99,22 +83,12 @@ namespace UnityEngine
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 
-		public bool CompareTag(string tag) { return owner.tag == tag; }
 		public T GetComponent<T>() { return owner.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return owner.GetComponent(type); }
 		public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
-		public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
-		public void SendMessage(string methodName) { owner.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName) { owner.BroadcastMessage(methodName); }
-		public void BroadcastMessage(string methodName, object value) { owner.BroadcastMessage(methodName, value); }
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { owner.BroadcastMessage(methodName, value, options); }
 	}
 
 	public class Behaviour : Component
@@ -140,8 +114,6 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-		public bool useGUILayout = true;
-
 		public Coroutine StartCoroutine(System.Collections.IEnumerator routine) { return Coroutines.Start(this, routine, null); }
 
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
@@ -158,19 +130,8 @@ namespace UnityEngine
 		}
 
 		public void StopCoroutine(string methodName) { Coroutines.Stop(this, c => c.methodName == methodName); }
-		public void StopCoroutine(System.Collections.IEnumerator routine) { Coroutines.Stop(this, c => c.routine == routine); }
 		public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, c => c == routine); }
 		public void StopAllCoroutines() { Coroutines.Stop(this, c => true); }
-
-		public void Invoke(string methodName, float time) { StartCoroutine(Invoking(methodName, time)); }
-
-		System.Collections.IEnumerator Invoking(string methodName, float time)
-		{
-			yield return new WaitForSeconds(time);
-			Messages.Invoke(this, methodName, null);
-		}
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public sealed class GameObject : Object
@@ -203,13 +164,12 @@ namespace UnityEngine
 			components.Add(c);
 		}
 
-		public GameObject gameObject { get { return this; } }
 		public Transform transform { get { return mTransform; } }
 		public bool activeSelf { get { return mActiveSelf; } }
 		public bool activeInHierarchy { get { return !isAsset && !destroyed && mActiveSelf && (mTransform.parent == null || mTransform.parent.gameObject.activeInHierarchy); } }
 
 		[Obsolete("GameObject.active is obsolete. Use GameObject.SetActive(), activeSelf or activeInHierarchy.")]
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+		public bool active { get { return activeInHierarchy; } }
 
 		public void SetActive(bool value)
 		{
@@ -217,13 +177,6 @@ namespace UnityEngine
 				return;
 			EngineHost.ChangeHierarchy(this, () => mActiveSelf = value);
 		}
-
-		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
-
-		public bool CompareTag(string tag) { return this.tag == tag; }
 
 		public T AddComponent<T>() where T : Component { return AddComponent(typeof(T)) as T; }
 
@@ -244,14 +197,6 @@ namespace UnityEngine
 				if (c is T t && !c.destroyed)
 					return t;
 			return default(T);
-		}
-
-		public Component GetComponent(Type type)
-		{
-			foreach (Component c in components)
-				if (type.IsInstanceOfType(c) && !c.destroyed)
-					return c;
-			return null;
 		}
 
 		public T[] GetComponents<T>()
@@ -297,23 +242,11 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			if (!Messages.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object value) { BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
-		{
-			bool received = false;
-			foreach (GameObject go in EngineHost.Hierarchy(this))
-				received |= Messages.Send(go, methodName, value);
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
 		}
 
 		public static GameObject Find(string name)

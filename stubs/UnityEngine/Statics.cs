@@ -15,8 +15,6 @@ namespace UnityEngine
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
-		public static float unscaledDeltaTime { get { return EngineHost.frameTime; } }
-		public static float timeSinceLevelLoad { get { return time; } }
 		public static int frameCount { get; private set; }
 		public static float timeScale = 1f;
 
@@ -36,7 +34,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum KeyCode { None = 0, Escape = 27, Menu = 319 }
+	public enum KeyCode { None = 0, Escape = 27 }
 
 	public static class Input
 	{
@@ -60,21 +58,16 @@ namespace UnityEngine
 		}
 
 		public static bool GetKeyDown(KeyCode key) { return sDown.Contains(key); }
-		public static bool GetKey(KeyCode key) { return sDown.Contains(key); }
 		public static bool GetMouseButton(int button) { return false; }
-		public static bool GetMouseButtonDown(int button) { return false; }
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
 	}
 
 	public static class Random
 	{
 		static System.Random sRandom = new System.Random(0);
-		static int sSeed;
 
 		public static int seed
 		{
-			get { return sSeed; }
-			set { sSeed = value; sRandom = new System.Random(value); }
+			set { sRandom = new System.Random(value); }
 		}
 
 		/// <summary>min inclusive, max exclusive (max itself when min equals max).</summary>
@@ -82,8 +75,6 @@ namespace UnityEngine
 
 		/// <summary>Both ends inclusive.</summary>
 		public static float Range(float min, float max) { return min + (float)sRandom.NextDouble() * (max - min); }
-
-		public static float value { get { return (float)sRandom.NextDouble(); } }
 	}
 
 	public static class Debug
@@ -91,9 +82,7 @@ namespace UnityEngine
 		public static bool isDebugBuild { get { return false; } }
 
 		public static void Log(object message) { Console.WriteLine(message); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 
 		public static void LogError(object message)
 		{
@@ -101,30 +90,20 @@ namespace UnityEngine
 			Console.WriteLine("Error: " + message);
 		}
 
-		public static void LogError(object message, Object context) { LogError(message); }
-
 		public static void LogException(Exception exception)
 		{
 			EngineHost.errors.Add(exception.ToString());
 			Console.WriteLine("Exception: " + exception);
 		}
-
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 	}
 
-	public enum RuntimePlatform { Android = 11 }
-
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork = 2 }
 
 	public static class Application
 	{
 		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
-		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static string persistentDataPath { get; private set; }
 		public static string loadedLevelName { get; internal set; }
-		public static int loadedLevel { get { return EngineHost.SceneIndex(loadedLevelName); } }
-		public static int targetFrameRate = 30;
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 
 		internal static void Reset(string dataFolder)
@@ -135,14 +114,10 @@ namespace UnityEngine
 		}
 
 		public static void LoadLevel(string name) { EngineHost.RequestLoad(name, false); }
-		public static void LoadLevel(int index) { LoadLevel(EngineHost.SceneName(index)); }
 		public static AsyncOperation LoadLevelAsync(string name) { return EngineHost.RequestLoad(name, true); }
-		public static AsyncOperation LoadLevelAsync(int index) { return LoadLevelAsync(EngineHost.SceneName(index)); }
 
 		/// <summary>Ends the run after the current frame.</summary>
 		public static void Quit() { EngineHost.quitRequested = true; }
-
-		public static void OpenURL(string url) { Debug.Log("Application.OpenURL(" + url + ")"); }
 	}
 
 	public static class SleepTimeout
@@ -155,14 +130,12 @@ namespace UnityEngine
 	{
 		public static int width { get { return 720; } }
 		public static int height { get { return 1280; } }
-		public static float dpi { get { return 320f; } }
 		public static int sleepTimeout = SleepTimeout.SystemSetting;
 	}
 
 	public static class SystemInfo
 	{
 		public static string deviceModel { get { return "Stand-in device"; } }
-		public static string deviceUniqueIdentifier { get { return "0000-stand-in"; } }
 		public static int systemMemorySize { get { return 2048; } }
 		public static int processorCount { get { return Environment.ProcessorCount; } }
 	}
@@ -188,21 +161,11 @@ namespace UnityEngine
 			return asset;
 		}
 
-		public static Object Load(string path, Type type)
-		{
-			Object o = Load(path);
-			return type.IsInstanceOfType(o) ? o : null;
-		}
-
-		public static T Load<T>(string path) where T : Object { return Load(path) as T; }
-
 		/// <summary>Every object, assets and inactive ones included, as an array of the type asked for.</summary>
 		public static Object[] FindObjectsOfTypeAll(Type type)
 		{
 			return (Object[])EngineHost.ToArray(EngineHost.FindObjects(type, true), type);
 		}
-
-		public static void UnloadUnusedAssets() { }
 	}
 
 	public static class PlayerPrefs
@@ -231,11 +194,8 @@ namespace UnityEngine
 		}
 
 		public static bool HasKey(string key) { return sValues.ContainsKey(key); }
-		public static void DeleteKey(string key) { if (sValues.Remove(key)) Save(); }
-		public static void DeleteAll() { sValues.Clear(); Save(); }
 		public static void SetString(string key, string value) { Set(key, value); }
 		public static void SetInt(string key, int value) { Set(key, value); }
-		public static void SetFloat(string key, float value) { Set(key, value); }
 
 		public static string GetString(string key) { return GetString(key, string.Empty); }
 		public static string GetString(string key, string defaultValue)
@@ -250,13 +210,6 @@ namespace UnityEngine
 			JsonElement e;
 			int i;
 			return sValues.TryGetValue(key, out e) && e.ValueKind == JsonValueKind.Number && e.TryGetInt32(out i) ? i : defaultValue;
-		}
-
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue)
-		{
-			JsonElement e;
-			return sValues.TryGetValue(key, out e) && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : defaultValue;
 		}
 	}
 }

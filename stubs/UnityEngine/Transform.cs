@@ -16,8 +16,6 @@ namespace UnityEngine
 
 		public Transform parent { get { return mParent; } set { SetParent(value, true); } }
 
-		public void SetParent(Transform p) { SetParent(p, true); }
-
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			if (p == mParent)
@@ -49,9 +47,6 @@ namespace UnityEngine
 			mParent = null;
 		}
 
-		public Transform root { get { return mParent == null ? this : mParent.root; } }
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 		internal string path { get { return mParent == null ? name : mParent.path + "/" + name; } }
 
@@ -62,27 +57,6 @@ namespace UnityEngine
 					return true;
 			return false;
 		}
-
-		public Transform Find(string name)
-		{
-			Transform t = this;
-			foreach (string part in name.Split('/'))
-			{
-				Transform found = null;
-				foreach (Transform c in t.children)
-					if (c.name == part)
-					{
-						found = c;
-						break;
-					}
-				if (found == null)
-					return null;
-				t = found;
-			}
-			return t;
-		}
-
-		public Transform FindChild(string name) { return Find(name); }
 
 		public Vector3 position
 		{
@@ -96,8 +70,8 @@ namespace UnityEngine
 			set { localRotation = mParent == null ? value : Quaternion.Inverse(mParent.rotation) * value; }
 		}
 
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
+		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } }
 
 		public Vector3 lossyScale { get { return mParent == null ? localScale : Vector3.Scale(mParent.lossyScale, localScale); } }
 
@@ -113,10 +87,5 @@ namespace UnityEngine
 			v = Quaternion.Inverse(localRotation) * v;
 			return new Vector3(Div(v.x, localScale.x), Div(v.y, localScale.y), Div(v.z, localScale.z));
 		}
-
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-
-		public void Translate(Vector3 translation) { localPosition += translation; }
 	}
 }

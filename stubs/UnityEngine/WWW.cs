@@ -15,9 +15,7 @@ namespace UnityEngine
 		internal readonly List<(string field, byte[] data, string fileName, string mimeType)> files = new List<(string, byte[], string, string)>();
 
 		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
-		public void AddField(string fieldName, int value) { AddField(fieldName, value.ToString()); }
 		public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType) { files.Add((fieldName, contents, fileName, mimeType)); }
-		public void AddBinaryData(string fieldName, byte[] contents) { AddBinaryData(fieldName, contents, "file.dat", "application/octet-stream"); }
 
 		internal HttpContent ToContent()
 		{
@@ -48,7 +46,6 @@ namespace UnityEngine
 
 		public WWW(string url) : this(url, (HttpContent)null) { }
 		public WWW(string url, WWWForm form) : this(url, form == null ? null : form.ToContent()) { }
-		public WWW(string url, byte[] postData) : this(url, new ByteArrayContent(postData ?? new byte[0])) { }
 
 		WWW(string url, HttpContent content)
 		{
@@ -83,7 +80,6 @@ namespace UnityEngine
 		}
 
 		public bool isDone { get { Complete(); return true; } }
-		public float progress { get { return isDone ? 1f : 0f; } }
 		public float uploadProgress { get { return isDone ? 1f : 0f; } }
 		public string error { get { Complete(); return mError; } }
 		public byte[] bytes { get { Complete(); return mBytes ?? new byte[0]; } }
