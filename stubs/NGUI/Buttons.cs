@@ -1,4 +1,4 @@
-// Stand-in for the NGUI library: buttons and toggles. They answer the press, hover and click
+// Stand-in for the NGUI library: buttons and toggles. They answer the press and click
 // messages that UICamera sends: UIButtonColor tints its target, UIButton fires onClick, UIToggle
 // flips its value.
 using System.Collections.Generic;
@@ -123,15 +123,14 @@ public class UIToggle : MonoBehaviour
 	}
 }
 
-/// <summary>Sets a target object active (or inactive) when clicked, as a button's inspector wiring does.</summary>
+/// <summary>Sets a target object active when clicked, as a button's inspector wiring does.</summary>
 public class UIButtonActivate : MonoBehaviour
 {
 	public GameObject target;
-	public bool state = true;
 
 	void OnClick()
 	{
 		if (target != null)
-			target.SetActive(state);
+			target.SetActive(true);
 	}
 }

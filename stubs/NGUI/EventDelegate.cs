@@ -10,8 +10,6 @@ public class EventDelegate
 	[SerializeField] MonoBehaviour mTarget;
 	[SerializeField] string mMethodName;
 
-	public EventDelegate() { }
-
 	public EventDelegate(MonoBehaviour target, string methodName)
 	{
 		mTarget = target;

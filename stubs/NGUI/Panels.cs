@@ -4,16 +4,11 @@ using UnityEngine;
 
 public class UIPanel : UIRect
 {
-	[SerializeField] float mAlpha = 1f;
-	[SerializeField] int mDepth;
 	[SerializeField] Vector4 mClipRegion;
 	[SerializeField] Vector2 mClipOffset;
 
 	/// <summary>The render queue of the panel's first draw call (NGUI starts panels at 3000).</summary>
 	public int startingRenderQueue = 3000;
-
-	public override float alpha { get { return mAlpha; } set { mAlpha = Mathf.Clamp01(value); } }
-	public int depth { get { return mDepth; } set { mDepth = value; } }
 
 	/// <summary>Clip rectangle as centre x, centre y, width, height.</summary>
 	public Vector4 baseClipRegion { get { return mClipRegion; } set { mClipRegion = value; } }

@@ -1,5 +1,5 @@
 // Stand-in for the NGUI library: UIProgressBar and UISlider. The value runs from 0 to 1; a change
-// calls the onChange delegates, and a filled foreground sprite shows it as its fill amount.
+// calls the onChange delegates.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -18,22 +18,13 @@ public class UIProgressBar : MonoBehaviour
 			if (v == mValue)
 				return;
 			mValue = v;
-			Show();
 			EventDelegate.Execute(onChange);
 		}
-	}
-
-	void Show()
-	{
-		UISprite sprite = foregroundWidget as UISprite;
-		if (sprite != null && sprite.type == UISprite.Type.Filled)
-			sprite.fillAmount = mValue;
 	}
 
 	/// <summary>The listeners learn the starting value once.</summary>
 	protected virtual void Start()
 	{
-		Show();
 		EventDelegate.Execute(onChange);
 	}
 }

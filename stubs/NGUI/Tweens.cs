@@ -1,72 +1,33 @@
 // Stand-in for the NGUI library: the UITweener family. A tween moves its value from `from` to `to`
-// over `duration` simulated seconds (after `delay`), in Update, and switches itself off at the end
-// unless it loops.
+// over `duration` simulated seconds, in Update, and switches itself off at the end.
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-	public enum Style { Once, Loop, PingPong }
-
-	public Style style = Style.Once;
-	public float delay;
 	public float duration = 1f;
 
 	float mFactor;
-	int mDirection = 1;
-	bool mStarted, mStepped;
-	float mStartTime;
+	bool mStepped;
 	int mBegunFrame = -1;
 
-	/// <summary>How far along the tween is, 0 (from) to 1 (to).</summary>
-	public float tweenFactor { get { return mFactor; } set { mFactor = Mathf.Clamp01(value); Sample(mFactor); } }
+	public void PlayForward() { enabled = true; }
 
-	public void PlayForward() { Play(true); }
-	public void PlayReverse() { Play(false); }
-
-	public void Play(bool forward)
-	{
-		mDirection = forward ? 1 : -1;
-		enabled = true;
-	}
-
-	/// <summary>Back to the start of the current direction; the delay counts again.</summary>
+	/// <summary>Back to the start.</summary>
 	public void ResetToBeginning()
 	{
-		mStarted = mStepped = false;
-		mFactor = mDirection > 0 ? 0f : 1f;
+		mStepped = false;
+		mFactor = 0f;
 		Sample(mFactor);
 	}
 
 	void Update()
 	{
-		if (!mStarted)
-		{
-			mStarted = true;
-			mStartTime = Time.time + delay;
-		}
-		if (Time.time < mStartTime - 1e-4f)
-			return;
 		mStepped = true;
-		mFactor += (duration > 0f ? Time.deltaTime / duration : 1f) * mDirection;
+		mFactor += duration > 0f ? Time.deltaTime / duration : 1f;
 		bool done = false;
-		if (style == Style.Loop)
-			mFactor = Mathf.Repeat(mFactor, 1f);
-		else if (style == Style.PingPong)
+		if (mFactor >= 1f - 1e-4f)
 		{
-			if (mFactor > 1f)
-			{
-				mFactor = 2f - mFactor;
-				mDirection = -1;
-			}
-			else if (mFactor < 0f)
-			{
-				mFactor = -mFactor;
-				mDirection = 1;
-			}
-		}
-		else if (mDirection > 0 ? mFactor >= 1f - 1e-4f : mFactor <= 1e-4f)
-		{
-			mFactor = mDirection > 0 ? 1f : 0f;
+			mFactor = 1f;
 			done = true;
 		}
 		Sample(mFactor);
@@ -78,7 +39,7 @@ public abstract class UITweener : MonoBehaviour
 	void OnDisable()
 	{
 		if (mBegunFrame == Time.frameCount && !mStepped)
-			Sample(mDirection > 0 ? 1f : 0f);
+			Sample(1f);
 	}
 
 	protected abstract void Sample(float factor);
@@ -88,7 +49,6 @@ public abstract class UITweener : MonoBehaviour
 		T tween = go.GetComponent<T>();
 		if (tween == null)
 			tween = go.AddComponent<T>();
-		tween.mDirection = 1;
 		tween.duration = duration;
 		return tween;
 	}
@@ -144,9 +104,7 @@ public class TweenScale : UITweener
 	public Vector3 from = Vector3.one;
 	public Vector3 to = Vector3.one;
 
-	public Vector3 value { get { return transform.localScale; } set { transform.localScale = value; } }
-
-	protected override void Sample(float factor) { value = Vector3.Lerp(from, to, factor); }
+	protected override void Sample(float factor) { transform.localScale = Vector3.Lerp(from, to, factor); }
 }
 
 /// <summary>Tweens the transform's local position.</summary>
@@ -155,7 +113,5 @@ public class TweenPosition : UITweener
 	public Vector3 from;
 	public Vector3 to;
 
-	public Vector3 value { get { return transform.localPosition; } set { transform.localPosition = value; } }
-
-	protected override void Sample(float factor) { value = Vector3.Lerp(from, to, factor); }
+	protected override void Sample(float factor) { transform.localPosition = Vector3.Lerp(from, to, factor); }
 }

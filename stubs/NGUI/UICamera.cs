@@ -1,15 +1,11 @@
 // Stand-in for the NGUI library: UICamera, the event system of a user-interface camera. Input comes
-// from the host through Click and Drag, which deliver NGUI's messages to an object as a touch on it
-// would.
+// from the host through Click, which delivers NGUI's messages to an object as a touch on it would.
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
 {
 	/// <summary>Where the last touch hit: the touched object's position.</summary>
 	public static RaycastHit lastHit;
-
-	/// <summary>The camera handling the event being delivered, else null.</summary>
-	public static UICamera current;
 
 	/// <summary>The camera that would deliver a touch on the object: the nearest in its parents, else one in
 	/// the scene whose camera draws the object's layer, else any; null when there is none.</summary>
@@ -28,10 +24,9 @@ public class UICamera : MonoBehaviour
 		return all.Length > 0 ? all[0] : null;
 	}
 
-	/// <summary>Checks that a touch reaches the object and makes its camera the current one.</summary>
-	static bool Reach(GameObject go, out UICamera previous)
+	/// <summary>Checks that a touch reaches the object.</summary>
+	static bool Reach(GameObject go)
 	{
-		previous = current;
 		if (go == null || !go.activeInHierarchy)
 			return false;
 		// A disabled collider is not hit (NGUI's disabled buttons turn theirs off).
@@ -39,39 +34,19 @@ public class UICamera : MonoBehaviour
 		if (col != null && !col.enabled)
 			return false;
 		UICamera cam = Handler(go);
-		if (cam != null && !cam.enabled)
-			return false;
-		current = cam;
-		return true;
+		return cam == null || cam.enabled;
 	}
 
 	/// <summary>A tap on the object: OnPress(true), OnPress(false), then OnClick (UIButton fires its onClick
 	/// then). False when the touch cannot reach it: inactive, a disabled collider, or its camera disabled.</summary>
 	public static bool Click(GameObject go)
 	{
-		UICamera previous;
-		if (!Reach(go, out previous))
+		if (!Reach(go))
 			return false;
 		lastHit.point = go.transform.position;
 		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
-		current = previous;
-		return true;
-	}
-
-	/// <summary>A touch on the object moving by delta (in the object's local units, NGUI's pixels): lastHit
-	/// goes to the moved point, and the object gets OnDrag(delta). False as for Click.</summary>
-	public static bool Drag(GameObject go, Vector2 delta)
-	{
-		UICamera previous;
-		if (!Reach(go, out previous))
-			return false;
-		Transform t = go.transform;
-		Vector3 local = t.localPosition + (Vector3)delta;
-		lastHit.point = t.parent != null ? t.parent.TransformPoint(local) : local;
-		go.SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver);
-		current = previous;
 		return true;
 	}
 }

@@ -8,8 +8,6 @@ public abstract class UIRect : MonoBehaviour
 	[SerializeField] Transform mAnchor;
 	[SerializeField] Vector3 mAnchorOffset;
 
-	public abstract float alpha { get; set; }
-
 	/// <summary>Anchors the rectangle to a target (null: no anchor); it keeps its present offset to it.</summary>
 	public void SetAnchor(Transform t)
 	{
@@ -43,13 +41,13 @@ public class UIWidget : UIRect
 	[SerializeField] int mDepth;
 
 	public Color color { get { return mColor; } set { mColor = value; } }
-	public override float alpha { get { return mColor.a; } set { mColor.a = value; } }
+	public float alpha { get { return mColor.a; } set { mColor.a = value; } }
 	public int width { get { return mWidth; } set { mWidth = value; } }
 	public int height { get { return mHeight; } set { mHeight = value; } }
 	public int depth { get { return mDepth; } set { mDepth = value; } }
 
 	/// <summary>Whole-pixel position and unit scale.</summary>
-	public virtual void MakePixelPerfect()
+	public void MakePixelPerfect()
 	{
 		Transform t = transform;
 		Vector3 p = t.localPosition;
@@ -79,7 +77,7 @@ public class UISpriteData
 
 public class UISprite : UIWidget
 {
-	public enum Type { Simple, Sliced, Tiled, Filled, Advanced }
+	public enum Type { Simple, Sliced }
 
 	[SerializeField] string mSpriteName = string.Empty;
 	[SerializeField] Type mType = Type.Simple;
@@ -108,18 +106,6 @@ public class UITexture : UIWidget
 	}
 
 	public Material material { get { return mMaterial; } set { mMaterial = value; } }
-
-	/// <summary>Also takes the texture's own size.</summary>
-	public override void MakePixelPerfect()
-	{
-		Texture tex = mainTexture;
-		if (tex != null)
-		{
-			width = tex.width;
-			height = tex.height;
-		}
-		base.MakePixelPerfect();
-	}
 }
 
 /// <summary>A bitmap font; the stand-in draws no glyphs, so it is a name only.</summary>
