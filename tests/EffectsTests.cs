@@ -14,13 +14,6 @@ namespace Tests
 	/// </summary>
 	public class EffectsTests
 	{
-		static GameObject Off(string name)
-		{
-			GameObject go = new GameObject(name);
-			go.SetActive(false);
-			return go;
-		}
-
 		static Material Material(GameObject go)
 		{
 			return go.AddComponent<Renderer>().material;
@@ -59,7 +52,7 @@ namespace Tests
 		public void ParticlesScaleToTheScreenAndDrawAboveTheirPanel()
 		{
 			using (var run = new Run()) {
-				GameObject go = Off("Sparks");
+				GameObject go = Run.Off("Sparks");
 				ParticleSystem sparks = go.AddComponent<ParticleSystem>();
 				Material material = Material(go);
 				UIParticleSystem fx = go.AddComponent<UIParticleSystem>();
@@ -82,7 +75,7 @@ namespace Tests
 		public void UvAnimationScrollsTheTextureAndStopsAtTheEndWithoutLoop()
 		{
 			using (var run = new Run()) {
-				GameObject go = Off("Water");
+				GameObject go = Run.Off("Water");
 				Material material = Material(go);
 				material.mainTexture = new Texture2D(8, 8);
 				UvAnimation uv = go.AddComponent<UvAnimation>();
@@ -102,7 +95,7 @@ namespace Tests
 		public void MaterialColorFadesAlongItsCurveThenStops()
 		{
 			using (var run = new Run()) {
-				GameObject go = Off("Glow");
+				GameObject go = Run.Off("Glow");
 				Material material = Material(go);
 				MaterialColor fade = go.AddComponent<MaterialColor>();
 				fade.materialColorName = "_TintColor";
@@ -121,7 +114,7 @@ namespace Tests
 		public void AbsoluteRotatorKeepsItsWorldRotationWhileItsParentTurns()
 		{
 			using (var run = new Run()) {
-				GameObject parent = Off("Wheel");
+				GameObject parent = Run.Off("Wheel");
 				GameObject needle = Build.Child(parent, "Needle");
 				needle.transform.localRotation = Quaternion.Euler(0f, 0f, 90f);
 				needle.AddComponent<AbsoluteRotator>();
@@ -137,7 +130,7 @@ namespace Tests
 		public void RotatingTurnsOnceAroundPerDuration()
 		{
 			using (var run = new Run()) {
-				GameObject go = Off("Spinner");
+				GameObject go = Run.Off("Spinner");
 				go.AddComponent<UIRotating>().rotationDuration = 2f;
 				go.SetActive(true);
 				EngineHost.Run(0.5f);
@@ -149,7 +142,7 @@ namespace Tests
 		public void ScaleToSpriteTakesTheSpriteSize()
 		{
 			using (var run = new Run()) {
-				GameObject go = Off("Shadow");
+				GameObject go = Run.Off("Shadow");
 				UIScaleToSprite scale = go.AddComponent<UIScaleToSprite>();
 				scale.sprite = Build.Add<UISprite>(go, "Sprite");
 				scale.sprite.width = 40;
@@ -165,7 +158,7 @@ namespace Tests
 		public void PixelPerfectRoundsItsWidgets()
 		{
 			using (var run = new Run()) {
-				GameObject go = Off("Icon");
+				GameObject go = Run.Off("Icon");
 				go.transform.localPosition = new Vector3(1.4f, 2.6f, 0f);
 				go.transform.localScale = new Vector3(3f, 3f, 1f);
 				go.AddComponent<UISprite>();
@@ -180,7 +173,7 @@ namespace Tests
 		public void PanelViewportClipsBetweenItsMarkersAndFollowsThem()
 		{
 			using (var run = new Run()) {
-				GameObject go = Off("List");
+				GameObject go = Run.Off("List");
 				UIPanel panel = go.AddComponent<UIPanel>();
 				UIPanelViewport viewport = go.AddComponent<UIPanelViewport>();
 				viewport.topLeft = Build.Child(null, "Top Left").transform;
@@ -199,7 +192,7 @@ namespace Tests
 		public void ProjectorPutsItsMarkerOverTheObjectClampedToTheScreenEdge()
 		{
 			using (var run = new Run()) {
-				GameObject go = Off("Projector");
+				GameObject go = Run.Off("Projector");
 				UIProjector projector = go.AddComponent<UIProjector>();
 				projector.mainCamera = Build.Add<Camera>(null, "World Camera");
 				projector.projectionCamera = Build.Add<Camera>(null, "UI Camera");
@@ -222,7 +215,7 @@ namespace Tests
 		public void MaterialRendererDrawsInItsPanelsOrder()
 		{
 			using (var run = new Run()) {
-				GameObject go = Off("Mesh");
+				GameObject go = Run.Off("Mesh");
 				Material material = Material(go);
 				UIMaterialRenderer ui = go.AddComponent<UIMaterialRenderer>();
 				ui.panel = Build.Add<UIPanel>(null, "Panel");
