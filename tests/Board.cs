@@ -87,12 +87,18 @@ namespace Tests
 			return true;
 		}
 
-		/// <summary>Plays the stage to its end, popping the largest or the smallest group each time.</summary>
-		public static void PlayStage(Run run, bool largest)
+		/// <summary>Pops the largest or the smallest group each time until the stage is no longer played.</summary>
+		public static void PopAll(Run run, bool largest)
 		{
 			for (int i = 0; i < 200 && PSALogic.instance.status == GameLogicStatus.Playing; i++)
 				if (Pop(run, largest) == 0)
 					run.Do("wait 1");
+		}
+
+		/// <summary>Plays the stage to its end, popping the largest or the smallest group each time.</summary>
+		public static void PlayStage(Run run, bool largest)
+		{
+			PopAll(run, largest);
 			for (int i = 0; i < 30 && PSALogic.instance.status != GameLogicStatus.Success && PSALogic.instance.status != GameLogicStatus.Failure; i++)
 				run.Do("wait 1");
 			run.Do("wait 2");

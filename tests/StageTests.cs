@@ -48,17 +48,14 @@ namespace Tests
 			var run = new Run(null, 7);
 			Board.StartGame(run);
 			string before = Board.Of(run.Do("show"));
-			var (row, column) = Board.Star(Board.Groups().OrderBy(g => -g.Count).First());
-			run.Do("tap " + row + " " + column, "tap " + row + " " + column);
+			Board.Pop(run, true);
 			Assert.True(PSALogic.instance.isPopping || Board.grid.isBusy);
 			int left, score;
 			using (run = run.Restart()) {
 				Assert.Equal(before, Board.Of(run.Do("wait 8", "click Resume", "wait 8", "show")));
 				Assert.Equal(0, factors.score);
 
-				for (int i = 0; i < 200 && PSALogic.instance.status == NorneFen.GGame.GameLogicStatus.Playing; i++)
-					if (Board.Pop(run, true) == 0)
-						run.Do("wait 1");
+				Board.PopAll(run, true);
 				left = Board.Groups().Sum(g => g.Count);
 				score = factors.finalScore;
 				run.Do("click Options");
