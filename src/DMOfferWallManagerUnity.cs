@@ -56,7 +56,8 @@ public class DMOfferWallManagerUnity :MonoBehaviour
 				Debug.Log ("duomeng-------offerWallDidFinishCheckPointWithTotalPoint-----chaxu back------------" + adInfo);
 
 				// The spend request is issued here; coins are credited only when the consume
-				// callback reports state 1.
+				// callback reports state 1, with the amount asked for here (cionnum).
+				cionnum = number;
 				ConsumeWithPoint (number);
 		}
 
@@ -89,15 +90,13 @@ public class DMOfferWallManagerUnity :MonoBehaviour
 				Debug.Log ("duomeng-------offerWallDidFinishConsumePointWithStatusCode-------xiaohao back----------" + adInfo);
 				switch (state) {
 		case 1:
-				// The credited amount is the total field of the callback, not the amount asked for
-				// in ConsumeWithPoint.
-				cionnum = totalPoint;
-				ConsumeWithPoint (cionnum);
+				// The credited amount is the amount asked for in ConsumeWithPoint (cionnum), not the
+				// total field of the callback.
 				// coinstring must always hold an integer text, or int.Parse throws here and
 				// nothing is saved.
 				FileData.coinstring = (int.Parse (FileData.coinstring) + cionnum).ToString ();
 				FileData.saveFile ();
-				AlvaraHelper.TD_RewardCoins ("duomengofferwall", int.Parse (FileData.coinstring));
+				AlvaraHelper.TD_RewardCoins ("duomengofferwall", cionnum);
 						Debug.Log ("consume sucess!");
 			
 						break;

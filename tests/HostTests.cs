@@ -137,5 +137,17 @@ namespace Tests
 				Assert.Equal("0", File.ReadAllText(save));
 			}
 		}
+
+		[Fact]
+		public void DomobCreditsThePointsItSpentNotItsLifetimeTotal()
+		{
+			string data = Run.NewData();
+			using (var run = new Run(new Options { data = data })) {
+				// 120 points earned in all, 20 of them spent before: 100 are spent and credited now.
+				run.Do("wait 8", "host DMOfferWallManagerUnity offerWallDidFinishCheckPointWithTotalPoint 120,20",
+					"host DMOfferWallManagerUnity offerWallDidFinishConsumePointWithStatusCode 1,120,120");
+				Assert.Equal("100", File.ReadAllText(Path.Combine(data, "appsave.v1")));
+			}
+		}
 	}
 }
