@@ -150,7 +150,7 @@ public class LimeiManagerUnity : MonoBehaviour
 						
 						FileData.coinstring = (int.Parse (FileData.coinstring) + coinnum).ToString ();
 						FileData.saveFile ();
-						AlvaraHelper.TD_RewardCoins ("limeiofferwall", int.Parse (FileData.coinstring));
+						AlvaraHelper.TD_RewardCoins ("limeiofferwall", coinnum);
 				} else {
 						labelString = "Reduce Score Fail";
 				}
