@@ -1,8 +1,8 @@
 using UnityEngine;
 using NorneFen;
 /// <summary>
-/// index picks an entry in the configured offer wall list and must be within its bounds; names
-/// matching none of the four known walls do nothing.
+/// index picks an entry in the configured offer wall list; an index beyond the list, and names
+/// matching none of the four known walls, do nothing.
 /// </summary>
 public class ControlOffterWall : MonoBehaviour {
 	public int index;
@@ -14,6 +14,8 @@ public class ControlOffterWall : MonoBehaviour {
 		offerAdTypes = AlvaraOffterWallManager.instance.offterwalls;
 
 		Debug.Log ("offterwalls : " + offerAdTypes);
+		if (offerAdTypes == null || index >= offerAdTypes.Length)
+			return;
 		if (offerAdTypes [index] == "duomeng") {
 
 			DMOfferWallManagerUnity.instance.DisplayDMOfferWall ();
