@@ -1,8 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using GameServer;
 using MiniJSON;
 using NorneFen;
@@ -43,6 +48,52 @@ namespace Tests
 			Post(server, "{\"Type\":21,\"PacketId\":1,\"UserId\":\"Test1\",\"Datas\":{\"maxScore\":{\"Value\":\"{\\\"Time\\\":1,\\\"Access\\\":20,\\\"Encypt\\\":0,\\\"Data\\\":\\\"" + score + "\\\"}\",\"Access\":20}}}");
 		}
 
+		/// <summary>
+		/// A server in place of the game server: it keeps each body posted to it and answers every
+		/// request with a fixed status and body.
+		/// </summary>
+		sealed class Recorder : IDisposable
+		{
+			readonly HttpListener mListener = new HttpListener();
+			public readonly List<string> bodies = new List<string>();
+			public readonly string url;
+			public int status = 200;
+			public string reply = "[]";
+
+			public Recorder()
+			{
+				TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+				free.Start();
+				url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
+				free.Stop();
+				mListener.Prefixes.Add(url);
+				mListener.Start();
+				Task.Run(() => {
+					while (true) {
+						HttpListenerContext context;
+						try {
+							context = mListener.GetContext();
+						} catch (Exception) {
+							return;
+						}
+						string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+						if (context.Request.HttpMethod == "POST")
+							lock (bodies)
+								bodies.Add(body);
+						byte[] bytes = Encoding.UTF8.GetBytes(reply);
+						context.Response.StatusCode = status;
+						context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+						context.Response.Close();
+					}
+				});
+			}
+
+			public void Dispose()
+			{
+				mListener.Close();
+			}
+		}
+
 		/// <summary>The name of the ranking row of a user.</summary>
 		static string Row(string id)
 		{
@@ -69,6 +120,16 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AServerAnsweringWithAPageInsteadOfThePacketListFailsTheLogin()
+		{
+			using (Recorder page = new Recorder { reply = "<html><body>Service unavailable</body></html>" })
+			using (var run = new Run(new Options { seed = 2, data = Run.NewData(), client = "NorneFen_NVP", sns = "Test", server = page.url })) {
+				run.Do("wait 8");
+				Assert.Equal(LoginStatus.Failed, LoginManager.instance.status);
+			}
+		}
+
+		[Fact]
 		public void ASecondRunInANewFolderGetsTheCloudSavedValuesBack()
 		{
 			using (Server server = new Server(0)) {
@@ -79,6 +140,36 @@ namespace Tests
 					Assert.Equal(1, ManagerBase<PSADataManager>.instance.gameData.stats.playedGames);
 					Assert.Contains("playedGames\\\":1", PlayerPrefs.GetString("PopStarArcade/PSAStats"));
 				}
+			}
+		}
+
+		[Fact]
+		public void ASaveResentAfterAFailedSendCarriesOnePacket()
+		{
+			using (Server server = new Server(0))
+			using (Recorder down = new Recorder { status = 503 })
+			using (var run = new Run(Online(server))) {
+				run.Do("wait 8");
+				((ClientNVP)NetworkManager.instance.api).serverURL = down.url;
+				run.Do("click Play", "wait 12");
+				Assert.True(down.bodies.Count >= 2);
+				Assert.All(down.bodies, body => Assert.Single(Regex.Matches(body, "(^|&)Packet=")));
+			}
+		}
+
+		[Fact]
+		public void AFileUploadCarriesItsPacketAndAFailedOneIsReported()
+		{
+			using (Server server = new Server(0))
+			using (Recorder down = new Recorder { status = 503 })
+			using (var run = new Run(Online(server))) {
+				run.Do("wait 8");
+				((ClientNVP)NetworkManager.instance.api).serverURL = down.url;
+				var results = new List<bool>();
+				NetworkManager.instance.UploadFile(new byte[] { 1, 2, 3 }, "picture.png", null, "image/png", null, (ok, url, error) => results.Add(ok));
+				run.Do("wait 1");
+				Assert.Contains("\"Type\":41", Assert.Single(down.bodies));
+				Assert.Equal(new[] { false }, results);
 			}
 		}
 

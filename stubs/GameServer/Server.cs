@@ -87,8 +87,7 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// The last value of a field of a url-encoded form (the client's resends repeat the
-		/// field), or null.
+		/// The last value of a field of a url-encoded form, or null.
 		/// </summary>
 		static string FormField(string body, string name)
 		{

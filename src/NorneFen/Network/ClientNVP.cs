@@ -374,6 +374,7 @@ namespace NorneFen.Network
             }
 
             PacketUnit packetUnit = MakePacket(packet);
+            packetUnit.packet.form.AddField("Packet", packetUnit.packet.json);
             // Null bytes are sent as an empty file. An empty file name or MIME type becomes null,
             // which lets WWWForm use its own default.
             packetUnit.packet.form.AddBinaryData("UploadFile",
@@ -411,6 +412,13 @@ namespace NorneFen.Network
             }
 
             OnSendResult(packet);
+
+            // A unit still in the packet has failed. This packet is not in the send queue and is
+            // never resent, so the caller is told here.
+            if (packet.packetUnits.Count > 0 && onResult != null)
+            {
+                onResult(false, string.Empty, error);
+            }
         }
 
         private IEnumerator ProcessUploadProgress(WWW www, Action<float> onProgress)
@@ -707,8 +715,8 @@ namespace NorneFen.Network
 
             packet.isProcessing = true;
             packet.sentTime = Time.time;
-            // The form is kept on the packet, so each resend adds another "Packet" field holding
-            // the current JSON.
+            // Each send gets a new form, so a resend carries only the current JSON.
+            packet.form = new WWWForm();
             packet.form.AddField("Packet", packet.json);
 
             packet.www = new WWW(serverURL, packet.form);
@@ -968,8 +976,13 @@ namespace NorneFen.Network
 
             string mText = packet.www.text;
             // The reply body must be a JSON array. If it is a single object or cannot be parsed,
-            // list is null and the loop throws.
+            // the reply fails as an invalid packet.
             List<object> list = Json.Deserialize(mText) as List<object>;
+            if (list == null)
+            {
+                OnError(null, ErrorCode.PARSING, "Invalid Packet");
+                return false;
+            }
             for (int i = 0; i < list.Count; i++)
             {
                 Dictionary<string, object> dict = list[i] as Dictionary<string, object>;
@@ -1031,9 +1044,9 @@ namespace NorneFen.Network
                     {
                         Dictionary<string, object> user = datas[0] as Dictionary<string, object>;
                         string userId = user["UserId"] as string;
-                        Dictionary<string, object> keyValues = user["Datas"] as Dictionary<string, object>;
-                        // If the server omits "Datas", keyValues is null and this loop throws out
-                        // of OnReceive.
+                        user.TryGetValue("Datas", out temp);
+                        // A user without "Datas" has no values to cache.
+                        Dictionary<string, object> keyValues = temp as Dictionary<string, object> ?? new Dictionary<string, object>();
                         foreach (string key in keyValues.Keys)
                         {
                             Dictionary<string, object> valueGroups = keyValues[key] as Dictionary<string, object>;
