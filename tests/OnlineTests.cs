@@ -208,6 +208,25 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AMailCountCallbackCanAskAgainFromItsCallAndTheOthersStillHear()
+		{
+			using (var run = new Run()) {
+				run.Do("wait 8");
+				int first = 0, second = 0;
+				Action<NetworkManager.MailCountDelegate> again = null;
+				again = d => {
+					if (++first == 1)
+						NetworkManager.instance.RequestMailCount(again, null);
+				};
+				NetworkManager.instance.RequestMailCount(again, null);
+				NetworkManager.instance.RequestMailCount(d => second++, null);
+				run.Do("wait 1");
+				Assert.Equal(2, first);
+				Assert.Equal(1, second);
+			}
+		}
+
+		[Fact]
 		public void TheRankingListsAppFriendsByScoreAndMovesThePlayersRowToItsNewRank()
 		{
 			using (Server server = new Server(0)) {
@@ -224,6 +243,22 @@ namespace Tests
 					Assert.NotNull(Play.Game.Find("Friend(0,0)/Me"));
 					Assert.Equal(rank, ManagerBase<PSADataManager>.instance.gameData.scoreRank);
 				}
+			}
+		}
+
+		[Fact]
+		public void TwoUsersValuesOfOneKeyAreKeptApart()
+		{
+			using (var run = new Run()) {
+				run.Do("wait 8");
+				var heard = new List<string>();
+				NetworkManager.instance.RequestGlobalData("Test1", "maxScore", d => heard.Add(d.userId + " " + d.value), null);
+				NetworkManager.instance.RequestGlobalData("Test2", "maxScore", d => heard.Add(d.userId + " " + d.value), null);
+				// The client caches each user of a reply as it comes.
+				NetworkManager.instance.SetGlobalData("Test1", "maxScore", "9000");
+				NetworkManager.instance.SetGlobalData("Test2", "maxScore", "100");
+				Assert.Equal(new[] { "Test1 9000", "Test2 100" }, heard);
+				Assert.Equal("9000", NetworkManager.instance.GetGlobalData("Test1", "maxScore", false).value);
 			}
 		}
 

@@ -13,8 +13,8 @@ namespace NorneFen.Network
 	public class NetworkManager : ManagerBase<NetworkManager>
 	{
 		/// <summary>
-		/// Base for every cached entry: callbacks wait here and fire once, on success or on error,
-		/// and then both lists are cleared.
+		/// Base for every cached entry: callbacks wait here and fire once, on success or on error;
+		/// both lists are cleared before they fire.
 		/// </summary>
 		public class ResponseData<T> : INetworkResponse where T : class 
 		{
@@ -34,36 +34,36 @@ namespace NorneFen.Network
 			// データを受信したことを通知
 			public void InvokeDelegates()
 			{
-				for (int i = 0; i < delegates.Count; ++i) {
-					if (delegates[i] == null) {
+				// Clearing makes every callback one-shot; a caller that wants the next update must
+				// register again, which it may do from its callback, as the lists are cleared first.
+				List<Action<T>> invoking = new List<Action<T>>(delegates);
+				ClearDelegates();
+				for (int i = 0; i < invoking.Count; ++i) {
+					if (invoking[i] == null) {
 						// Removes null entries and steps the index back one so the next callback
 						// is not skipped.
-						delegates.RemoveAt(i--);
+						invoking.RemoveAt(i--);
 						continue;
 					}
 					
-					delegates[i](this as T);
+					invoking[i](this as T);
 				}
-				
-				// Clearing makes every callback one-shot; a caller that wants the next update must
-				// register again.
-				ClearDelegates();
 			}
 
 			public void InvokeErrorDelegates(ErrorCode errorCode, string error)
 			{
-				for (int i = 0; i < errorDelegates.Count; ++i) {
-					if (errorDelegates[i] == null) {
-						errorDelegates.RemoveAt(i--);
+				// Success callbacks are dropped here as well, so a failed request never fires its
+				// success handler later.
+				List<Action<ErrorCode, string, T>> invoking = new List<Action<ErrorCode, string, T>>(errorDelegates);
+				ClearDelegates();
+				for (int i = 0; i < invoking.Count; ++i) {
+					if (invoking[i] == null) {
+						invoking.RemoveAt(i--);
 						continue;
 					}
 					
-					errorDelegates[i](errorCode, error, this as T);
+					invoking[i](errorCode, error, this as T);
 				}
-				
-				// Success callbacks are dropped here as well, so a failed request never fires its
-				// success handler later.
-				ClearDelegates();
 			}
 		};
 		
@@ -185,9 +185,10 @@ namespace NorneFen.Network
 					api.EnterStatus (ClientStatus.None);
 				}
 
+				mSelectedApi = -1;
 				for (int i = 0; i < apis.Length; ++i) {
 					// Only the matching backend stays active; if no client type matches, every
-					// backend is switched off and mSelectedApi keeps its old index.
+					// backend is switched off and none is selected.
 					if (apis[i].clientType == value) {
 						mSelectedApi = i;
 						apis[i].gameObject.SetActive (true);
@@ -292,16 +293,15 @@ namespace NorneFen.Network
 		public NetworkData GetGlobalData(string userId, string key, bool add)
 		{
 			NetworkData data;
-			// Looked up by key alone, so two users sharing a key share one entry and the first
-			// user id stays.
-			if (!mGlobalData.TryGetValue (key, out data)) {
+			// Looked up by user and key, so each user's value of a key has its own entry.
+			if (!mGlobalData.TryGetValue (userId + "," + key, out data)) {
 				if (!add) {
 					return null;
 				}
 				data = new NetworkData();
 				data.key = key;
 				data.userId = userId;
-				mGlobalData.Add(key, data);
+				mGlobalData.Add(userId + "," + key, data);
 			}
 			
 			return data;
@@ -818,10 +818,9 @@ namespace NorneFen.Network
 
 			if (api) {
 				api.RequestMailCount (mMailCountDelegates);
-			} else if (failureCB != null) {
-				// With no backend the failure is reported at once, but the callbacks stay queued
-				// for a later reply.
-				failureCB (ErrorCode.CONNECTION, "not connected", mMailCountDelegates);
+			} else {
+				// With no backend the failure is reported at once, and the callbacks are cleared.
+				mMailCountDelegates.InvokeErrorDelegates (ErrorCode.CONNECTION, "not connected");
 			}
 		}
 	
@@ -839,8 +838,8 @@ namespace NorneFen.Network
 
 			if (api) {
 				api.RequestMailDatas (mMailDelegates);
-			} else if (failureCB != null) {
-				failureCB (ErrorCode.CONNECTION, "not connected", mMailDelegates);
+			} else {
+				mMailDelegates.InvokeErrorDelegates (ErrorCode.CONNECTION, "not connected");
 			}
 		}
 
