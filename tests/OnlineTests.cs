@@ -130,6 +130,31 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AfterAFailedOnlineLoginPlayingOfflineLogsTheOfflinePlayerInAgain()
+		{
+			Server server = new Server(0);
+			server.Dispose();
+			using (var run = new Run(new Options { data = Run.NewData(), client = "NorneFen_NVP", server = server.url })) {
+				run.Do("wait 8");
+				Assert.Equal(LoginStatus.Failed, LoginManager.instance.status);
+				run.Do("click Close", "click StandAlone", "wait 8");
+				Assert.Equal(LoginStatus.Done, LoginManager.instance.status);
+				Assert.Equal("MainMenu", Application.loadedLevelName);
+			}
+		}
+
+		[Fact]
+		public void TheProfileCanBeAskedForBeforeThePlayerIsKnown()
+		{
+			using (var run = new Run(null, 1, "Test")) {
+				run.Do("wait 1");
+				Assert.Equal(LoginStatus.Failed, LoginManager.instance.status);
+				SNSManager.instance.InvokeUserInfo();
+				Assert.Equal(string.Empty, SNSManager.instance.selfFriend.id);
+			}
+		}
+
+		[Fact]
 		public void ASecondRunInANewFolderGetsTheCloudSavedValuesBack()
 		{
 			using (Server server = new Server(0)) {

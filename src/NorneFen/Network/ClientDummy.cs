@@ -63,8 +63,10 @@ namespace NorneFen.Network
 		public override int RequestFriendsData(string friendIds, string key)
 		{
 			// The id passed on is the same one returned below, e.g. counter 4 reports and returns
-			// 5.
-			OnLoadedInfo(mPacketId + 1, ErrorCode.OK, string.Empty);
+			// 5. Only the load at login reports the info as loaded.
+			if (status == ClientStatus.LoadingInfo) {
+				OnLoadedInfo(mPacketId + 1, ErrorCode.OK, string.Empty);
+			}
 
 			return ++mPacketId;
 		}

@@ -152,9 +152,8 @@ namespace NorneFen.SNS
         }
 
         public virtual string GetId(IDictionary dict) {
-            // A missing key gives an empty id. A null dict is not checked here, unlike
-            // GetPictureURL.
-            if(!dict.Contains(idKey)) {
+            // A missing key or a null dict gives an empty id, as in GetPictureURL.
+            if(dict == null || !dict.Contains(idKey)) {
                 return string.Empty;
             }
 

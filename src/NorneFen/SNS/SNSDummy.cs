@@ -41,11 +41,10 @@ namespace NorneFen.SNS
                 PlayerPrefs.SetString(dummyUserKey, dummyUserId);
             }
 
-            // Add throws if the keys already exist, so a second login on the same instance fails
-            // unless dummyUser is cleared first.
-            dummyUser.Add(idKey, dummyUserId);
-            dummyUser.Add(nameKey, dummyUserName);
-            dummyUser.Add(pictureUrlKey, string.Empty);
+            // The keys are set rather than added, so a second login on the same instance works.
+            dummyUser[idKey] = dummyUserId;
+            dummyUser[nameKey] = dummyUserName;
+            dummyUser[pictureUrlKey] = string.Empty;
 
             userInfo = dummyUser;
 

@@ -119,6 +119,7 @@ namespace NorneFen.SNS
 
                     if(mSelfFriend == null) {
                         Debug.LogException(new Exception("SNSManager.selfFriend error : NewUser() failed !!!"));
+                        return null;
                     }
 
                     mSelfFriend.selfUser = true;
