@@ -233,6 +233,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AMailWhoseItemCannotBeGrantedStaysToBeReceived()
+		{
+			using (Server server = new Server(0)) {
+				Post(server, "{\"Type\":75,\"PacketId\":1,\"UserId\":\"Test1\",\"Name\":\"gift\",\"Status\":1,\"ReceiverId\":\"TestSelf\",\"ContentType\":\"Item\",\"MailValue\":\"NoSuchItem\"}");
+				using (var run = new Run(Online(server))) {
+					Assert.Contains("mail from Test1", run.Do("wait 8", "click Mailbox", "show"));
+					Assert.Contains("mail from Test1", run.Do("click Receive", "show"));
+					var mail = (Dictionary<string, object>)Assert.Single((List<object>)Post(server, "{\"Type\":71,\"PacketId\":1,\"UserId\":\"TestSelf\"}")["Datas"]);
+					Assert.Equal(2L, mail["Status"]);
+				}
+			}
+		}
+
+		[Fact]
 		public void AMailCountCallbackCanAskAgainFromItsCallAndTheOthersStillHear()
 		{
 			using (var run = new Run()) {

@@ -301,6 +301,11 @@ public class MailManager : NorneFen.ManagerBase<MailManager> {
 
             if(!clientMailData.content.ReceiveContent()) {
                 UnityEngine.Debug.LogError("MailManager.OnResponseReceivedContent() error : mail '" + clientMailData + "' is not received !!!");
+                // The mail is kept and set back to Received, here and on the server, so it can be
+                // collected again.
+                clientMailData.status = MailStatus.Received;
+                mailDatas.Add(guid, clientMailData);
+                NetworkManager.instance.UploadMailData(guid, (int)MailStatus.Received);
             }
         }
   }
