@@ -1,8 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using GameServer;
 using MiniJSON;
 using NorneFen;
@@ -43,6 +48,52 @@ namespace Tests
 			Post(server, "{\"Type\":21,\"PacketId\":1,\"UserId\":\"Test1\",\"Datas\":{\"maxScore\":{\"Value\":\"{\\\"Time\\\":1,\\\"Access\\\":20,\\\"Encypt\\\":0,\\\"Data\\\":\\\"" + score + "\\\"}\",\"Access\":20}}}");
 		}
 
+		/// <summary>
+		/// A server in place of the game server: it keeps each body posted to it and answers every
+		/// request with a fixed status and body.
+		/// </summary>
+		sealed class Recorder : IDisposable
+		{
+			readonly HttpListener mListener = new HttpListener();
+			public readonly List<string> bodies = new List<string>();
+			public readonly string url;
+			public int status = 200;
+			public string reply = "[]";
+
+			public Recorder()
+			{
+				TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+				free.Start();
+				url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
+				free.Stop();
+				mListener.Prefixes.Add(url);
+				mListener.Start();
+				Task.Run(() => {
+					while (true) {
+						HttpListenerContext context;
+						try {
+							context = mListener.GetContext();
+						} catch (Exception) {
+							return;
+						}
+						string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+						if (context.Request.HttpMethod == "POST")
+							lock (bodies)
+								bodies.Add(body);
+						byte[] bytes = Encoding.UTF8.GetBytes(reply);
+						context.Response.StatusCode = status;
+						context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+						context.Response.Close();
+					}
+				});
+			}
+
+			public void Dispose()
+			{
+				mListener.Close();
+			}
+		}
+
 		/// <summary>The name of the ranking row of a user.</summary>
 		static string Row(string id)
 		{
@@ -69,6 +120,41 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AServerAnsweringWithAPageInsteadOfThePacketListFailsTheLogin()
+		{
+			using (Recorder page = new Recorder { reply = "<html><body>Service unavailable</body></html>" })
+			using (var run = new Run(new Options { seed = 2, data = Run.NewData(), client = "NorneFen_NVP", sns = "Test", server = page.url })) {
+				run.Do("wait 8");
+				Assert.Equal(LoginStatus.Failed, LoginManager.instance.status);
+			}
+		}
+
+		[Fact]
+		public void AfterAFailedOnlineLoginPlayingOfflineLogsTheOfflinePlayerInAgain()
+		{
+			Server server = new Server(0);
+			server.Dispose();
+			using (var run = new Run(new Options { data = Run.NewData(), client = "NorneFen_NVP", server = server.url })) {
+				run.Do("wait 8");
+				Assert.Equal(LoginStatus.Failed, LoginManager.instance.status);
+				run.Do("click Close", "click StandAlone", "wait 8");
+				Assert.Equal(LoginStatus.Done, LoginManager.instance.status);
+				Assert.Equal("MainMenu", Application.loadedLevelName);
+			}
+		}
+
+		[Fact]
+		public void TheProfileCanBeAskedForBeforeThePlayerIsKnown()
+		{
+			using (var run = new Run(null, 1, "Test")) {
+				run.Do("wait 1");
+				Assert.Equal(LoginStatus.Failed, LoginManager.instance.status);
+				SNSManager.instance.InvokeUserInfo();
+				Assert.Equal(string.Empty, SNSManager.instance.selfFriend.id);
+			}
+		}
+
+		[Fact]
 		public void ASecondRunInANewFolderGetsTheCloudSavedValuesBack()
 		{
 			using (Server server = new Server(0)) {
@@ -79,6 +165,36 @@ namespace Tests
 					Assert.Equal(1, ManagerBase<PSADataManager>.instance.gameData.stats.playedGames);
 					Assert.Contains("playedGames\\\":1", PlayerPrefs.GetString("PopStarArcade/PSAStats"));
 				}
+			}
+		}
+
+		[Fact]
+		public void ASaveResentAfterAFailedSendCarriesOnePacket()
+		{
+			using (Server server = new Server(0))
+			using (Recorder down = new Recorder { status = 503 })
+			using (var run = new Run(Online(server))) {
+				run.Do("wait 8");
+				((ClientNVP)NetworkManager.instance.api).serverURL = down.url;
+				run.Do("click Play", "wait 12");
+				Assert.True(down.bodies.Count >= 2);
+				Assert.All(down.bodies, body => Assert.Single(Regex.Matches(body, "(^|&)Packet=")));
+			}
+		}
+
+		[Fact]
+		public void AFileUploadCarriesItsPacketAndAFailedOneIsReported()
+		{
+			using (Server server = new Server(0))
+			using (Recorder down = new Recorder { status = 503 })
+			using (var run = new Run(Online(server))) {
+				run.Do("wait 8");
+				((ClientNVP)NetworkManager.instance.api).serverURL = down.url;
+				var results = new List<bool>();
+				NetworkManager.instance.UploadFile(new byte[] { 1, 2, 3 }, "picture.png", null, "image/png", null, (ok, url, error) => results.Add(ok));
+				run.Do("wait 1");
+				Assert.Contains("\"Type\":41", Assert.Single(down.bodies));
+				Assert.Equal(new[] { false }, results);
 			}
 		}
 
@@ -117,6 +233,39 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AMailWhoseItemCannotBeGrantedStaysToBeReceived()
+		{
+			using (Server server = new Server(0)) {
+				Post(server, "{\"Type\":75,\"PacketId\":1,\"UserId\":\"Test1\",\"Name\":\"gift\",\"Status\":1,\"ReceiverId\":\"TestSelf\",\"ContentType\":\"Item\",\"MailValue\":\"NoSuchItem\"}");
+				using (var run = new Run(Online(server))) {
+					Assert.Contains("mail from Test1", run.Do("wait 8", "click Mailbox", "show"));
+					Assert.Contains("mail from Test1", run.Do("click Receive", "show"));
+					var mail = (Dictionary<string, object>)Assert.Single((List<object>)Post(server, "{\"Type\":71,\"PacketId\":1,\"UserId\":\"TestSelf\"}")["Datas"]);
+					Assert.Equal(2L, mail["Status"]);
+				}
+			}
+		}
+
+		[Fact]
+		public void AMailCountCallbackCanAskAgainFromItsCallAndTheOthersStillHear()
+		{
+			using (var run = new Run()) {
+				run.Do("wait 8");
+				int first = 0, second = 0;
+				Action<NetworkManager.MailCountDelegate> again = null;
+				again = d => {
+					if (++first == 1)
+						NetworkManager.instance.RequestMailCount(again, null);
+				};
+				NetworkManager.instance.RequestMailCount(again, null);
+				NetworkManager.instance.RequestMailCount(d => second++, null);
+				run.Do("wait 1");
+				Assert.Equal(2, first);
+				Assert.Equal(1, second);
+			}
+		}
+
+		[Fact]
 		public void TheRankingListsAppFriendsByScoreAndMovesThePlayersRowToItsNewRank()
 		{
 			using (Server server = new Server(0)) {
@@ -133,6 +282,22 @@ namespace Tests
 					Assert.NotNull(Play.Game.Find("Friend(0,0)/Me"));
 					Assert.Equal(rank, ManagerBase<PSADataManager>.instance.gameData.scoreRank);
 				}
+			}
+		}
+
+		[Fact]
+		public void TwoUsersValuesOfOneKeyAreKeptApart()
+		{
+			using (var run = new Run()) {
+				run.Do("wait 8");
+				var heard = new List<string>();
+				NetworkManager.instance.RequestGlobalData("Test1", "maxScore", d => heard.Add(d.userId + " " + d.value), null);
+				NetworkManager.instance.RequestGlobalData("Test2", "maxScore", d => heard.Add(d.userId + " " + d.value), null);
+				// The client caches each user of a reply as it comes.
+				NetworkManager.instance.SetGlobalData("Test1", "maxScore", "9000");
+				NetworkManager.instance.SetGlobalData("Test2", "maxScore", "100");
+				Assert.Equal(new[] { "Test1 9000", "Test2 100" }, heard);
+				Assert.Equal("9000", NetworkManager.instance.GetGlobalData("Test1", "maxScore", false).value);
 			}
 		}
 
