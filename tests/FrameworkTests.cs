@@ -144,6 +144,51 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ARunningTimerRestartedInTheFutureWaitsInactive()
+		{
+			using (var run = new Run()) {
+				Clock.Init(new DateTime(2026, 12, 14, 8, 0, 0, DateTimeKind.Utc));
+				TimerData timer = new TimerData();
+				timer.useUtc = true;
+				TimerManager.instance.RegisterTimer(timer);
+				timer.Start(TimeSpan.FromSeconds(3), 0d, 90d);
+				run.Do("wait 1");
+				timer.Start(Clock.UtcNow.AddSeconds(10), TimeSpan.FromSeconds(3), 0d, 90d);
+
+				run.Do("wait 2");
+				Assert.False(timer.isActive);
+				Assert.Equal(0d, timer.value);
+			}
+		}
+
+		[Fact]
+		public void ATimerThatHandsOverToTheNextWhenDoneLeavesTheOthersRunning()
+		{
+			using (var run = new Run()) {
+				Clock.Init(new DateTime(2026, 12, 14, 8, 0, 0, DateTimeKind.Utc));
+				TimerData first = new TimerData(), next = new TimerData(), other = new TimerData();
+				first.useUtc = next.useUtc = other.useUtc = true;
+				first.onNotify.Add(t => {
+					if (t.isActive)
+						return;
+					TimerManager.instance.UnregisterTimer(t);
+					TimerManager.instance.RegisterTimer(next);
+					next.Start(TimeSpan.FromSeconds(1), 0d, 1d);
+				});
+				TimerManager.instance.RegisterTimer(first);
+				TimerManager.instance.RegisterTimer(other);
+				first.Start(TimeSpan.FromSeconds(1), 0d, 1d);
+				other.Start(TimeSpan.FromSeconds(3), 0d, 3d);
+
+				run.Do("wait 1.5");
+				Assert.DoesNotContain(EngineHost.errors, e => e.Contains("InvalidOperationException"));
+				run.Do("wait 2");
+				Assert.Equal(1d, next.value);
+				Assert.Equal(3d, other.value);
+			}
+		}
+
+		[Fact]
 		public void QualityLevelTurnsParticleSystemsOnAndOff()
 		{
 			using (var run = new Run()) {

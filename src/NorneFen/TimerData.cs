@@ -217,7 +217,8 @@ namespace NorneFen
 		}
 
 		/// <summary>
-		/// Setup(true) runs UpdateTime, which acts only if the timer was already active.
+		/// Setup(true) runs UpdateTime, which acts only if the timer was already active and the new
+		/// span has begun.
 		/// </summary>
 		public void Start(DateTime startTime, System.TimeSpan duration)
 		{
@@ -225,6 +226,8 @@ namespace NorneFen
 
 			mStartTime = startTime;
 			mEndTime = mStartTime.Add(duration);
+			if (now < mStartTime || mEndTime <= mStartTime)
+				isActive = false;
 			Setup(true);
 
 			// A start in the future or a zero or negative duration notifies once but leaves the

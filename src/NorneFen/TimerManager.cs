@@ -64,9 +64,9 @@ namespace NorneFen
 
 		protected virtual void Update()
 		{
-			// Timers are updated every frame; unregistering a timer inside its own notify callback
-			// changes the set during this loop.
-			foreach (var timer in mTimers)
+			// Timers are updated every frame, from a copy, so a notify callback may register or
+			// unregister timers.
+			foreach (var timer in new List<TimerData>(mTimers))
 				if (timer != null)		timer.UpdateTime();
 		}
 
