@@ -212,7 +212,16 @@ namespace Tests
 		{
 			[DataSerializable] public int level = 1;
 			[DataSerializable("Hard")] public float speed = 1f;
+			[DataSerializable] public List<string> names = new List<string>();
 			public int notSaved;
+		}
+
+		static DataSerializer Serializer(Tuning tuning)
+		{
+			DataSerializer serializer = tuning.gameObject.AddComponent<DataSerializer>();
+			serializer.componentsToSerialize.Add(tuning);
+			serializer.SetupDefaultConfigurations();
+			return serializer;
 		}
 
 		[Fact]
@@ -242,6 +251,47 @@ namespace Tests
 
 				Assert.False(serializer.SerializeFromFile("NoSuchSettings", string.Empty));
 				Assert.Contains(EngineHost.errors, e => e.Contains("'NoSuchSettings' not exist"));
+			}
+		}
+
+		[Fact]
+		public void SerializerLoadsSavedSettingsAtStartWhileTheyHoldTheirDefaults()
+		{
+			var run = new Run();
+			Tuning tuning = new GameObject("Tuning").AddComponent<Tuning>();
+			DataSerializer serializer = Serializer(tuning);
+			tuning.level = 3;
+			tuning.speed = 2.5f;
+			serializer.SerializeToStorage(string.Empty);
+			using (run = run.Restart()) {
+				tuning = new GameObject("Tuning").AddComponent<Tuning>();
+				serializer = Serializer(tuning);
+				serializer.SerializeFromStorage(string.Empty);
+				Assert.Equal(3, tuning.level);
+				Assert.Equal(2.5f, tuning.speed);
+			}
+		}
+
+		[Fact]
+		public void SerializerGivesASettingWithNothingSavedItsDefault()
+		{
+			using (var run = new Run()) {
+				Tuning tuning = new GameObject("Tuning").AddComponent<Tuning>();
+				DataSerializer serializer = Serializer(tuning);
+				tuning.speed = 2.5f;
+				serializer.SerializeFromStorage(string.Empty);
+				Assert.Equal(1f, tuning.speed);
+			}
+		}
+
+		[Fact]
+		public void SerializerGrowsAStringListToAnIndexedKey()
+		{
+			using (var run = new Run()) {
+				Tuning tuning = new GameObject("Tuning").AddComponent<Tuning>();
+				DataSerializer serializer = Serializer(tuning);
+				Assert.True(serializer.SerializeFromString("{\"Tuning.names.1\":\"Bonus\"}", string.Empty));
+				Assert.Equal(new[] { "", "Bonus" }, tuning.names);
 			}
 		}
 	}

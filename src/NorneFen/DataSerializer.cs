@@ -338,11 +338,11 @@ namespace NorneFen
 					return false;
 				}
 				
-				// Grows the list with new instances until the index exists, so keys may arrive in
-				// any order. Arrays have a fixed size and cannot grow.
+				// Grows the list with new instances (empty strings for strings) until the index
+				// exists, so keys may arrive in any order. Arrays have a fixed size and cannot grow.
 				while (list.Count <= index)
 				{
-					list.Add (System.Activator.CreateInstance(valueType));
+					list.Add (valueType == typeof(string) ? string.Empty : System.Activator.CreateInstance(valueType));
 				}
 				
 				// Value-type and string elements are assigned directly; class elements recurse
@@ -653,14 +653,19 @@ namespace NorneFen
 		}
 
 		/// <summary>
-		/// Serializing first builds the list of keys to fetch; each is then replaced by the stored
-		/// value, or null when none is valid.
+		/// Serializing, with the recorded defaults added, first builds the list of keys to fetch;
+		/// each is then replaced by the stored value, and one with none valid is dropped, so a
+		/// recorded default applies or the member keeps its value.
 		/// </summary>
 		public void SerializeFromStorage(string tag)
 		{
 			Dictionary<string,string> dict = new Dictionary<string, string>();
 			SerializeToDict (dict, tag);
+			ApplyDefaultToDict (dict, tag);
 			DataStorageManager.instance.LoadDict (dict);
+			foreach (var key in new List<string> (dict.Keys))
+				if (dict[key] == null)
+					dict.Remove (key);
 			SerializeFromDict (dict, tag);
 		}
 

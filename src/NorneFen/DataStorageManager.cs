@@ -211,12 +211,12 @@ namespace NorneFen
 		}
 
 		/// <summary>
-		/// Assigning to existing keys while enumerating may throw on Mono's Dictionary.
+		/// Walks a copy of the keys, as assigning while enumerating throws on Mono's Dictionary.
 		/// </summary>
 		public void LoadDict(IDictionary<string, string> dict)
 		{
-			foreach (var de in dict)
-				dict[de.Key] = LoadString (de.Key).parsed;
+			foreach (var key in new List<string> (dict.Keys))
+				dict[key] = LoadString (key).parsed;
 		}
 
 		#endregion // local load/save
