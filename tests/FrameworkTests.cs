@@ -6,6 +6,7 @@ using System.IO;
 using MiniJSON;
 using NorneFen;
 using NorneFen.Logic;
+using NorneFen.Network;
 using PopStarArcade;
 using UnityEngine;
 using Xunit;
@@ -49,6 +50,30 @@ namespace Tests
 				PlayerPrefs.SetString("PopStarArcade/broken", "not json");
 				Assert.False(DataStorageManager.instance.LoadString("broken").valid);
 				Assert.Contains(EngineHost.errors, e => e.Contains("can't parse key 'broken'"));
+			}
+		}
+
+		[Fact]
+		public void ARequestAsksTheNetworkStorageBesideTheLocalOne()
+		{
+			using (var run = new Run()) {
+				DataStorageManager.instance.SaveString("best", "1234");
+				var answers = new List<string>();
+				DataStorageManager.instance.RequestString("best", (key, value) => answers.Add(value.parsed), key => answers.Add("timeout"));
+				NetworkManager.instance.OnLoadedInfo();
+				Assert.Equal(new[] { "1234" }, answers);
+			}
+		}
+
+		[Fact]
+		public void ARequestTheStorageAnswersWithNoValueDoesNotTimeOut()
+		{
+			using (var run = new Run()) {
+				var timeouts = new List<string>();
+				DataStorageManager.instance.RequestString("unsaved", null, key => timeouts.Add(key));
+				NetworkManager.instance.OnLoadedInfo();
+				run.Do("wait 11");
+				Assert.Empty(timeouts);
 			}
 		}
 

@@ -231,10 +231,10 @@ namespace NorneFen
 			request.responseCallback = responseCallback;
 			request.timeoutCallback = timeoutCallback;
 			mRequests.Add (request);
-			// The foreach casts every storage to DataStorageNetwork, so a non-network storage in
-			// the array throws an invalid cast.
-			foreach (DataStorageNetwork s in dataStorages)
+			// Only network storages are asked; a local one in the array is skipped.
+			foreach (var storage in dataStorages)
 			{
+				DataStorageNetwork s = storage as DataStorageNetwork;
 				if (s == null)
 					continue;
 				request.storageCount++;
@@ -259,10 +259,13 @@ namespace NorneFen
 						break;
 					}
 
-					// An identical value returns early without decrementing storageCount, so the
-					// request then ends only by timeout.
+					// An identical value changes nothing but still counts as this storage's answer.
 					if (request.storageValue.parsed == storageValue.parsed)
+					{
+						if (--request.storageCount == 0)
+							mRequests.RemoveAt(i);
 						break;
+					}
 
 					string oldValue = request.storageValue.parsed;
 					request.storageValue = request.entry.ApplyPolicy(request.storageValue, storageValue);
