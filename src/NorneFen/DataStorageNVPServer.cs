@@ -22,7 +22,8 @@ namespace NorneFen
 
 		protected virtual void OnDisable()
 		{
-			NetworkManager.instance.onLoadedInfoPre.Remove (OnLoadedInfo);
+			if (NetworkManager.instance)
+				NetworkManager.instance.onLoadedInfoPre.Remove (OnLoadedInfo);
 		}
 
 		#endregion // unity event functions

@@ -189,14 +189,14 @@ public class Timer
 
         public static List<Timer> GetTimers() {
             lock(mLocker) {
-                // Returns the live list itself, so callers read it outside the lock.
-                return mTimers;
+                // Returns a copy, so callers may read it outside the lock.
+                return new List<Timer>(mTimers);
             }
         }
 
         public static List<Item> GetItems() {
             lock(mLocker) {
-                return mItems;
+                return new List<Item>(mItems);
             }
         }
     }
