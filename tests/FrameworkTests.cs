@@ -6,6 +6,7 @@ using System.IO;
 using MiniJSON;
 using NorneFen;
 using NorneFen.Logic;
+using NorneFen.Network;
 using PopStarArcade;
 using UnityEngine;
 using Xunit;
@@ -49,6 +50,30 @@ namespace Tests
 				PlayerPrefs.SetString("PopStarArcade/broken", "not json");
 				Assert.False(DataStorageManager.instance.LoadString("broken").valid);
 				Assert.Contains(EngineHost.errors, e => e.Contains("can't parse key 'broken'"));
+			}
+		}
+
+		[Fact]
+		public void ARequestAsksTheNetworkStorageBesideTheLocalOne()
+		{
+			using (var run = new Run()) {
+				DataStorageManager.instance.SaveString("best", "1234");
+				var answers = new List<string>();
+				DataStorageManager.instance.RequestString("best", (key, value) => answers.Add(value.parsed), key => answers.Add("timeout"));
+				NetworkManager.instance.OnLoadedInfo();
+				Assert.Equal(new[] { "1234" }, answers);
+			}
+		}
+
+		[Fact]
+		public void ARequestTheStorageAnswersWithNoValueDoesNotTimeOut()
+		{
+			using (var run = new Run()) {
+				var timeouts = new List<string>();
+				DataStorageManager.instance.RequestString("unsaved", null, key => timeouts.Add(key));
+				NetworkManager.instance.OnLoadedInfo();
+				run.Do("wait 11");
+				Assert.Empty(timeouts);
 			}
 		}
 
@@ -144,6 +169,51 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ARunningTimerRestartedInTheFutureWaitsInactive()
+		{
+			using (var run = new Run()) {
+				Clock.Init(new DateTime(2026, 12, 14, 8, 0, 0, DateTimeKind.Utc));
+				TimerData timer = new TimerData();
+				timer.useUtc = true;
+				TimerManager.instance.RegisterTimer(timer);
+				timer.Start(TimeSpan.FromSeconds(3), 0d, 90d);
+				run.Do("wait 1");
+				timer.Start(Clock.UtcNow.AddSeconds(10), TimeSpan.FromSeconds(3), 0d, 90d);
+
+				run.Do("wait 2");
+				Assert.False(timer.isActive);
+				Assert.Equal(0d, timer.value);
+			}
+		}
+
+		[Fact]
+		public void ATimerThatHandsOverToTheNextWhenDoneLeavesTheOthersRunning()
+		{
+			using (var run = new Run()) {
+				Clock.Init(new DateTime(2026, 12, 14, 8, 0, 0, DateTimeKind.Utc));
+				TimerData first = new TimerData(), next = new TimerData(), other = new TimerData();
+				first.useUtc = next.useUtc = other.useUtc = true;
+				first.onNotify.Add(t => {
+					if (t.isActive)
+						return;
+					TimerManager.instance.UnregisterTimer(t);
+					TimerManager.instance.RegisterTimer(next);
+					next.Start(TimeSpan.FromSeconds(1), 0d, 1d);
+				});
+				TimerManager.instance.RegisterTimer(first);
+				TimerManager.instance.RegisterTimer(other);
+				first.Start(TimeSpan.FromSeconds(1), 0d, 1d);
+				other.Start(TimeSpan.FromSeconds(3), 0d, 3d);
+
+				run.Do("wait 1.5");
+				Assert.DoesNotContain(EngineHost.errors, e => e.Contains("InvalidOperationException"));
+				run.Do("wait 2");
+				Assert.Equal(1d, next.value);
+				Assert.Equal(3d, other.value);
+			}
+		}
+
+		[Fact]
 		public void QualityLevelTurnsParticleSystemsOnAndOff()
 		{
 			using (var run = new Run()) {
@@ -167,7 +237,16 @@ namespace Tests
 		{
 			[DataSerializable] public int level = 1;
 			[DataSerializable("Hard")] public float speed = 1f;
+			[DataSerializable] public List<string> names = new List<string>();
 			public int notSaved;
+		}
+
+		static DataSerializer Serializer(Tuning tuning)
+		{
+			DataSerializer serializer = tuning.gameObject.AddComponent<DataSerializer>();
+			serializer.componentsToSerialize.Add(tuning);
+			serializer.SetupDefaultConfigurations();
+			return serializer;
 		}
 
 		[Fact]
@@ -197,6 +276,47 @@ namespace Tests
 
 				Assert.False(serializer.SerializeFromFile("NoSuchSettings", string.Empty));
 				Assert.Contains(EngineHost.errors, e => e.Contains("'NoSuchSettings' not exist"));
+			}
+		}
+
+		[Fact]
+		public void SerializerLoadsSavedSettingsAtStartWhileTheyHoldTheirDefaults()
+		{
+			var run = new Run();
+			Tuning tuning = new GameObject("Tuning").AddComponent<Tuning>();
+			DataSerializer serializer = Serializer(tuning);
+			tuning.level = 3;
+			tuning.speed = 2.5f;
+			serializer.SerializeToStorage(string.Empty);
+			using (run = run.Restart()) {
+				tuning = new GameObject("Tuning").AddComponent<Tuning>();
+				serializer = Serializer(tuning);
+				serializer.SerializeFromStorage(string.Empty);
+				Assert.Equal(3, tuning.level);
+				Assert.Equal(2.5f, tuning.speed);
+			}
+		}
+
+		[Fact]
+		public void SerializerGivesASettingWithNothingSavedItsDefault()
+		{
+			using (var run = new Run()) {
+				Tuning tuning = new GameObject("Tuning").AddComponent<Tuning>();
+				DataSerializer serializer = Serializer(tuning);
+				tuning.speed = 2.5f;
+				serializer.SerializeFromStorage(string.Empty);
+				Assert.Equal(1f, tuning.speed);
+			}
+		}
+
+		[Fact]
+		public void SerializerGrowsAStringListToAnIndexedKey()
+		{
+			using (var run = new Run()) {
+				Tuning tuning = new GameObject("Tuning").AddComponent<Tuning>();
+				DataSerializer serializer = Serializer(tuning);
+				Assert.True(serializer.SerializeFromString("{\"Tuning.names.1\":\"Bonus\"}", string.Empty));
+				Assert.Equal(new[] { "", "Bonus" }, tuning.names);
 			}
 		}
 	}
