@@ -1,7 +1,9 @@
 using System;
 using System.Linq;
 using NorneFen;
+using Play;
 using PopStarArcade;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -79,6 +81,31 @@ namespace Tests
 				show = run.Do("click Item(0,3)", "tap 5 0", "click Confirm", "click " + (before == 'Y' ? "Red" : "Yellow"), "show");
 				Assert.Equal(before == 'Y' ? 'R' : 'Y', Cell(show, 5, 0));
 				Assert.Contains("button Item(0,3) \"Paint\"\n  label Count: 1", show);
+			}
+		}
+
+		[Fact]
+		public void AnItemBarWithoutItsShowTweenUsesAndCancelsItems()
+		{
+			using (var run = new Run()) {
+				Board.StartGame(run);
+				// A bar as the play scene's, without the tween that shows and hides it.
+				GameObject go = Run.Off("Spare Items");
+				go.transform.parent = Play.Game.Find("Items").transform.parent;
+				UIItemInventory inventory = go.AddComponent<UIItemInventory>();
+				UIInventoryItem slot = Build.Button(Build.Child(go, "Spare Slots"), "Item", null, null).gameObject.AddComponent<UIInventoryItem>();
+				slot.gameObject.SetActive(false);
+				inventory.itemTemplate = slot;
+				Build.Button(go, "Spare Confirm", inventory, "ConfirmUseItem");
+				Build.Button(go, "Spare Cancel", inventory, "CancelUseItem");
+				go.SetActive(true);
+				string board = Board.Of(run.Do("show"));
+
+				run.Do("click Spare Slots/Item(0,1)", "click Spare Cancel");
+				Assert.Null(inventory.pendingUseItem);
+				run.Do("click Spare Slots/Item(0,1)", "click Spare Confirm", "wait 1");
+				Assert.Equal(6, PopStarArcade.ItemManager.instance.GetItem("Shuffle").itemCount);
+				Assert.NotEqual(board, Board.Of(run.Do("show")));
 			}
 		}
 

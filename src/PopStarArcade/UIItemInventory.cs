@@ -109,7 +109,7 @@ namespace PopStarArcade {
 		}
 
 		public void ConfirmUseItem() {
-			if (pendingUseItem == null || mDebutThis.hiding || mDebutThis.showing) return;
+			if (pendingUseItem == null || (mDebutThis && (mDebutThis.hiding || mDebutThis.showing))) return;
 
 			Debug.Log("ConfirmUseItem() : " + pendingUseItem.template.itemName);
 			
@@ -146,7 +146,7 @@ namespace PopStarArcade {
 		}
 		
 		public void CancelUseItem() {
-			if (pendingUseItem == null || mDebutThis.hiding || mDebutThis.showing) return;
+			if (pendingUseItem == null || (mDebutThis && (mDebutThis.hiding || mDebutThis.showing))) return;
 			
 			Debug.Log("CancelUseItem() : " + pendingUseItem.template.itemName);
 			
@@ -225,7 +225,7 @@ namespace PopStarArcade {
 			    PSALogic.instance.isPopping || PSALogic.instance.gameGrid.isBusy ||
 			    pendingUseItem != null
 			    ) return;
-			if (mDebutThis.hiding || mDebutThis.showing) return;
+			if (mDebutThis && (mDebutThis.hiding || mDebutThis.showing)) return;
 			
 			Debug.Log("OnClickItem() : " + item.itemInstance.template.itemName);
 			mClickedItem = item;
