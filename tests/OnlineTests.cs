@@ -132,7 +132,22 @@ namespace Tests
 					Assert.True(rank > 1);
 					Assert.NotNull(Play.Game.Find("Friend(0,0)/Me"));
 					Assert.Equal(rank, ManagerBase<PSADataManager>.instance.gameData.scoreRank);
+					// The player's own row sends no heart and no invitation.
+					Assert.All(Play.Game.Find("Friend(0,0)").GetComponent<RankItem>().buttons, b => Assert.False(b.isEnabled));
 				}
+			}
+		}
+
+		[Fact]
+		public void AHeartCooldownEndingUnlocksTheButtonAndHidesTheTime()
+		{
+			using (Server server = new Server(0))
+			using (var run = new Run(Online(server))) {
+				run.Do("wait 8");
+				// A heart sent to Test1 3 hours 59 minutes 55 seconds ago.
+				SNSManager.instance.GetFriend("Test1").SetMailSentTime("Item", Clock.UtcNow - new TimeSpan(3, 59, 55));
+				Assert.Matches(@": Test1 \d+\n  label Time: 00:00:0\d\n  button Send Heart \(disabled\)\n", run.Do("click Rank", "wait 1", "show"));
+				Assert.Matches(@": Test1 \d+\n  button Send Heart\n", run.Do("wait 8", "show"));
 			}
 		}
 

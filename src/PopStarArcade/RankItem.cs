@@ -56,8 +56,9 @@ namespace PopStarArcade
 
 		protected virtual void Update()
 		{
-			// Once the cooldown has ended, the per-frame check stops.
-			if (leftSeconds <= 0)
+			// Once the cooldown has ended and its timer is hidden, the per-frame check stops; in its
+			// last second leftSeconds is already 0.
+			if (leftSeconds <= 0 && !labelTime.gameObject.activeSelf)
 				return;
 
 			DateTime currentTime = Clock.UtcNow;
@@ -113,10 +114,10 @@ namespace PopStarArcade
 			// The timer shows and the buttons lock while a cooldown is running.
 			bool enabled = leftSeconds > 0;
 
-			labelTime.gameObject.SetActive(enabled);
+			labelTime.gameObject.SetActive(enabled && !friend.selfUser);
 			foreach (var button in buttons)
 			{
-				button.isEnabled = !enabled;
+				button.isEnabled = !enabled && !friend.selfUser;
 			}
 
 			// leftSeconds is reset so that PrintTimeLeft always redraws, and then restores the
