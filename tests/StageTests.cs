@@ -253,5 +253,22 @@ namespace Tests
 				Assert.DoesNotContain("   3    G  Y  R  G  B  B  ?w Y  P  P", shown);
 			}
 		}
+
+		[Fact]
+		public void APlayerWhoGoesOnAtOnceIsStillWalkedThroughTheLetterCell()
+		{
+			using (var run = new Run()) {
+				run.Do("wait 8", "click Play", "wait 8", "click Tutorial", "click Tutorial");
+				var texts = new HashSet<string>();
+				for (int i = 0; i < 40 && PlayerPrefs.GetInt("Tutorial_1") == 0; i++) {
+					texts.Add(Object.FindObjectOfType<PSATutorialLogic>().labelText.text);
+					GameObject touch = Show.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject).FirstOrDefault(g => g.name.StartsWith("Touch("));
+					run.Do(touch ? "tap " + touch.name.Substring(6, 3).Replace(',', ' ') : "click Tutorial");
+				}
+				Assert.Equal(1, PlayerPrefs.GetInt("Tutorial_1"));
+				Assert.Contains(LocalizationManager.instance.Get("Tutorial_1_12"), texts);
+				Assert.Contains(LocalizationManager.instance.Get("Tutorial_1_14"), texts);
+			}
+		}
 	}
 }

@@ -188,6 +188,8 @@ namespace PopStarArcade
 					yield return null;
 				points = getTouchPoint();
 			}
+			while (waitStatus == 1)
+				yield return null;
 			if(points == null ){
 				points = getTouchPoint();
 			}
