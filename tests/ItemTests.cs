@@ -71,7 +71,8 @@ namespace Tests
 				Assert.Equal(board.Count(c => c == '.') + 1, Board.Of(show).Count(c => c == '.'));
 				Assert.Contains("label Score: 0", show);
 
-				// Paint: cancelling the colour keeps the item; a colour recolours the cell.
+				// Paint: it can be used on a star; cancelling the colour keeps the item; a colour recolours the cell.
+				Assert.True(PopStarArcade.ItemManager.instance.GetItem("Paint").IsUsable(Board.Cell(5, 0)));
 				show = run.Do("click Item(0,3)", "tap 5 0", "click Confirm", "show");
 				Assert.Contains("dialog Dialog Select Painter", show);
 				show = run.Do("click Close", "show");

@@ -281,8 +281,9 @@ public class ItemInstance : NorneFen.ItemInstance {
 			if (! gameItem.needCell) return true;
 			switch (gameItem.itemFunction) {
 			case GameItemFunction.Hammer:
-				// The hammer works only on star cells; any other function that needs a cell is not
-				// usable.
+			case GameItemFunction.Paint:
+				// The hammer and the paint work only on star cells; any other function that needs a
+				// cell is not usable.
 				return cellInfo.isStar;
 			}
 		}
