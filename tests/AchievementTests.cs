@@ -98,7 +98,7 @@ namespace Tests
 				Board.SkipTutorial();
 				string none = run.Do("wait 8", "click Statistics", "show");
 				Assert.Contains("label Played Stages: 0", none);
-				Assert.Contains("label All Clears: NaN", none);
+				Assert.Contains("label All Clears: 0.0 %", none);
 
 				run.Do("back", "click Play", "wait 8");
 				Board.Pop(run, true);

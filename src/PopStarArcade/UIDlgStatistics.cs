@@ -74,9 +74,8 @@ namespace PopStarArcade
 			if ((bool)allClears)
 			{
 				// Ratio of all-clears to played stages shown as a percentage with one decimal,
-				// e.g. 3 of 12 gives 25.0 %. With zero played stages the float division yields NaN
-				// rather than throwing.
-				allClears.text = ((float)gameData.stats.allClears / (float)gameData.stats.playedStages).ToString("P1");
+				// e.g. 3 of 12 gives 25.0 %. With zero played stages it shows 0.0 %.
+				allClears.text = ((float)gameData.stats.allClears / (float)Mathf.Max(1, gameData.stats.playedStages)).ToString("P1");
 			}
 			if ((bool)maxAllClears)
 			{
