@@ -112,7 +112,7 @@ namespace PopStarArcade
 				{
 					UIGridItemData item1 = GetItemData(i, 0);
 					UIGridItemData item2 = GetItemData(i + 1, 0);
-					if (item1 == null || item2 == null)
+					if (item1 == null || item2 == null || item1.gridItem == null || item2.gridItem == null)
 						break;
 
 					ReplaceItems(item1, item2, false, 10);
