@@ -140,8 +140,8 @@ public class HeartItem : ItemTemplate {
 
 	public override void OnCountChanged(ItemInstance itemInstance) {
 		base.OnCountChanged(itemInstance);
-		// Regeneration restarts only while below the maximum.
-		if (itemInstance.itemCount < maxCount) CheckPlay();
+		// Regeneration restarts while below the maximum; at it, the countdown clears and stops.
+		if (itemInstance.itemCount <= maxCount) CheckPlay();
 	}
 
 	public void CheckPlay() {

@@ -80,8 +80,8 @@ namespace PopStarArcade
 			
 			Dictionary<string, object> dictionary = new Dictionary<string, object>();
 			dictionary.Add("gameSeq",			gameSeq);
-			dictionary.Add("startTime",			startTime.ToString());
-			dictionary.Add("endTime",			endTime.ToString());
+			dictionary.Add("startTime",			startTime.ToString("o"));
+			dictionary.Add("endTime",			endTime.ToString("o"));
 			dictionary.Add("stages",			stages);
 			dictionary.Add("score",				score);
 			dictionary.Add("maxStageScore",		maxStageScore);

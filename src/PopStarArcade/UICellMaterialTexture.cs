@@ -56,6 +56,14 @@ namespace PopStarArcade
             }
         }
 
+        protected virtual void OnDestroy()
+        {
+            if (mMaterial)
+            {
+                Destroy(mMaterial);
+            }
+        }
+
         /// <summary>
         /// Polls the star type each frame because the cell offers no change notification here.
         /// </summary>
