@@ -140,8 +140,8 @@ public class HeartItem : ItemTemplate {
 
 	public override void OnCountChanged(ItemInstance itemInstance) {
 		base.OnCountChanged(itemInstance);
-		// Regeneration restarts only while below the maximum.
-		if (itemInstance.itemCount < maxCount) CheckPlay();
+		// Regeneration restarts while below the maximum; at it, the countdown clears and stops.
+		if (itemInstance.itemCount <= maxCount) CheckPlay();
 	}
 
 	public void CheckPlay() {
@@ -281,8 +281,9 @@ public class ItemInstance : NorneFen.ItemInstance {
 			if (! gameItem.needCell) return true;
 			switch (gameItem.itemFunction) {
 			case GameItemFunction.Hammer:
-				// The hammer works only on star cells; any other function that needs a cell is not
-				// usable.
+			case GameItemFunction.Paint:
+				// The hammer and the paint work only on star cells; any other function that needs a
+				// cell is not usable.
 				return cellInfo.isStar;
 			}
 		}
