@@ -1,3 +1,5 @@
+using System.Collections;
+using GameServer;
 using NorneFen;
 using NorneFen.FX;
 using NorneFen.UI;
@@ -53,6 +55,47 @@ namespace Tests
 
 				Assert.Equal(string.Empty, run.Do("click Options"));
 				Assert.IsType<UIDlgOption>(Generic.topDialog);
+			}
+		}
+
+		[Fact]
+		public void APictureByUrlLoadsAfterItsDialogClosedMidwayOrItsServerWasDown()
+		{
+			using (var run = new Run())
+			using (Server server = new Server(0)) {
+				PopStarArcade.UIManager ui = PopStarArcade.UIManager.instance;
+				ui.loadingTexture = new Texture2D(8, 8);
+				int loaded = 0;
+
+				// the dialog showing the picture closes in the frame its download starts.
+				UIDialogBase option = ui.OpenDialog(DialogType.Option);
+				UITexture picture = Build.Add<UITexture>(option.gameObject, "Picture");
+				IEnumerator CloseWhileLoading()
+				{
+					yield return null;
+					ui.LoadTexture(server.url + "ann.png", picture, t => loaded++);
+					option.CloseDialog();
+				}
+				ui.StartCoroutine(CloseWhileLoading());
+				run.Do("wait 0.1");
+				Assert.False(option);
+				Assert.Equal(1, loaded);
+
+				// a download that fails shows nothing, and the next request fetches the picture.
+				Server down = new Server(0);
+				string url = down.url + "bob.png";
+				down.Dispose();
+				UITexture face = Build.Add<UITexture>(null, "Face");
+				ui.LoadTexture(url, face, t => loaded++);
+				run.Do("wait 0.1");
+				Assert.Null(face.mainTexture);
+				Assert.Equal(1, loaded);
+				using (new Server(down.port)) {
+					ui.LoadTexture(url, face, null);
+					run.Do("wait 0.1");
+				}
+				Assert.Equal(url, face.mainTexture.name);
+				Assert.Equal(2, loaded);
 			}
 		}
 

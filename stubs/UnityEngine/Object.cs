@@ -67,6 +67,8 @@ namespace UnityEngine
 		public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)) as T[]; }
 	}
 
+	public class MissingReferenceException : Exception { public MissingReferenceException(string message) : base(message) { } }
+
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
 	public class Component : Object
@@ -74,7 +76,8 @@ namespace UnityEngine
 		internal GameObject owner;
 		internal bool awoken, started, enabledCalled;
 
-		public GameObject gameObject { get { return owner; } }
+		/// <summary>As in Unity, reading it from a destroyed component throws.</summary>
+		public GameObject gameObject { get { if (destroyed) throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it."); return owner; } }
 		public Transform transform { get { return owner == null ? null : owner.transform; } }
 		public override string name { get { return owner == null ? base.name : owner.name; } set { owner.name = value; } }
 		public string tag { get { return owner.tag; } set { owner.tag = value; } }

@@ -42,7 +42,7 @@ namespace NorneFen.UI
 
 		/// <summary>
 		/// One entry per URL: every UITexture showing that URL, the spinners shown over them while
-		/// loading, and callbacks run once the download finishes.
+		/// loading, and callbacks run once a download succeeds.
 		/// </summary>
 		public class UrlTexture
 		{
@@ -267,14 +267,18 @@ namespace NorneFen.UI
 		protected IEnumerator ProcessLoadTexture( UrlTexture urlTexture )
 		{
 			urlTexture.loading = true;
+			bool failed;
 			using( WWW www = new WWW( urlTexture.url ) )
 			{
 				yield return www;
 				urlTexture.texture = www.texture;
+				// A failed download is shown nowhere and its entry is not marked loaded, so a later
+				// request for the URL downloads it again.
+				failed = !string.IsNullOrEmpty( www.error );
 
 				foreach( UITexture image in urlTexture.textures )
 				{
-					if( !image )
+					if( !image || failed )
 					{
 						// destroyed on Dialog close
 						continue;
@@ -286,13 +290,16 @@ namespace NorneFen.UI
 				}
 				foreach( UITexture lt in urlTexture.loadingTextures )
 				{
-					Destroy( lt.gameObject );
+					// A spinner is destroyed with its target when a dialog closes during the download.
+					if( lt )
+						Destroy( lt.gameObject );
 				}
 				urlTexture.loadingTextures.Clear();
-				urlTexture.onLoaded.Invoke( urlTexture.texture );
+				if( !failed )
+					urlTexture.onLoaded.Invoke( urlTexture.texture );
 
 			}
-			urlTexture.loaded = true;
+			urlTexture.loaded = !failed;
 			urlTexture.loading = false;
 		}
 
