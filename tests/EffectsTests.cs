@@ -45,6 +45,10 @@ namespace Tests
 					Assert.False(copy.gameObject.activeSelf);
 					Assert.Equal(0f, copy.label.alpha);
 				}
+
+				// with no fonts set, a new text keeps the label's font.
+				popup.SetText("Super!", 1);
+				Assert.Equal("Super!", text.text);
 			}
 		}
 

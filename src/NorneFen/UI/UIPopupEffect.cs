@@ -73,7 +73,7 @@ namespace NorneFen.UI
             }
 
             label.text = text;
-            if( fonts != null )
+            if( fonts != null && fonts.Length > 0 )
             {
                 // Font indexes past the end are clamped to the last font.
                 font = Mathf.Min( fonts.Length - 1, font );
