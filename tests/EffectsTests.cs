@@ -76,7 +76,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void UvAnimationScrollsTheTextureAndStopsAtTheEndWithoutLoop()
+		public void UvAnimationScrollsTheTextureStopsAtTheEndWithoutLoopAndStartsAgainWithIt()
 		{
 			using (var run = new Run()) {
 				GameObject go = Run.Off("Water");
@@ -92,6 +92,12 @@ namespace Tests
 				run.Do("wait 2");
 				Assert.Equal(1f, material.mainTextureOffset.x);
 				Assert.False(uv.activated);
+
+				// looping with no delay, the end of the range starts it again.
+				uv.loop = true;
+				uv.Play();
+				run.Do("wait 3");
+				Assert.Equal(0.5f, material.mainTextureOffset.x, 1);
 			}
 		}
 

@@ -141,7 +141,8 @@ namespace NorneFen.FX
 				if (!loop)
 					mActivated = false;
 				else
-					mDelayLeftTime = loopDelay;
+					// Kept above zero, so even with no delay the next frame starts the range again.
+					mDelayLeftTime = Mathf.Max(loopDelay, float.Epsilon);
 			}
 
 			mMaterial.mainTextureOffset = uvOffset;
