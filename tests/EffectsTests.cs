@@ -218,6 +218,12 @@ namespace Tests
 				run.Do("wait 0.1");
 				Assert.Equal(10f + 0.4f * 2f * projector.projectionCamera.aspect, marker.transform.position.x, 3);
 				Assert.Equal(projector.colorOutScreen, marker.color);
+
+				// behind the camera the mirrored point is clamped to the opposite edges.
+				projector.mainObject.position = new Vector3(0.5f, 0f, -5f);
+				run.Do("wait 0.1");
+				Assert.Equal(10f - 0.4f * 2f * projector.projectionCamera.aspect, marker.transform.position.x, 3);
+				Assert.Equal(-0.4f * 2f, marker.transform.position.y, 3);
 			}
 		}
 

@@ -52,6 +52,14 @@ namespace NorneFen.UI
 			if( showInScreen )
 			{
 				bool onEdge = false;
+				// Behind the camera the viewport point comes out mirrored, so x and y are negated
+				// before the clamping.
+				if( viewportPos.z < 0f )
+				{
+					viewportPos.x	= -viewportPos.x;
+					viewportPos.y	= -viewportPos.y;
+				}
+				
 				// With showInScreen, the point is clamped inside the screenOffset margin (e.g. x
 				// 0.05 limits x to 0.05..0.95) and onEdge tints the widgets.
 				if( viewportPos.x < screenOffset.x )
@@ -74,13 +82,6 @@ namespace NorneFen.UI
 				{
 					onEdge			= true;
 					viewportPos.y	= 1f - screenOffset.y;
-				}
-				
-				// Behind the camera the viewport point comes out mirrored, so x and y are negated.
-				if( viewportPos.z < 0f )
-				{
-					viewportPos.x	= -viewportPos.x;
-					viewportPos.y	= -viewportPos.y;
 				}
 				
 				if( widgets != null )
