@@ -50,6 +50,17 @@ namespace Tests
 				Assert.Equal(3f, points.maxMp);
 				Assert.True(points.CheckAffectorType());
 
+				// containers linked at run time follow later changes, a point container's maxima too.
+				TestPointContainer linked = Build.Add<TestPointContainer>(hero, "Linked"), party = Build.Add<TestPointContainer>(hero, "Party");
+				options.AffectsTo(linked);
+				linked.AffectsTo(party);
+				run.Do("wait 0.1");
+				Assert.Equal(new[] { 4f, 0f }, new[] { party.maxAp, party.maxAc });
+				options.defense = 6;
+				options.dirty = true;
+				run.Do("wait 0.1");
+				Assert.Equal(6f, linked.maxAc);
+
 				stats.AffectsTo(options);
 				options.UpdateValues();
 				Assert.Equal(4f, options.damage);

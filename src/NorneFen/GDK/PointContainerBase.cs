@@ -22,6 +22,18 @@ namespace NorneFen.GDK
 			maxValues	= new float[values.Length];
 		}
 
+		protected override void ApplyValues(ValueContainerBase affector)
+		{
+			base.ApplyValues(affector);
+
+			// A point container of the same type adds its maxima as well as its values.
+			if(affector.GetType() == GetType())
+			{
+				for(int i = 0;i < maxValues.Length;i++)
+					maxValues[i] += ((PointContainerBase<T>)affector).maxValues[i];
+			}
+		}
+
 		public void SetMaxValue(T valueType, float value)
 		{
 			SetMaxValue(valueType, value, null);

@@ -21,10 +21,10 @@ namespace NorneFen.GDK
 
 		private bool mDirty;
 		/// <summary>
-		/// Setting dirty spreads to the serialized affectees list recursively, so a cycle there
+		/// Setting dirty spreads to the runtime affectees set recursively, so a cycle there
 		/// recurses without end.
 		/// </summary>
-		public bool dirty			{ get { return mDirty; } set { mDirty = value; if(mDirty == true) { foreach(var affectee in affectees) affectee.dirty = true; } } }
+		public bool dirty			{ get { return mDirty; } set { mDirty = value; if(mDirty == true) { foreach(var affectee in mAffectees) affectee.dirty = true; } } }
 
 		public abstract bool typeIntialized				{ get;}
 		public abstract Array enumValues				{ get;}
