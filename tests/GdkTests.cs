@@ -105,14 +105,22 @@ namespace Tests
 				Dictionary<string, object> json = equipments.ToJSON();
 				Assert.Equal(new Dictionary<string, object> { { "RightHand", sword.itemGuid } }, json);
 				TestItemEquipments loaded = Build.Add<TestItemEquipments>(hero, "Loaded");
+				loaded.optionContainer = Build.Add<TestOptionContainer>(hero, "Loaded Worn");
 				Assert.True(loaded.FromJSON(json));
 				Assert.Same(sword, loaded.itemInstances[1]);
+				run.Do("wait 0.1");
+				Assert.Equal(7f, ((TestOptionContainer)loaded.optionContainer).damage);
 
 				Assert.Same(sword, equipments.UnequipItem(TestEquipSlot.RightHand));
 				equipments.EquipItem(TestEquipSlot.LeftHand, shield, out dropped);
 				run.Do("wait 0.1");
 				Assert.Equal(new[] { 0f, 3f }, worn.values);
 				Assert.Null(sword.transform.parent);
+
+				// loading the saved slots takes off what is worn now.
+				Assert.True(equipments.FromJSON(json));
+				run.Do("wait 0.1");
+				Assert.Equal(new[] { 7f, 0f }, worn.values);
 
 				sword.itemCount = 2;
 				sword.itemCount = -3;

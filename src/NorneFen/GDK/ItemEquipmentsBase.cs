@@ -92,7 +92,13 @@ namespace NorneFen.GDK
 			IItemManager itemManager	= (ManagerBase<ItemManager>.instance as IItemManager);
 			bool fromJsonSuccess		= true;
 
-			// Clears all slots first, so slots missing from dict stay empty.
+			// Takes off the items worn now, then clears all slots, so slots missing from dict stay
+			// empty.
+			foreach(ItemInstance itemInstance in itemInstances)
+			{
+				if(itemInstance)
+					OnUnequipped(itemInstance);
+			}
 			Init();
 			
 			foreach(var pair  in dict)
@@ -110,6 +116,9 @@ namespace NorneFen.GDK
 				// A GUID the manager does not know leaves that slot null.
 				if(itemManager != null)
 					itemInstances[valueIndex]	= itemManager.FindItemInstance(pair.Value.ToString());
+
+				if(itemInstances[valueIndex])
+					OnEquipped(itemInstances[valueIndex]);
 			}
 
 			return fromJsonSuccess;
