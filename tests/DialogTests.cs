@@ -36,6 +36,28 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ADialogClosedAgainWhileItHidesClosesOnce()
+		{
+			using (var run = new Run()) {
+				UIDialogBase option = PopStarArcade.UIManager.instance.OpenDialog(DialogType.Option);
+				option.hideDebut = option.gameObject.AddComponent<iTweenDebut>();
+				run.Do("wait 0.5");
+				int closes = 0;
+				IEnumerator Closing()
+				{
+					closes++;
+					yield return new WaitForSeconds(0.5f);
+				}
+				option.CloseDialog(Closing());
+				EngineHost.Run(0.1f);
+				option.CloseDialog(Closing());
+				run.Do("wait 1");
+				Assert.False(option);
+				Assert.Equal(1, closes);
+			}
+		}
+
+		[Fact]
 		public void WaitingStopsInputUntilTheLastIdEnds()
 		{
 			using (var run = new Run()) {

@@ -112,6 +112,10 @@ namespace NorneFen.UI
 
 		public void CloseDialog(IEnumerator process)
 		{
+			// A dialog already closing is left to its first close, so the close happens once.
+			if (mCloseCalled)
+				return;
+
 			// Reported before the hide animation, so the dialog counts as closed while it still
 			// fades out.
 			Util.Generic.OnClosedDialog(this);
