@@ -7,22 +7,18 @@ public abstract class UITweener : MonoBehaviour
 	public float duration = 1f;
 
 	float mFactor;
-	bool mStepped;
-	int mBegunFrame = -1;
 
 	public void PlayForward() { enabled = true; }
 
 	/// <summary>Back to the start.</summary>
 	public void ResetToBeginning()
 	{
-		mStepped = false;
 		mFactor = 0f;
 		Sample(mFactor);
 	}
 
 	void Update()
 	{
-		mStepped = true;
 		mFactor += duration > 0f ? Time.deltaTime / duration : 1f;
 		bool done = false;
 		if (mFactor >= 1f - 1e-4f)
@@ -33,13 +29,6 @@ public abstract class UITweener : MonoBehaviour
 		Sample(mFactor);
 		if (done)
 			enabled = false;
-	}
-
-	/// <summary>A tween begun and switched off in the same frame, before its first step, ends at once.</summary>
-	void OnDisable()
-	{
-		if (mBegunFrame == Time.frameCount && !mStepped)
-			Sample(1f);
 	}
 
 	protected abstract void Sample(float factor);
@@ -56,7 +45,6 @@ public abstract class UITweener : MonoBehaviour
 	protected void Run()
 	{
 		ResetToBeginning();
-		mBegunFrame = Time.frameCount;
 		enabled = true;
 		if (duration <= 0f)
 		{

@@ -72,8 +72,8 @@ namespace NorneFen.UI
 
                 if( immediate )
                 {
-                    // Disabling the tween right after Begin leaves the color at its target at
-                    // once.
+                    // The color takes its target at once, and the tween is stopped.
+                    tc.value = c;
                     tc.enabled = false;
                 }
             }
