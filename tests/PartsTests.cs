@@ -302,6 +302,16 @@ namespace Tests
 				Assert.All(users, u => Assert.False(u.gameObject.activeSelf));
 				Assert.True(container.labelContainer.activeSelf);
 				Assert.Equal(Vector3.zero, go.transform.localPosition);
+
+				// opened again while it still folds, it keeps its new users open.
+				run.Do("click Friends");
+				UICamera.Click(go);
+				EngineHost.Run(0.1f);
+				UICamera.Click(go);
+				run.Do("wait 1");
+				Assert.Equal(2, go.GetComponentsInChildren<UISNSUser>().Count(u => u != container));
+				Assert.False(container.labelContainer.activeSelf);
+				Assert.Equal(new Vector3(0f, 0f, -2f), go.transform.localPosition);
 			}
 		}
 	}

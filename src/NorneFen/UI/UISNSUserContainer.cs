@@ -78,26 +78,30 @@ namespace NorneFen.UI
 			Vector3		position = transform.position;
 			position.z++;
 
-			foreach (var user in mUsers)
+			// The users folded now; an UnFold during the wait fills a new list of its own.
+			List<UISNSUser>	users = mUsers;
+			mUsers = new List<UISNSUser>();
+
+			foreach (var user in users)
 				iTween.MoveTo(user.gameObject, iTween.Hash("position", Vector3.zero, "islocal", true, "time", 0.3f, "easeType", iTween.EaseType.easeInBack));
 
 			yield return new WaitForSeconds(0.3f);
 
-			foreach (var user in mUsers)
+			foreach (var user in users)
 				ManagerBase<ObjectCacheManager>.instance.Return(user.gameObject);
 
-			if (labelContainer)		labelContainer.SetActive(true);
+			if (labelContainer && mFolded)		labelContainer.SetActive(true);
 
-			mUsers.Clear();
+			users.Clear();
 			transform.localPosition += new Vector3(0f, 0f, 2f);
 		}
 
 		public void UnFold()
 		{
-			mFolded = false;
-
 			if (!template)
 				return;
+
+			mFolded = false;
 
 			template.gameObject.SetActive(true);
 			mTemplateBounds = NGUIMath.CalculateAbsoluteWidgetBounds(template.transform);
