@@ -45,6 +45,10 @@ namespace Tests
 					Assert.False(copy.gameObject.activeSelf);
 					Assert.Equal(0f, copy.label.alpha);
 				}
+
+				// with no fonts set, a new text keeps the label's font.
+				popup.SetText("Super!", 1);
+				Assert.Equal("Super!", text.text);
 			}
 		}
 
@@ -72,7 +76,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void UvAnimationScrollsTheTextureAndStopsAtTheEndWithoutLoop()
+		public void UvAnimationScrollsTheTextureStopsAtTheEndWithoutLoopAndStartsAgainWithIt()
 		{
 			using (var run = new Run()) {
 				GameObject go = Run.Off("Water");
@@ -88,6 +92,12 @@ namespace Tests
 				run.Do("wait 2");
 				Assert.Equal(1f, material.mainTextureOffset.x);
 				Assert.False(uv.activated);
+
+				// looping with no delay, the end of the range starts it again.
+				uv.loop = true;
+				uv.Play();
+				run.Do("wait 3");
+				Assert.Equal(0.5f, material.mainTextureOffset.x, 1);
 			}
 		}
 
@@ -208,6 +218,12 @@ namespace Tests
 				run.Do("wait 0.1");
 				Assert.Equal(10f + 0.4f * 2f * projector.projectionCamera.aspect, marker.transform.position.x, 3);
 				Assert.Equal(projector.colorOutScreen, marker.color);
+
+				// behind the camera the mirrored point is clamped to the opposite edges.
+				projector.mainObject.position = new Vector3(0.5f, 0f, -5f);
+				run.Do("wait 0.1");
+				Assert.Equal(10f - 0.4f * 2f * projector.projectionCamera.aspect, marker.transform.position.x, 3);
+				Assert.Equal(-0.4f * 2f, marker.transform.position.y, 3);
 			}
 		}
 

@@ -50,6 +50,17 @@ namespace Tests
 				Assert.Equal(3f, points.maxMp);
 				Assert.True(points.CheckAffectorType());
 
+				// containers linked at run time follow later changes, a point container's maxima too.
+				TestPointContainer linked = Build.Add<TestPointContainer>(hero, "Linked"), party = Build.Add<TestPointContainer>(hero, "Party");
+				options.AffectsTo(linked);
+				linked.AffectsTo(party);
+				run.Do("wait 0.1");
+				Assert.Equal(new[] { 4f, 0f }, new[] { party.maxAp, party.maxAc });
+				options.defense = 6;
+				options.dirty = true;
+				run.Do("wait 0.1");
+				Assert.Equal(6f, linked.maxAc);
+
 				stats.AffectsTo(options);
 				options.UpdateValues();
 				Assert.Equal(4f, options.damage);
@@ -94,14 +105,22 @@ namespace Tests
 				Dictionary<string, object> json = equipments.ToJSON();
 				Assert.Equal(new Dictionary<string, object> { { "RightHand", sword.itemGuid } }, json);
 				TestItemEquipments loaded = Build.Add<TestItemEquipments>(hero, "Loaded");
+				loaded.optionContainer = Build.Add<TestOptionContainer>(hero, "Loaded Worn");
 				Assert.True(loaded.FromJSON(json));
 				Assert.Same(sword, loaded.itemInstances[1]);
+				run.Do("wait 0.1");
+				Assert.Equal(7f, ((TestOptionContainer)loaded.optionContainer).damage);
 
 				Assert.Same(sword, equipments.UnequipItem(TestEquipSlot.RightHand));
 				equipments.EquipItem(TestEquipSlot.LeftHand, shield, out dropped);
 				run.Do("wait 0.1");
 				Assert.Equal(new[] { 0f, 3f }, worn.values);
 				Assert.Null(sword.transform.parent);
+
+				// loading the saved slots takes off what is worn now.
+				Assert.True(equipments.FromJSON(json));
+				run.Do("wait 0.1");
+				Assert.Equal(new[] { 7f, 0f }, worn.values);
 
 				sword.itemCount = 2;
 				sword.itemCount = -3;
