@@ -30,8 +30,7 @@ namespace NorneFen
 
 		void OnLoadedInfo()
 		{
-			Dictionary<string, string> dict = NetworkManager.instance.userData;
-			foreach (var de in dict)
+			foreach (var de in NetworkManager.instance.userData)
 				OnResponse (de.Key, de.Value);
 		}
 

@@ -335,12 +335,12 @@ namespace NorneFen.Network
         public override int UploadUserData(string key, string value, DataAccessLevel accessLevel)
         {
             Dictionary<string, object> packet = PreparePacket(PacketType.UploadUserData);
-            Dictionary<string, object> accessLevelhAndValue = new Dictionary<string, object>();
+            Dictionary<string, object> accessLevelAndValue = new Dictionary<string, object>();
             Dictionary<string, object> keyValue = new Dictionary<string, object>();
 
-            accessLevelhAndValue.Add("Value", value);
-            accessLevelhAndValue.Add("Access", (int)accessLevel);
-            keyValue.Add(key, accessLevelhAndValue);
+            accessLevelAndValue.Add("Value", value);
+            accessLevelAndValue.Add("Access", (int)accessLevel);
+            keyValue.Add(key, accessLevelAndValue);
             packet.Add("Datas", keyValue);
             return QueuePacket(packet).packetId;
         }
@@ -506,7 +506,7 @@ namespace NorneFen.Network
 
             packet.Add("Name", key);
             // New mail is always sent with status 1.
-            packet.Add("Status", 1);
+            packet.Add("Status", (int)Mail.MailStatus.Sended);
             packet.Add("ReceiverId", receiverId);
             packet.Add("ContentType", contentType);
             packet.Add("MailValue", value);
@@ -974,10 +974,9 @@ namespace NorneFen.Network
         {
             bool ret = true;
 
-            string mText = packet.www.text;
             // The reply body must be a JSON array. If it is a single object or cannot be parsed,
             // the reply fails as an invalid packet.
-            List<object> list = Json.Deserialize(mText) as List<object>;
+            List<object> list = Json.Deserialize(packet.www.text) as List<object>;
             if (list == null)
             {
                 OnError(null, ErrorCode.PARSING, "Invalid Packet");

@@ -889,7 +889,7 @@ namespace NorneFen.Network
 			data.receiverId = receiverId;
 			data.contentType = content.contentType;
 			// A new mail starts with status 1.
-			data.status = 1;
+			data.status = (int)MailStatus.Sended;
 			// The sender is mUserId from Initialize, not the SNS user id.
 			data.senderId = userId;
 			data.value = content.contentValue;
