@@ -54,10 +54,10 @@ namespace NorneFen.FX
 		public void SetupValues()
 		{
 			Generic.GetGameScreenResolution(out mScreenWidth, out mScreenHeight);
-			// diff is the ratio of the reference height to the current screen height, e.g. 1280 /
+			// heightRatio is the ratio of the reference height to the current screen height, e.g. 1280 /
 			// 640 = 2.0; stored values are divided by it so they become values at the current
 			// height.
-			float diff = (float)baseHeight / (float)mScreenHeight;
+			float heightRatio = (float)baseHeight / mScreenHeight;
 
 			originalValues.Clear();
 
@@ -67,9 +67,9 @@ namespace NorneFen.FX
 			{
 				OriginalValues v = new OriginalValues();
 				v.particleSystem = ps;
-				v.size = ps.startSize / diff;
-				v.speed = ps.startSpeed / diff;
-				v.gravity = ps.gravityModifier / diff;
+				v.size = ps.startSize / heightRatio;
+				v.speed = ps.startSpeed / heightRatio;
+				v.gravity = ps.gravityModifier / heightRatio;
 
 				originalValues.Add(v);
 			}
@@ -96,18 +96,18 @@ namespace NorneFen.FX
 				mScreenWidth = screenWidth;
 				mScreenHeight = screenHeight;
 
-				// At 1280 base and a 1920-high screen diff is about 0.667, so a stored size of 3
+				// At 1280 base and a 1920-high screen heightRatio is about 0.667, so a stored size of 3
 				// becomes 2.
-				float diff = (float)baseHeight / (float)mScreenHeight;
+				float heightRatio = (float)baseHeight / mScreenHeight;
 
 				foreach(OriginalValues v in originalValues)
 				{
 					if(!v.particleSystem)
 						continue;
 
-					v.particleSystem.startSize = v.size * diff;
-					v.particleSystem.startSpeed = v.speed * diff;
-					v.particleSystem.gravityModifier = v.gravity * diff;
+					v.particleSystem.startSize = v.size * heightRatio;
+					v.particleSystem.startSpeed = v.speed * heightRatio;
+					v.particleSystem.gravityModifier = v.gravity * heightRatio;
 
 					if(Application.isPlaying && fxPanel)
 					{
@@ -122,16 +122,16 @@ namespace NorneFen.FX
 				if(fxPanel)
 				{
 					// optimizing
-					bool b = true;
+					bool first = true;
 					
 					foreach(OriginalValues v in originalValues)
 					{
 						if(!v.particleSystem)
 							continue;
 						
-						if(b)
+						if(first)
 						{
-							b = false; // test one item
+							first = false; // test one item
 							
 							// Only the first live system is checked; if its queue already matches,
 							// all are assumed to match and the loop stops.

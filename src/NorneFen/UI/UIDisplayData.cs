@@ -126,15 +126,15 @@ namespace NorneFen.UI {
 			
 			string format = "0";
 			
-			int current = (int)Mathf.Log10(Mathf.Abs((float)val)) + 1;
+			int integerDigits = (int)Mathf.Log10(Mathf.Abs((float)val)) + 1;
 			
-			float mul = Mathf.Pow(10.0F, (float)(digitLength - current));
+			float mul = Mathf.Pow(10.0F, digitLength - integerDigits);
 			
 			// Values under 1 skip the rounding, since Log10 gives zero or negative digit counts
 			// there.
 			if (Mathf.Abs((float)val) >= 1.0F) {
 				val = Mathf.RoundToInt((float)val * mul) / mul; 
-				fixedLength = Mathf.Min(fixedLength, digitLength - current);
+				fixedLength = Mathf.Min(fixedLength, digitLength - integerDigits);
 			}
 			if (fixedLength > 0) {
 				format += ".";
@@ -261,7 +261,7 @@ namespace NorneFen.UI {
 		}
 
 		protected virtual void OnDestroy() {
-			if ((bool)ManagerBase<DataManager>.instance) {
+			if (ManagerBase<DataManager>.instance) {
 				ManagerBase<DataManager>.instance.UnregisterObserver(this);
 			}
 		}

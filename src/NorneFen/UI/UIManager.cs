@@ -245,18 +245,18 @@ namespace NorneFen.UI
 				if( texture && loadingTexture )
 				{
 					GameObject go = new GameObject( "Texture (Loading)" );
-					Transform transform = go.transform;
-					UITexture wdt = go.AddComponent<UITexture>();
-					transform.parent = texture.transform;
-					transform.localScale = new Vector3( 1f, 1f, 1f );
-					transform.localPosition = Vector3.zero;
+					Transform spinnerTransform = go.transform;
+					UITexture spinner = go.AddComponent<UITexture>();
+					spinnerTransform.parent = texture.transform;
+					spinnerTransform.localScale = new Vector3( 1f, 1f, 1f );
+					spinnerTransform.localPosition = Vector3.zero;
 					// The spinner is square, sized to the shorter side of the target, and drawn
 					// one depth above it.
-					wdt.width = texture.width < texture.height ? texture.width : texture.height;
-					wdt.height = texture.width < texture.height ? texture.width : texture.height;
-					wdt.depth = texture.depth + 1;
-					wdt.mainTexture = loadingTexture;
-					urlTexture.loadingTextures.Add( wdt );
+					spinner.width = texture.width < texture.height ? texture.width : texture.height;
+					spinner.height = texture.width < texture.height ? texture.width : texture.height;
+					spinner.depth = texture.depth + 1;
+					spinner.mainTexture = loadingTexture;
+					urlTexture.loadingTextures.Add( spinner );
 				}
 			}
 		}
@@ -316,7 +316,7 @@ namespace NorneFen.UI
 			Type type;
 			if( !mCommonDialogs.TryGetValue( commonType, out type ) )
 			{
-				Debug.LogException( new Exception( "UIManager.OpenCommonDialog() error : no such type " + commonType.ToString() + " !!!" ) );
+				Debug.LogException( new Exception( "UIManager.OpenCommonDialog() error : no such type " + commonType + " !!!" ) );
 				return null;
 			}
 

@@ -35,8 +35,7 @@ namespace NorneFen.UI
 
         public T OpenDialog<T>( DialogEnum dialogType ) where T : UIDialogBase
         {
-            UIDialogBase dlg = OpenDialog( dialogType );
-            return dlg as T;
+            return OpenDialog( dialogType ) as T;
         }
         public UIDialogBase OpenDialog( DialogEnum dialogType )
         {

@@ -71,8 +71,8 @@ namespace NorneFen.UI
 			Vector3 newTopLeftLocalPosition		= mTransform.InverseTransformPoint( mTopLeftPosition );
 			Vector3 newBottomRightLocalPosition	= mTransform.InverseTransformPoint( mBottomRightPosition );
 		
-			Vector2 center						= (Vector2)mTransform.InverseTransformPoint( (mTopLeftPosition + mBottomRightPosition ) / 2f );
-			Vector2 size						= (Vector2)( newTopLeftLocalPosition - newBottomRightLocalPosition );
+			Vector2 center						= mTransform.InverseTransformPoint( (mTopLeftPosition + mBottomRightPosition ) / 2f );
+			Vector2 size						= newTopLeftLocalPosition - newBottomRightLocalPosition;
 			
 			// size.x is topLeft minus bottomRight, which is negative, so it is negated; e.g. x
 			// -100 and 100 give size.x -200 and width 200.

@@ -75,9 +75,6 @@ namespace NorneFen.UI
 		/// </summary>
 		IEnumerator ProcessFold()
 		{
-			Vector3		position = transform.position;
-			position.z++;
-
 			// The users folded now; an UnFold during the wait fills a new list of its own.
 			List<UISNSUser>	users = mUsers;
 			mUsers = new List<UISNSUser>();
@@ -120,8 +117,8 @@ namespace NorneFen.UI
 			foreach (var id in mUserIDs)
 			{
 				float	distance = float.MaxValue;
-				int		index = 0;
-				int		index2 = 0;
+				int		cellX = 0;
+				int		cellY = 0;
 
 				for (int i = 0; i < boardWidth; i++)
 					for (int j = 0; j < boardWidth; j++)
@@ -136,18 +133,18 @@ namespace NorneFen.UI
 						if (d < distance)
 						{
 							distance = d;
-							index = i;
-							index2 = j;
+							cellX = i;
+							cellY = j;
 						}
 					}
 
-				boardUsed[index, index2] = true;
+				boardUsed[cellX, cellY] = true;
 
 				UISNSUser	user = Generic.Instantiate<UISNSUser>(template, transform);
 				user.friend = ManagerBase<SNSManager>.instance.GetFriend(id);
 				user.transform.localPosition = Vector3.zero;
 
-				Vector3	position = transform.InverseTransformPoint(center + new Vector3(mTemplateBounds.size.x * (index - middle), mTemplateBounds.size.y * (index2 - middle), 0f));
+				Vector3	position = transform.InverseTransformPoint(center + new Vector3(mTemplateBounds.size.x * (cellX - middle), mTemplateBounds.size.y * (cellY - middle), 0f));
 				position.z = localZ;
 
 				iTween.MoveTo(user.gameObject, iTween.Hash("position", position, "islocal", true, "time", 0.3f, "easeType", iTween.EaseType.easeOutBounce));

@@ -30,8 +30,7 @@ namespace NorneFen.UI
 	
 		public void RefreshScale()
 		{
-			Vector3 scale = new Vector3( sprite.width * baseScale.x, useXZ ? 1f : sprite.height * baseScale.y, useXZ ? sprite.height * baseScale.y : 1f );
-			mTransform.localScale = scale;
+			mTransform.localScale = new Vector3( sprite.width * baseScale.x, useXZ ? 1f : sprite.height * baseScale.y, useXZ ? sprite.height * baseScale.y : 1f );
 		}
 	}
 }

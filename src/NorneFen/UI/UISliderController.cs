@@ -51,7 +51,7 @@ namespace NorneFen.UI
 			if( hideOnSlicedSprite && mForegroundSprite != null && mForegroundSprite.type == UISprite.Type.Sliced )
 			{
 				UISpriteData sprite = mForegroundSprite.GetAtlasSprite();
-				if( (float)( sprite.borderLeft + sprite.borderRight ) / (float)mForegroundSprite.width < mSlider.value )
+				if( (float)( sprite.borderLeft + sprite.borderRight ) / mForegroundSprite.width < mSlider.value )
 				{
 					mForegroundSprite.enabled = true;
 				}
