@@ -160,16 +160,16 @@ namespace NorneFen
 			{
 				foreach (var s in tags)
 				{
-					bool exist = true;
+					bool isNew = true;
 					foreach (var ss in bases)
 					{
 						if (ss == s)
 						{
-							exist = false;
+							isNew = false;
 							break;
 						}
 					}
-					if (!exist)
+					if (!isNew)
 						continue;
 
 					if (baseTags != string.Empty)
@@ -562,7 +562,7 @@ namespace NorneFen
 					continue;
 				ISerializableContainer cont = comp as ISerializableContainer;
 				if (cont != null)
-					cont.PrepareSerialze(tag);
+					cont.PrepareSerialize(tag);
 				DataProxy proxy = comp as DataProxy;
 				if (proxy)
 					proxy.SerializeToProxy();

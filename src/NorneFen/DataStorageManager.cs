@@ -60,8 +60,7 @@ namespace NorneFen
 					encryptType = (EncryptionType)(int)Convert.ChangeType(o, typeof(int));
 				if (dict.TryGetValue ("Data", out o))
 				{
-					string str = o.ToString();
-					storageValue.parsed = Cryptor.Decrypt(encryptType, str, storageValue.time.ToString());
+					storageValue.parsed = Cryptor.Decrypt(encryptType, o.ToString(), storageValue.time.ToString());
 				}
 			} catch (Exception e) {
 				Debug.LogWarning (string.Format ("DataStorageManager.TryParseValue() warning : exception '{0}' !!!", e.ToString ()));

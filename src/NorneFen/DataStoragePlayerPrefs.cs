@@ -15,8 +15,7 @@ namespace NorneFen {
 		
 		public override string LoadString(string key) {
 			key = ManagerBase<AppManager>.instance.appName + "/" + key;
-			string value = PlayerPrefs.GetString(key);
-			return value;
+			return PlayerPrefs.GetString(key);
 		}
 	}
 }

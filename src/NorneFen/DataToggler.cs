@@ -42,7 +42,7 @@ namespace NorneFen {
 				return;
 			}
 			
-			if ((bool)ManagerBase<DataManager>.instance) {
+			if (ManagerBase<DataManager>.instance) {
 				ManagerBase<DataManager>.instance.UnregisterObserver(this);
 			}
 		}
@@ -55,7 +55,7 @@ namespace NorneFen {
 			}
 			
 			if (debug) {
-				Debug.Log ("DataToggler.OnUpdateData ("+name.ToString()+") : '" + dataName + "' - '" + (dataValue == null ? "null" : dataValue.ToString ()) + "'");		
+				Debug.Log ("DataToggler.OnUpdateData ("+name+") : '" + dataName + "' - '" + (dataValue == null ? "null" : dataValue.ToString ()) + "'");		
 			}
 		
 			// A null value falls back to defaultShow instead of comparing.

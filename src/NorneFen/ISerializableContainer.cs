@@ -8,10 +8,7 @@ namespace NorneFen
 	/// </summary>
 	public interface ISerializableContainer
 	{
-		/// <summary>
-		/// Method name is spelled as it stands; implementations must keep that spelling.
-		/// </summary>
-		void PrepareSerialze(string tag);
+		void PrepareSerialize(string tag);
 		/// <summary>
 		/// Returns true when the implementation handled this configuration entry.
 		/// </summary>

@@ -13,7 +13,7 @@ namespace NorneFen {
 		
 		bool			mLaunched = false;
 		
-		protected virtual void OnLuanched(GameObject launched) {
+		protected virtual void OnLaunched(GameObject launched) {
 			
 		}
 		
@@ -22,7 +22,7 @@ namespace NorneFen {
 				GameObject new_obj = ManagerBase<ObjectCacheManager>.instance.Instantiate(objectToLaunch, transform.parent, true);
 				NGUITools.SetLayer(new_obj, gameObject.layer);
 				
-				OnLuanched(new_obj);
+				OnLaunched(new_obj);
 			}
 			
 			// Runs even when nothing was spawned, so an inactive or empty launcher still goes back

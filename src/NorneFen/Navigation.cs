@@ -44,7 +44,7 @@ namespace NorneFen {
 		
 		void Update() {
 			// Escape goes back only while no dialog is open.
-			if (Input.GetKeyDown(KeyCode.Escape) && !(bool)Generic.topDialog) {
+			if (Input.GetKeyDown(KeyCode.Escape) && !Generic.topDialog) {
 				GoBack();
 			}
 		}

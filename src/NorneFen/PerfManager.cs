@@ -81,17 +81,13 @@ namespace NorneFen
         }
 
         public void Load() {
-            string json = string.Empty;
-
             // With no saved key, or with JSON that does not parse to an object, the level stays at
             // its default of 0.
             if(!PlayerPrefs.HasKey(KEY)) {
                 return;
             }
 
-            json = PlayerPrefs.GetString(KEY);
-
-            Dictionary<string, object> dict = Json.Deserialize( json ) as Dictionary<string, object>;
+            Dictionary<string, object> dict = Json.Deserialize( PlayerPrefs.GetString(KEY) ) as Dictionary<string, object>;
 
             if(dict == null) {
                 return;

@@ -15,7 +15,7 @@ namespace NorneFen.GDK
 		[HideInInspector()]
 		public ItemInstance[] itemInstances = new ItemInstance[0];
 
-		public abstract bool typeIntialized				{ get;}
+		public abstract bool typeInitialized				{ get;}
 		public abstract Array enumValues				{ get;}
 		public abstract string[] enumNames				{ get;}
 		public abstract Dictionary<string, int> enumNameIndexes	{ get;}
@@ -63,7 +63,7 @@ namespace NorneFen.GDK
 
 		public void CheckInit()
 		{
-			if(!typeIntialized)
+			if(!typeInitialized)
 				InitType();
 
 			// An empty array means the slots were never set up, so Init runs once.

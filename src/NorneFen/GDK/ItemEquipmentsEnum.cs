@@ -17,7 +17,7 @@ namespace NorneFen.GDK
 		private static string[] mEnumNames;
 		protected static HashSet<Type> mAffectorTypes = new HashSet<Type>();
 
-		public override bool typeIntialized				{ get { return mEnumValues != null && mEnumNames != null; } }
+		public override bool typeInitialized				{ get { return mEnumValues != null && mEnumNames != null; } }
 
 		public override Array enumValues				{ get { return mEnumValues; } }
 		public override string[] enumNames				{ get { return mEnumNames; } }

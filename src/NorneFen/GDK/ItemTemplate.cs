@@ -22,9 +22,7 @@ namespace NorneFen.GDK
 			}
 			
 			// Instantiation goes through the object cache manager.
-			ItemInstance itemInstance = ManagerBase<ObjectCacheManager>.instance.Instantiate(itemPrefab);
-
-			return itemInstance;
+			return ManagerBase<ObjectCacheManager>.instance.Instantiate(itemPrefab);
 		}
 	}
 }

@@ -39,7 +39,7 @@ namespace NorneFen.GDK
 			SetMaxValue(valueType, value, null);
 		}
 
-		public void SetMaxValue(T valueType, float value, string updateData)
+		public void SetMaxValue(T valueType, float value, string dataName)
 		{
 			CheckInit();
 
@@ -47,8 +47,8 @@ namespace NorneFen.GDK
 			// tables.
 			maxValues[enumValueIndexes[valueType]] = value;
 			
-			if(string.IsNullOrEmpty(updateData) == false)
-				UpdateData(updateData, value);
+			if(string.IsNullOrEmpty(dataName) == false)
+				UpdateData(dataName, value);
 		}
 	}
 }

@@ -26,7 +26,7 @@ namespace NorneFen.GDK
 		/// </summary>
 		public bool dirty			{ get { return mDirty; } set { mDirty = value; if(mDirty == true) { foreach(var affectee in mAffectees) affectee.dirty = true; } } }
 
-		public abstract bool typeIntialized				{ get;}
+		public abstract bool typeInitialized				{ get;}
 		public abstract Array enumValues				{ get;}
 		public abstract string[] enumNames				{ get;}
 		public abstract Dictionary<string, int> enumNameIndexes	{ get;}
@@ -88,14 +88,14 @@ namespace NorneFen.GDK
 		/// Operations
 		/// 
 
-		public void _AddAffector(ValueContainerBase affectee)
+		public void _AddAffector(ValueContainerBase affector)
 		{
-			mAffectors.Add(affectee);
+			mAffectors.Add(affector);
 		}
 
-		public void _RemoveAffector(ValueContainerBase affectee)
+		public void _RemoveAffector(ValueContainerBase affector)
 		{
-			mAffectors.Remove(affectee);
+			mAffectors.Remove(affector);
 		}
 		
 		public void _AddAffectee(ValueContainerBase affectee)
@@ -182,7 +182,7 @@ namespace NorneFen.GDK
 		
 		public void CheckInit()
 		{
-			if(!typeIntialized)
+			if(!typeInitialized)
 				InitType();
 
 			if(values.Length == 0)

@@ -21,7 +21,7 @@ namespace NorneFen.GDK
 		private static string[] mEnumNames;
 		protected static HashSet<Type> mAffectorTypes = new HashSet<Type>();
 
-		public override bool typeIntialized				{ get { return mEnumValues != null && mEnumNames != null; } }
+		public override bool typeInitialized				{ get { return mEnumValues != null && mEnumNames != null; } }
 
 		public override Array enumValues				{ get { return mEnumValues; } }
 		public override string[] enumNames				{ get { return mEnumNames; } }
@@ -53,14 +53,14 @@ namespace NorneFen.GDK
 			return base.CanBeAffector(affectorType) || mAffectorTypes.Contains(affectorType);
 		}
 
-		public void SetValue(T valueType, float value, string updateData)
+		public void SetValue(T valueType, float value, string dataName)
 		{
 			CheckInit();
 
 			values[enumValueIndexes[valueType]] = value;
 
-			if(string.IsNullOrEmpty(updateData) == false)
-				UpdateData(updateData, value);
+			if(string.IsNullOrEmpty(dataName) == false)
+				UpdateData(dataName, value);
 		}
 	}
 }
