@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 using NorneFen.Network;
 
 namespace NorneFen
