@@ -38,8 +38,8 @@ namespace PopStarArcade
 		int index_num;//Process cell of x coordinate start id
 		int index_num2;//Process cell of x coordinate end id
 		int waitStatus;//Waiting for status
-		bool flag;//Determine if the position updates
-		bool tg_bool;//Determine whether the tutorial end
+		bool liftSelection;//Determine if the position updates
+		bool letterStepDone;//Determine whether the letter-cell steps are done
 		int x;//Target position update
 		int y;//Target position update
 		int[] points;//Original position save
@@ -165,12 +165,12 @@ namespace PopStarArcade
 
 			// From here on, LateUpdate keeps moving any active selection frame under the prompt
 			// panel every frame.
-			flag = true;
+			liftSelection = true;
 			ShowText("Tutorial_1_10");
 			mWaitingInput = TutorialInputType.Press;
 			while (mWaitingInput != TutorialInputType.None)
 				yield return null;
-			// Starts the 2-second wait in LateUpdate; the branch at 176 runs only once waitStatus
+			// Starts the 2-second wait in LateUpdate; the letter-cell branch below runs only once waitStatus
 			// reaches 2.
 			if(points == null){
 				points = getTouchPoint();
@@ -193,9 +193,9 @@ namespace PopStarArcade
 			if(points == null ){
 				points = getTouchPoint();
 			}
-			// Runs once: tg_bool blocks a second pass, and the branch needs the wait to have
+			// Runs once: letterStepDone blocks a second pass, and the branch needs the wait to have
 			// elapsed.
-			if (points != null && points.Length > 0&&!tg_bool&&waitStatus == 2 ) {
+			if (points != null && points.Length > 0&&!letterStepDone&&waitStatus == 2 ) {
 				HideAll();
 				// A cell left of column 4 and beyond row 6 puts the tip text at the upper spot;
 				// any other cell puts it at the lower one.
@@ -210,10 +210,10 @@ namespace PopStarArcade
 				mWaitingInput = TutorialInputType.Press;
 				while (mWaitingInput != TutorialInputType.None)
 						yield return null;
-				int[] fs_points = isIdentical(points[0],points[1]);
+				int[] neighbourPoints = findSameColourNeighbour(points[0],points[1]);
 				// Repeats the prompt until a neighbour with the same sprite colour is found next
 				// to the chosen cell.
-				while(fs_points == null)
+				while(neighbourPoints == null)
 				{
 					HideAll();
 					ShowTouchCell(points[0], points[1], false);
@@ -221,14 +221,14 @@ namespace PopStarArcade
 					mWaitingInput = TutorialInputType.Press;
 					while (mWaitingInput != TutorialInputType.None)
 							yield return null;
-					fs_points = isIdentical(points[0],points[1]);
+					neighbourPoints = findSameColourNeighbour(points[0],points[1]);
 				}
 				// x and y are only set while both are still zero, so the first neighbour found is
 				// kept for the rest of the tutorial.
-				if(fs_points != null && x == 0 &&y ==0 )
+				if(neighbourPoints != null && x == 0 &&y ==0 )
 				{
-					x = fs_points[0];
-					y = fs_points[1];
+					x = neighbourPoints[0];
+					y = neighbourPoints[1];
 				}
 				HideAll();
 				ShowTouchCell(x, y, false);
@@ -244,10 +244,10 @@ namespace PopStarArcade
 				mWaitingInput = TutorialInputType.Press;
 				while (mWaitingInput != TutorialInputType.None)
 						yield return null;
-				tg_bool = true;
+				letterStepDone = true;
 			}
 			
-			SelectionObjectView_01();
+			RestoreCellParents();
 			HideAll();
 			ShowText("Tutorial_1_15");
 			// Forces the upper text spot and lets missionTipView show the tip icon.
@@ -256,7 +256,7 @@ namespace PopStarArcade
 			waitForTouch = true;
 			while (waitForTouch)
 				yield return null;
-			SelectionObjectView_01();
+			RestoreCellParents();
 			HideAll();
 			ShowText("Tutorial_1_16");
 			tipIconHidden();
@@ -322,7 +322,7 @@ namespace PopStarArcade
 		int[] getTouchPoint()
 		{
 			// Returns the first active letter marker's parent cell coordinates after remapping, or
-			// null when none is active; also sets LetterObject and parentName for isIdentical.
+			// null when none is active; also sets LetterObject and parentName for findSameColourNeighbour.
 			int[] points = null;
 			GameObject[] obj = GameObject.FindGameObjectsWithTag("Letter");
 			foreach(GameObject ob in obj)
@@ -331,7 +331,7 @@ namespace PopStarArcade
 				{
 					points = new int[2];
 					string str = ob.transform.parent.name;
-					LetterObject = (ob.transform.parent as Transform).gameObject;
+					LetterObject = ob.transform.parent.gameObject;
 					// Parent names are expected as "Name(x,y)"; a name without brackets makes
 					// Substring throw.
 					parentName = str.Substring(0,str.IndexOf('('));
@@ -359,7 +359,7 @@ namespace PopStarArcade
 		/// </summary>
 		void LateUpdate()
 		{
-			// waitStatus 1 counts up; after 2 seconds it becomes 2 and the tutorial branch at 176
+			// waitStatus 1 counts up; after 2 seconds it becomes 2 and the tutorial's letter-cell branch
 			// may run.
 			if (waitStatus == 1) {
 								statusTime += Time.deltaTime;
@@ -368,29 +368,29 @@ namespace PopStarArcade
 										statusTime = 0.0f;
 								}
 						}
-			if(flag){
+			if(liftSelection){
 				SelectionObjectView();
 			}
 			// Re-applies the text position every frame so the tip text stays at the spot chosen by
 			// status.
 			if (status != 0) 
 			{
-				GameObject objj = GameObject.FindGameObjectWithTag("TipText");
-				if(objj != null)
+				GameObject tipText = GameObject.FindGameObjectWithTag("TipText");
+				if(tipText != null)
 				{
 					if(status == 1)
 					{
 						
-						if(objj.transform.localPosition != textPoints[0])
+						if(tipText.transform.localPosition != textPoints[0])
 						{
-							objj.transform.localPosition = textPoints[0];
+							tipText.transform.localPosition = textPoints[0];
 						}
 						
 					}else if(status == 2)
 					{
-						if(objj.transform.localPosition != textPoints[1])
+						if(tipText.transform.localPosition != textPoints[1])
 						{
-							objj.transform.localPosition = textPoints[1];
+							tipText.transform.localPosition = textPoints[1];
 						}
 					}
 				}
@@ -400,7 +400,7 @@ namespace PopStarArcade
 		/// <summary>
 		/// Determine whether coordinate of the same color around 
 		/// </summary>
-		int[] isIdentical(int x ,int y)
+		int[] findSameColourNeighbour(int x ,int y)
 		{
 			// The board is taken as 10 by 10; coordinates outside it give no neighbour.
 			if(x < 0 || x >= 10 || y < 0 || y >= 10)
@@ -485,7 +485,7 @@ namespace PopStarArcade
 			}
 		}
 
-		void SelectionObjectView_01()
+		void RestoreCellParents()
 		{
 			// Puts every cell and the mission view back under "Cells", undoing the moves made to
 			// lift them above the prompt panel.
