@@ -24,7 +24,7 @@ namespace PopStarArcade
 
 		public iTween.EaseType easeType = iTween.EaseType.easeOutQuart;
 		public Vector3 targetPunchScale = new Vector3(0.3f, 0.3f, 0.0f);
-        public float tafgetPunchTime = 0.2f;
+        public float targetPunchTime = 0.2f;
         public float tweenTime = 1.0f;
         public float delayPop = 0.1f;
         public float moveTime = 1.0f;
@@ -68,7 +68,7 @@ namespace PopStarArcade
                 this.labelScore.text = this.mScore.ToString("N0");
                 if (this.isMaster && this.gameObject.activeSelf)
                 {
-                    iTween.PunchScale(this.gameObject, this.targetPunchScale, this.tafgetPunchTime);
+                    iTween.PunchScale(this.gameObject, this.targetPunchScale, this.targetPunchTime);
                 }
             }
         }
@@ -177,7 +177,7 @@ namespace PopStarArcade
                 {
                     // Scales so the font ends up at the target label's size, e.g. target 24 over
                     // own 48 gives 0.5.
-                    float fontScale = (float)this.mTargetLabel.fontSize / (float)this.labelScore.fontSize;
+                    float fontScale = (float)this.mTargetLabel.fontSize / this.labelScore.fontSize;
                     iTween.ScaleTo(this.gameObject, new Vector3(fontScale, fontScale, 1.0f), this.moveTime);
                 }
 
@@ -214,7 +214,7 @@ namespace PopStarArcade
                 {
                     iTween.Stop(this.mTargetLabel.gameObject);
                     this.mTargetLabel.transform.localScale = new Vector3(1, 1, 1);
-                    iTween.PunchScale(this.mTargetLabel.gameObject, this.targetPunchScale, this.tafgetPunchTime);
+                    iTween.PunchScale(this.mTargetLabel.gameObject, this.targetPunchScale, this.targetPunchTime);
                 }
 
                 if (this.audioScore)

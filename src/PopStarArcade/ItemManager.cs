@@ -188,7 +188,7 @@ namespace PopStarArcade {
 				itemTemplate = saleData.itemTemplate;
 			}
 			// Unity-object truthiness also rejects a destroyed template, not only a null cast.
-			if (!(bool)itemTemplate) {
+			if (!itemTemplate) {
 				Debug.LogError("ItemManager.OnItemBought() error : product '" + product.ToString() + "' is not ItemTemplate or ItemSaleData !!!");
 				return;
 			}

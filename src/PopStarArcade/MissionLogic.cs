@@ -251,15 +251,15 @@ namespace PopStarArcade {
 
 		public int cellSubType = 0;
 
-		public int recievableCount {
+		public int receivableCount {
 			get {
-				int recievableCount = 0;
+				int receivableCount = 0;
 				foreach(MissionLevel missionLevel in missionLevels) {
 					if(missionLevel.receivable) {
-						++recievableCount;
+						++receivableCount;
 					}
 				}
-				return recievableCount;
+				return receivableCount;
 			}
 		}
 
@@ -539,7 +539,7 @@ namespace PopStarArcade {
 		public void UpdateReceivableCount() {
 			receivableCount = 0;
 			foreach(MissionData achievement in achievements) {
-				receivableCount += achievement.recievableCount;
+				receivableCount += achievement.receivableCount;
 			}
 			UpdateData("receivableCount", receivableCount);
 		}

@@ -43,7 +43,7 @@ namespace PopStarArcade
 			get{
 				// A target of zero counts as fully reached; the rate is capped at 1, e.g. 1500 of
 				// 1000 gives 1.0.
-				return targetScore== 0 ? 1.0f : Mathf.Min((float)score / (float)targetScore, 1.0f);
+				return targetScore== 0 ? 1.0f : Mathf.Min((float)score / targetScore, 1.0f);
 			}
 		}
 
@@ -81,7 +81,7 @@ namespace PopStarArcade
 		bool mScoreGoaled;
 
 		[System.NonSerialized]
-		public int[] typedScores = new int[4];
+		public int[] typedScores = new int[(int)PSAScoreType.Max];
 
 		public void AddScore(int score, PSAScoreType scoreType)
 		{
@@ -143,7 +143,7 @@ namespace PopStarArcade
 
 		public void ClearTypedScores()
 		{
-			typedScores = new int[4];
+			typedScores = new int[(int)PSAScoreType.Max];
 		}
 	}
 }

@@ -144,7 +144,7 @@ namespace PopStarArcade
 
 		protected virtual void OnDestroy()
 		{
-			if ((bool) LoginManager.instance)
+			if (LoginManager.instance)
 			{
 				LoginManager.instance.onChangeStatus.Remove(OnChangeLoginStatus);
 			}
@@ -265,7 +265,6 @@ namespace PopStarArcade
 				return;
 			}
 
-			bool defaultUseCoin = ItemManager.instance.useCoin;
 			Dictionary<string, object> dictionary = new Dictionary<string, object>();
 
 			foreach (KeyValuePair<string, ItemInstance> pair in ItemManager.instance.itemDictionary)
@@ -662,7 +661,7 @@ namespace PopStarArcade
 				Dictionary<string, object> info = friend.GetMailInfo("Invitation");
 				
 				// Only friends with invitation mail info are saved, keyed by friend id.
-				if ((object) info != null)
+				if (info != null)
 				{
 					invitation.Add(friend.id, info);
 				}
@@ -682,7 +681,7 @@ namespace PopStarArcade
 
 			Dictionary<string, object> dictionary = Json.Deserialize(result.parsed) as Dictionary<string, object>;
 
-			if ((object) dictionary == null)
+			if (dictionary == null)
 			{
 				return;
 			}
@@ -699,7 +698,7 @@ namespace PopStarArcade
 
 				Dictionary<string, object> info = pair.Value as Dictionary<string, object>;
 
-				if ((object) info == null)
+				if (info == null)
 				{
 					continue;
 				}

@@ -195,7 +195,7 @@ namespace PopStarArcade
 					PSAGameLog gameLog = new PSAGameLog();
 					// The key prefix is stripped to restore gameSeq before the log loads its own
 					// data.
-					gameLog.gameSeq = int.Parse(key.Replace("PSAGameLog_", string.Empty));
+					gameLog.gameSeq = int.Parse(key.Replace(PSAGameLog.KEY_GameLogPrefix, string.Empty));
 					gameLog.LoadLog();
 					gameLogs.Add(gameLog);
 				}

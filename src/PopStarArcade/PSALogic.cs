@@ -623,9 +623,9 @@ namespace PopStarArcade
 				yield return null;
 			}
 
-			var stageClearW = GameFXManager.instance.ProcessClearStage(true);
-			while (stageClearW.MoveNext()) {
-				yield return stageClearW.Current;
+			var stageClear = GameFXManager.instance.ProcessClearStage(true);
+			while (stageClear.MoveNext()) {
+				yield return stageClear.Current;
 			}
 
 			// finalScore is the score predicted by gameFactors. A mismatch is logged only.
@@ -1240,17 +1240,17 @@ namespace PopStarArcade
 				var cellInfo = cell as PSACellInfo;
 
 				var upCell = cellInfo.upCell;
-				PSACellInfo belowCell = null;
-				// belowCell is read before MoveTo runs, because MoveTo may relink upCell.
+				PSACellInfo nextUpCell = null;
+				// nextUpCell is read before MoveTo runs, because MoveTo may relink upCell.
 				while (upCell != null && !upCell.isEmpty) {
-					belowCell = upCell.upCell;
+					nextUpCell = upCell.upCell;
 					if (!upCell.isPopping) {
 						// waitingPopId ties the falling cell to the pop that caused it.
 						upCell.waitingPopId = cellInfo.popId;
 						upCell.MoveTo(PSACellInfo.Direction.Down, upCell.GetDropCell(PSACellInfo.Direction.Down, true));
 					}
 
-					upCell = belowCell;
+					upCell = nextUpCell;
 				}
 			}
 

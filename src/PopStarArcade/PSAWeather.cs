@@ -23,7 +23,6 @@ public class PSAWeather : MonoBehaviour {
 	}
 
 	IEnumerator ProcessPlay() {
-		var position = mTransform.position;
 		iTween.MoveTo(gameObject, iTween.Hash(
 			"position", targetTransform.position,
 			"time", moveTime,

@@ -112,12 +112,12 @@ namespace PopStarArcade
 			}
 
 			// The timer shows and the buttons lock while a cooldown is running.
-			bool enabled = leftSeconds > 0;
+			bool coolingDown = leftSeconds > 0;
 
-			labelTime.gameObject.SetActive(enabled && !friend.selfUser);
+			labelTime.gameObject.SetActive(coolingDown && !friend.selfUser);
 			foreach (var button in buttons)
 			{
-				button.isEnabled = !enabled && !friend.selfUser;
+				button.isEnabled = !coolingDown && !friend.selfUser;
 			}
 
 			// leftSeconds is reset so that PrintTimeLeft always redraws, and then restores the

@@ -46,7 +46,7 @@ namespace PopStarArcade
 		public float debutDelay = 1.0f;
 		public float readyDelay = 0.5f;
 
-		public bool enabeDebut;
+		public bool enableDebut;
 		bool mRetry;
 		int mStartScore;
 		bool isGameResult = false;
@@ -57,7 +57,7 @@ namespace PopStarArcade
 
 			mInstance = this;
 
-			if(enabeDebut) {
+			if(enableDebut) {
 				foreach(iTweenDebut debut in debutUIs) {
 					debut.gameObject.SetActive(false);
 				}
@@ -185,7 +185,7 @@ namespace PopStarArcade
 
 		protected virtual IEnumerator ProcessReady()
 		{
-			if(enabeDebut && debutUIs.Length > 0) {
+			if(enableDebut && debutUIs.Length > 0) {
 				yield return new WaitForSeconds(debutDelay);
 				foreach(iTweenDebut debut in debutUIs) {
 					debut.gameObject.SetActive(true);
@@ -224,7 +224,7 @@ namespace PopStarArcade
 			PSADataManager.instance.gameData.EndGame(true);		
 
 			// dialog
-			PopStarArcade.UIDlgGameResult resultDialog = UIManager.instance.OpenDialog<UIDlgGameResult>(DialogType.GameResult);
+			UIManager.instance.OpenDialog<UIDlgGameResult>(DialogType.GameResult);
 
 			while(NorneFen.Util.Generic.topDialog)
 				yield return null;

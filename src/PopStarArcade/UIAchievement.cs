@@ -85,32 +85,32 @@ namespace PopStarArcade
 
 		public void RefreshAchievement()
 		{
-			if ((bool)labelName)
+			if (labelName)
 			{
 				labelName.text = LocalizationManager.instance.Get(achievement.missionName);
 			}
 			// Level rows are rebuilt from scratch each refresh, so any earlier rows are destroyed
 			// first.
-			foreach (UIAchievementLevel mLevel in mLevels)
+			foreach (UIAchievementLevel levelRow in mLevels)
 			{
-				UnityEngine.Object.Destroy(mLevel.gameObject);
+				UnityEngine.Object.Destroy(levelRow.gameObject);
 			}
 			mLevels.Clear();
-			if ((bool)labelReceivable)
+			if (labelReceivable)
 			{
-				int recievableCount = achievement.recievableCount;
-				if ((bool)objectReceivable)
+				int receivableCount = achievement.receivableCount;
+				if (objectReceivable)
 				{
-					objectReceivable.SetActive(recievableCount > 0);
+					objectReceivable.SetActive(receivableCount > 0);
 				}
-				labelReceivable.text = recievableCount.ToString("N0");
+				labelReceivable.text = receivableCount.ToString("N0");
 			}
 			if (mOpened)
 			{
 				// Height starts at the template level row's offset below the top, measured as a
 				// positive distance.
 				mHeight = 0f - achievementLevel.transform.localPosition.y;
-				if ((bool)labelDesc)
+				if (labelDesc)
 				{
 					labelDesc.text = LocalizationManager.instance.Get(achievement.missionDesc);
 					if (string.IsNullOrEmpty(labelDesc.text))
@@ -127,23 +127,23 @@ namespace PopStarArcade
 				}
 				foreach (MissionLevel missionLevel in achievement.missionLevels)
 				{
-					UIAchievementLevel uIAchievementLevel = NorneFen.Util.Generic.Instantiate(achievementLevel);
-					uIAchievementLevel.achievements = achievements;
-					uIAchievementLevel.gameObject.SetActive(true);
-					uIAchievementLevel.achievementLevel = missionLevel;
-					Vector3 localPosition = uIAchievementLevel.transform.localPosition;
+					UIAchievementLevel levelRow = NorneFen.Util.Generic.Instantiate(achievementLevel);
+					levelRow.achievements = achievements;
+					levelRow.gameObject.SetActive(true);
+					levelRow.achievementLevel = missionLevel;
+					Vector3 localPosition = levelRow.transform.localPosition;
 					// Each level is placed at the running height, then the height grows by that
 					// level's own height.
 					localPosition.y = 0f - mHeight;
-					uIAchievementLevel.transform.localPosition = localPosition;
-					mHeight += uIAchievementLevel.height;
-					mLevels.Add(uIAchievementLevel);
+					levelRow.transform.localPosition = localPosition;
+					mHeight += levelRow.height;
+					mLevels.Add(levelRow);
 				}
 			}
 			else
 			{
 				mHeight = closedHeight;
-				if ((bool)labelDesc)
+				if (labelDesc)
 				{
 					labelDesc.gameObject.SetActive(false);
 				}
@@ -156,19 +156,19 @@ namespace PopStarArcade
 		/// </summary>
 		public void AlignAchievement()
 		{
-			if ((bool)labelReceivable)
+			if (labelReceivable)
 			{
-				int recievableCount = achievement.recievableCount;
-				if ((bool)objectReceivable)
+				int receivableCount = achievement.receivableCount;
+				if (objectReceivable)
 				{
-					objectReceivable.SetActive(recievableCount > 0);
+					objectReceivable.SetActive(receivableCount > 0);
 				}
-				labelReceivable.text = recievableCount.ToString("N0");
+				labelReceivable.text = receivableCount.ToString("N0");
 			}
 			if (mOpened)
 			{
 				mHeight = 0f - achievementLevel.transform.localPosition.y;
-				if ((bool)labelDesc)
+				if (labelDesc)
 				{
 					labelDesc.text = LocalizationManager.instance.Get(achievement.missionDesc);
 					if (string.IsNullOrEmpty(labelDesc.text))
@@ -181,19 +181,19 @@ namespace PopStarArcade
 						labelDesc.gameObject.SetActive(true);
 					}
 				}
-				foreach (UIAchievementLevel mLevel in mLevels)
+				foreach (UIAchievementLevel levelRow in mLevels)
 				{
-					mLevel.RefreshLevel();
-					Vector3 localPosition = mLevel.transform.localPosition;
+					levelRow.RefreshLevel();
+					Vector3 localPosition = levelRow.transform.localPosition;
 					localPosition.y = 0f - mHeight;
-					mLevel.transform.localPosition = localPosition;
-					mHeight += mLevel.height;
+					levelRow.transform.localPosition = localPosition;
+					mHeight += levelRow.height;
 				}
 			}
 			else
 			{
 				mHeight = closedHeight;
-				if ((bool)labelDesc)
+				if (labelDesc)
 				{
 					labelDesc.gameObject.SetActive(false);
 				}

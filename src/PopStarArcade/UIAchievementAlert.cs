@@ -58,21 +58,21 @@ namespace PopStarArcade
 
 		public void RefreshAchievement()
 		{
-			if ((bool)labelName)
+			if (labelName)
 			{
 				labelName.text = LocalizationManager.instance.Get(achievement.missionName);
 			}
-			if ((bool)spriteLevel)
+			if (spriteLevel)
 			{
 				MissionLevel missionLevel = null;
 				for (int i = 0; i < achievement.missionLevels.Count; i++)
 				{
-					MissionLevel missionLevel2 = achievement.missionLevels[i];
+					MissionLevel level = achievement.missionLevels[i];
 					// If several levels were just accomplished, the last one in the list decides
 					// the sprite.
-					if (missionLevel2.justAccomplished)
+					if (level.justAccomplished)
 					{
-						missionLevel = missionLevel2;
+						missionLevel = level;
 					}
 				}
 				// Assumes at least one level is flagged just accomplished; otherwise missionLevel

@@ -104,7 +104,7 @@ namespace PopStarArcade
             // without OK cancels.
             if (loadGame && ManagerBase<PSADataManager>.instance.playData.HasSavedData())
             {
-                UIDlgCommon dialog = OpenOverwriteDialog();
+                OpenOverwriteDialog();
                 // Waits until every dialog is closed, not only the one opened here.
                 while (NorneFen.Util.Generic.topDialog != null)
                 {
@@ -195,7 +195,7 @@ namespace PopStarArcade
             dlg.itemInstance2 = ItemManager.instance.heartItem.itemInstance;
             dlg.text = "HeartDialog_Content";
             dlg.onCancelItem.Add(OnCancelUseItem);
-            dlg.onUseItem = new UIDlgUseItem.UseItemDelegate(this.OnUseItem);
+            dlg.onUseItem = OnUseItem;
         }
 
         private void OnMakeHeartWithCoin(UIDialogBase dlg, object arg)
@@ -205,7 +205,7 @@ namespace PopStarArcade
             dialog.itemInstance2 = ItemManager.instance.heartItem.itemInstance;
             dialog.text = "HeartDialog_Content";
             dialog.onCancelItem.Add(OnCancelUseItem);
-            dialog.onUseItem = new UIDlgUseItem.UseItemDelegate(this.OnUseItem);
+            dialog.onUseItem = OnUseItem;
         }
 
         private void OnMakeHeartWithInvite(UIDialogBase dlg, object arg)

@@ -85,7 +85,7 @@ namespace PopStarArcade
                 // A weather cell with no weather falls back to the rain icon.
                 if (weather == WeatherEffect.None)
                 {
-                    spriteCell.spriteName = weatherCellNames[1];
+                    spriteCell.spriteName = weatherCellNames[(int)WeatherEffect.Rain];
                 }
                 else
                 {

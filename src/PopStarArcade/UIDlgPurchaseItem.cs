@@ -39,7 +39,7 @@ namespace PopStarArcade
 		protected override void RefreshItem()
 		{
 			base.RefreshItem();
-			if (!(bool)itemTemplate)
+			if (!itemTemplate)
 			{
 				return;
 			}
@@ -55,29 +55,29 @@ namespace PopStarArcade
 
 		public UIDlgPurchaseButton AddPurchaseButton(string spriteName, int count, float price, string comment)
 		{
-			UIDlgPurchaseButton uIDlgPurchaseButton = NorneFen.Util.Generic.Instantiate(purchaseButton);
-			uIDlgPurchaseButton.spriteItem.spriteName = spriteName;
-			uIDlgPurchaseButton.spriteItem.MakePixelPerfect();
-			uIDlgPurchaseButton.count = count;
+			UIDlgPurchaseButton button = NorneFen.Util.Generic.Instantiate(purchaseButton);
+			button.spriteItem.spriteName = spriteName;
+			button.spriteItem.MakePixelPerfect();
+			button.count = count;
 			// Prices under 10 get two extra spaces after the currency sign, so 5 shows as "￥  5"
 			// and 12 as "￥12", keeping one- and two-digit prices visually aligned.
-			uIDlgPurchaseButton.price = ((!(price < 10f)) ? ("￥" + price) : ("￥  " + price));
-			uIDlgPurchaseButton.comment = comment;
+			button.price = ((!(price < 10f)) ? ("￥" + price) : ("￥  " + price));
+			button.comment = comment;
 			// The sale count is the click argument, so sale entries sharing the same count resolve
 			// to the first match in OnClickPurchase.
-			uIDlgPurchaseButton.clickArg = count;
-			uIDlgPurchaseButton.onClick.Add(OnClickPurchase);
-			mPurchaseButtons.Add(uIDlgPurchaseButton);
+			button.clickArg = count;
+			button.onClick.Add(OnClickPurchase);
+			mPurchaseButtons.Add(button);
 			AlignPurchaseButtons();
-			return uIDlgPurchaseButton;
+			return button;
 		}
 
 		private void OnClickPurchase(UIDialogBase dlg, object arg)
 		{
-			int num = (int)arg;
+			int saleCount = (int)arg;
 			for (int i = 0; i < saleData.Length; i++)
 			{
-				if (saleData[i].count == num)
+				if (saleData[i].count == saleCount)
 				{
 					AlvaraHelper.buyProduct(saleData[i].productId);
 					// Outside the GamePlay scene the dialog closes right after the purchase
@@ -97,12 +97,12 @@ namespace PopStarArcade
 		/// </summary>
 		public virtual void AlignPurchaseButtons()
 		{
-			Vector2 vector = NGUIMath.CalculateRelativeWidgetBounds(purchaseButton.transform).size;
+			Vector2 buttonSize = NGUIMath.CalculateRelativeWidgetBounds(purchaseButton.transform).size;
 			Vector3 localPosition = purchaseButton.transform.localPosition;
 			for (int i = 0; i < mPurchaseButtons.Count; i++)
 			{
 				mPurchaseButtons[i].transform.localPosition = localPosition;
-				localPosition.y -= vector.y + purchaseButtonGap;
+				localPosition.y -= buttonSize.y + purchaseButtonGap;
 			}
 		}
 	}

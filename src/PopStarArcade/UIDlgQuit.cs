@@ -1,4 +1,3 @@
-using System;
 using NorneFen.UI;
 using PopStarArcade;
 using UnityEngine;
@@ -20,7 +19,7 @@ namespace PopStarArcade
 			mDialog.title = "Dialog_Quit_Title";
 			mDialog.text = "Dialog_Quit_Content";
 			// Cancel passes no handler, so it only closes the dialog.
-			mDialog.AddLabelButton("Cancel", true, (Action<UIDialogBase, object>)null);
+			mDialog.AddLabelButton("Cancel", true, null);
 			mDialog.AddLabelButton("OK", true, OnQuitGame);
 		}
 

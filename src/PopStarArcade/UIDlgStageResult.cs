@@ -85,19 +85,19 @@ namespace PopStarArcade
 		private IEnumerator ProcessResult()
 		{
 			mProcessingResult = true;
-			if ((bool)spriteSkip)
+			if (spriteSkip)
 			{
 				spriteSkip.gameObject.SetActive(true);
 			}
-			if ((bool)spriteNextStage)
+			if (spriteNextStage)
 			{
 				spriteNextStage.gameObject.SetActive(false);
 			}
-			if ((bool)audioOpen)
+			if (audioOpen)
 			{
 				SoundManager.instance.PlaySound(audioOpen, SoundType.FX);
 			}
-			if ((bool)labelButton)
+			if (labelButton)
 			{
 				labelButton.key = "Skip";
 			}
@@ -134,7 +134,7 @@ namespace PopStarArcade
 			// The perfect stamp appears only when no cells remain.
 			if (PSALogic.instance.restCellCount == 0)
 			{
-				if ((bool)audioStamp)
+				if (audioStamp)
 				{
 					SoundManager.instance.PlaySound(audioStamp, SoundType.FX, 1f, 1f, false, audioStampDelay);
 				}
@@ -146,7 +146,7 @@ namespace PopStarArcade
 			StartCoroutine(ProcessScoring(weatherTime, 0, Mathf.RoundToInt(PSALogic.instance.weatherDuration), scoringTime, false));
 			StartCoroutine(ProcessScoring(weatherScore, 0, GameFXManager.instance.weatherScore, scoringTime, true));
 			yield return new WaitForSeconds(scoringTime + scoringDelay);
-			if ((bool)audioStamp)
+			if (audioStamp)
 			{
 				SoundManager.instance.PlaySound(audioStamp, SoundType.FX, 1f, 1f, false, audioStampDelay);
 			}
@@ -162,15 +162,15 @@ namespace PopStarArcade
 			yield return new WaitForSeconds(scoringTime + scoringDelay);
 			StartCoroutine(ProcessScoring(totalScore, 0, PSALogic.instance.gameFactors.stageScore, scoringTime, true));
 			yield return new WaitForSeconds(scoringTime + scoringDelay);
-			if ((bool)labelButton)
+			if (labelButton)
 			{
 				labelButton.key = "NextStage";
 			}
-			if ((bool)spriteSkip)
+			if (spriteSkip)
 			{
 				spriteSkip.gameObject.SetActive(false);
 			}
-			if ((bool)spriteNextStage)
+			if (spriteNextStage)
 			{
 				spriteNextStage.gameObject.SetActive(true);
 			}
@@ -206,7 +206,7 @@ namespace PopStarArcade
 
 		public void Save()
 		{
-			if ((bool)StageLogic.instance)
+			if (StageLogic.instance)
 			{
 				StageLogic.instance.OpenSaveDialog();
 			}
@@ -214,7 +214,7 @@ namespace PopStarArcade
 
 		public void Retry()
 		{
-			if ((bool)StageLogic.instance)
+			if (StageLogic.instance)
 			{
 				StageLogic.instance.OpenRetryDialog(false);
 			}
@@ -268,15 +268,15 @@ namespace PopStarArcade
 				missionFailure.SetActive(true);
 			}
 			totalScore.text = PSALogic.instance.gameFactors.stageScore.ToString("N0");
-			if ((bool)labelButton)
+			if (labelButton)
 			{
 				labelButton.key = "NextStage";
 			}
-			if ((bool)spriteSkip)
+			if (spriteSkip)
 			{
 				spriteSkip.gameObject.SetActive(false);
 			}
-			if ((bool)spriteNextStage)
+			if (spriteNextStage)
 			{
 				spriteNextStage.gameObject.SetActive(true);
 			}

@@ -47,53 +47,53 @@ namespace PopStarArcade
 		private IEnumerator ProcessResult()
 		{
 			PSAGameData gameData = PSADataManager.instance.gameData;
-			if ((bool)playedStage)
+			if (playedStage)
 			{
 				playedStage.text = gameData.stats.playedStages.ToString("N0");
 			}
-			if ((bool)playedGame)
+			if (playedGame)
 			{
 				playedGame.text = gameData.stats.playedGames.ToString("N0");
 			}
-			if ((bool)maxScore)
+			if (maxScore)
 			{
 				maxScore.text = gameData.stats.maxScore.ToString("N0");
 			}
-			if ((bool)maxStageScore)
+			if (maxStageScore)
 			{
 				maxStageScore.text = gameData.stats.maxStageScore.ToString("N0");
 			}
-			if ((bool)maxPops)
+			if (maxPops)
 			{
 				maxPops.text = gameData.stats.maxPops.ToString("N0");
 			}
-			if ((bool)maxWeatherScore)
+			if (maxWeatherScore)
 			{
 				maxWeatherScore.text = gameData.stats.maxWeatherScore.ToString("N0");
 			}
-			if ((bool)allClears)
+			if (allClears)
 			{
 				// Ratio of all-clears to played stages shown as a percentage with one decimal,
 				// e.g. 3 of 12 gives 25.0 %. With zero played stages it shows 0.0 %.
-				allClears.text = ((float)gameData.stats.allClears / (float)Mathf.Max(1, gameData.stats.playedStages)).ToString("P1");
+				allClears.text = ((float)gameData.stats.allClears / Mathf.Max(1, gameData.stats.playedStages)).ToString("P1");
 			}
-			if ((bool)maxAllClears)
+			if (maxAllClears)
 			{
 				maxAllClears.text = gameData.stats.maxAllClears.ToString("N0");
 			}
-			if ((bool)averageScore)
+			if (averageScore)
 			{
 				averageScore.text = gameData.stats.averageScore.ToString("N0");
 			}
-			if ((bool)averageStageScore)
+			if (averageStageScore)
 			{
 				averageStageScore.text = gameData.stats.averageStageScore.ToString("N0");
 			}
-			if ((bool)averageRests)
+			if (averageRests)
 			{
 				averageRests.text = gameData.stats.averageRests.ToString("N0");
 			}
-			if ((bool)averageAllClears)
+			if (averageAllClears)
 			{
 				averageAllClears.text = gameData.stats.averageAllClears.ToString("P1");
 			}

@@ -97,19 +97,19 @@ namespace PopStarArcade
 			}
 			else
 			{
-				UIDlgPurchaseItem uIDlgPurchaseItem = UIManager.instance.OpenDialog<UIDlgPurchaseItem>(DialogType.PurchaseItem);
+				UIDlgPurchaseItem purchaseDialog = UIManager.instance.OpenDialog<UIDlgPurchaseItem>(DialogType.PurchaseItem);
 				// Coin-priced items open the purchase dialog for coins instead of the item itself.
-				uIDlgPurchaseItem.itemInstance = ((!itemInstance2.itemTemplate.purchaseByCoin) ? itemInstance2 : ItemManager.instance.coinItem.itemInstance);
-				if (uIDlgPurchaseItem.showCloseButton)
+				purchaseDialog.itemInstance = ((!itemInstance2.itemTemplate.purchaseByCoin) ? itemInstance2 : ItemManager.instance.coinItem.itemInstance);
+				if (purchaseDialog.showCloseButton)
 				{
-					uIDlgPurchaseItem.buttonClose.onClick.Add(OnCancelBuy);
+					purchaseDialog.buttonClose.onClick.Add(OnCancelBuy);
 				}
 				else
 				{
-					uIDlgPurchaseItem.AddLabelButton("Cancel", true, OnCancelBuy);
+					purchaseDialog.AddLabelButton("Cancel", true, OnCancelBuy);
 				}
 				// Purchase results are forwarded to ItemManager after the purchase dialog closes.
-				uIDlgPurchaseItem.onPurchaseItem += OnBuyItem;
+				purchaseDialog.onPurchaseItem += OnBuyItem;
 			}
 		}
 

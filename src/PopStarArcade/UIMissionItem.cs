@@ -23,7 +23,6 @@ namespace PopStarArcade {
 
 		public void RefreshMission() {
 			mission.Validate();
-			PSACellManager cellManager = PSALogic.instance.gameGrid.cellManager as PSACellManager;
 			spriteCell.spriteName = cellSpriteName[mission.cellSubType - 1];
 			labelScore.text = mission.score.ToString();
 			foreach (GameObject obj in clearObjects) {
