@@ -16,9 +16,9 @@ namespace Play
 			UIDialogBase dialog = Dialog<UIDialogBase>("Dialog Free Coins");
 			GameObject go = dialog.gameObject;
 			for (int i = 0; i < 4; i++)
-				Build.Button(go, "Wall " + (i + 1), null, null).gameObject.AddComponent<ControlOffterWall>().index = i;
+				Build.Button(go, "Wall " + (i + 1), null, null).gameObject.AddComponent<ControlOfferWall>().index = i;
 			GameObject balance = Build.Button(go, "Wall Coins", null, null).gameObject;
-			balance.AddComponent<GetCion>().offerwallCionNum = Build.Label(balance, "Balance", string.Empty);
+			balance.AddComponent<GetCoin>().offerwallCoinNum = Build.Label(balance, "Balance", string.Empty);
 			freeCoins = dialog;
 		}
 	}

@@ -4,9 +4,9 @@ public class AlvaraFreeCoin : MonoBehaviour {
 	public GameObject freeButton;
 
 	void Start () {
-		bool hidestatus = AlvaraOffterWallManager.instance.hidestatus;
-		Debug.Log ("hidestatus : "+hidestatus);
-		freeButton.SetActive (hidestatus);
+		bool offerWallsOn = AlvaraOffterWallManager.instance.offerWallsOn;
+		Debug.Log ("offerWallsOn : "+offerWallsOn);
+		freeButton.SetActive (offerWallsOn);
 	}
 	
 }

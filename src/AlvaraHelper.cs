@@ -76,7 +76,7 @@ public class AlvaraHelper : MonoBehaviour
             Debug.Log(e.Message);
         }
 
-        AndoirdCall("handlePurchase", ProductID);
+        AndroidCall("handlePurchase", ProductID);
     }
 	
 	internal static void LockingOrReleaseOperation(bool status){
@@ -87,7 +87,7 @@ public class AlvaraHelper : MonoBehaviour
 
 
 
-    public static void AndoirdCall(string funcName, string arg)
+    public static void AndroidCall(string funcName, string arg)
     {
         try
         {
@@ -243,11 +243,11 @@ public class AlvaraHelper : MonoBehaviour
     public static void TD_RewardCoins(string missionName, double coins)
     {
 
-        String charSetName = LocalizationManager.instance.Get(missionName);
+        String reason = LocalizationManager.instance.Get(missionName);
 
         try
         {
-            TDGAVirtualCurrency.OnReward(coins, charSetName);
+            TDGAVirtualCurrency.OnReward(coins, reason);
         }
         catch (Exception e)
         {
@@ -314,15 +314,14 @@ public class AlvaraHelper : MonoBehaviour
     public static string getOrderId()
     {
 
-        string id = System.DateTime.Now.ToString("yyyyMMddHHmmssfff") + UnityEngine.Random.Range(0, 1000);
-        return id;
+        return System.DateTime.Now.ToString("yyyyMMddHHmmssfff") + UnityEngine.Random.Range(0, 1000);
     }
 
 	public static void OnGameStart()
 	{
         if ((!PlayerPrefs.HasKey(hasGetCMCCSound)) || (PlayerPrefs.GetInt(hasGetCMCCSound)==0))
         {
-            AndoirdCall("onGameStart", string.Empty);
+            AndroidCall("onGameStart", string.Empty);
         }
 	}
 
@@ -348,7 +347,7 @@ public class AlvaraHelper : MonoBehaviour
 	public static bool OnGameExit()
 	{
 		if (mChannel == "zy001") {
-			AndoirdCall ("onGameExit", string.Empty);
+			AndroidCall ("onGameExit", string.Empty);
 			return true;
 		}
 		return false;
@@ -364,6 +363,6 @@ public class AlvaraHelper : MonoBehaviour
 
 	public static  void OnClickMoreGame()
 	{
-		AndoirdCall ("onMoreGame", string.Empty);
+		AndroidCall ("onMoreGame", string.Empty);
 	}
 }

@@ -4,10 +4,10 @@ public class AlvaraOffterWallManager : MonoBehaviour {
 		public static AlvaraOffterWallManager instance;
 
 		[HideInInspector]
-		public bool hidestatus;
+		public bool offerWallsOn;
 
 		[HideInInspector]
-		public string[] offterwalls;
+		public string[] offerwalls;
 
 
 
@@ -27,16 +27,16 @@ public class AlvaraOffterWallManager : MonoBehaviour {
 		{
 			if(statuarr[0]=="1"||statuarr[0].Equals("1"))
 			{
-				hidestatus = true;
+				offerWallsOn = true;
 				string walls=statuarr.Length > 1 ? statuarr[1] : null;
 
 				if(walls!=null)
 				{
-					offterwalls = walls.Split(',');
+					offerwalls = walls.Split(',');
 				}
 			}else
 			{
-				hidestatus=false;
+				offerWallsOn=false;
 			}
 		}
 	}

@@ -5,7 +5,7 @@ public class DMOfferWallManagerUnity :MonoBehaviour
 		public static DMOfferWallManagerUnity instance;
 
 		[HideInInspector]
-		public int cionnum;
+		public int coinnum;
 
 		void Start ()
 		{
@@ -56,8 +56,8 @@ public class DMOfferWallManagerUnity :MonoBehaviour
 				Debug.Log ("duomeng-------offerWallDidFinishCheckPointWithTotalPoint-----chaxu back------------" + adInfo);
 
 				// The spend request is issued here; coins are credited only when the consume
-				// callback reports state 1, with the amount asked for here (cionnum).
-				cionnum = number;
+				// callback reports state 1, with the amount asked for here (coinnum).
+				coinnum = number;
 				ConsumeWithPoint (number);
 		}
 
@@ -90,23 +90,23 @@ public class DMOfferWallManagerUnity :MonoBehaviour
 				Debug.Log ("duomeng-------offerWallDidFinishConsumePointWithStatusCode-------xiaohao back----------" + adInfo);
 				switch (state) {
 		case 1:
-				// The credited amount is the amount asked for in ConsumeWithPoint (cionnum), not the
+				// The credited amount is the amount asked for in ConsumeWithPoint (coinnum), not the
 				// total field of the callback.
 				// coinstring must always hold an integer text, or int.Parse throws here and
 				// nothing is saved.
-				FileData.coinstring = (int.Parse (FileData.coinstring) + cionnum).ToString ();
+				FileData.coinstring = (int.Parse (FileData.coinstring) + coinnum).ToString ();
 				FileData.saveFile ();
-				AlvaraHelper.TD_RewardCoins ("duomengofferwall", cionnum);
+				AlvaraHelper.TD_RewardCoins ("duomengofferwall", coinnum);
 						Debug.Log ("consume sucess!");
 			
 						break;
 				case 2:
-						cionnum = 0;
+						coinnum = 0;
 						Debug.Log ("not enough point!"); //消耗积分不足
 			
 						break;
 				default:
-						cionnum = 0;
+						coinnum = 0;
 						Debug.Log ("consume unknow error!"); //消耗积分未知错误
 			
 						break;

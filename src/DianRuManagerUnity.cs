@@ -5,7 +5,7 @@ public class DianRuManagerUnity : MonoBehaviour
 		static string appid = "YOUR_APP_ID";//点入
 
 		[HideInInspector]
-		public int cionnum;
+		public int coinnum;
 		public static DianRuManagerUnity instance;
 
 		void Start ()
@@ -32,8 +32,8 @@ public class DianRuManagerUnity : MonoBehaviour
 		/// <summary>
 		/// 点入消耗积分
 		/// </summary>
-		/// <param name="cionnum">Cionnum.</param>
-		public void DSpendPoint (int cionnum)
+		/// <param name="coinnum">Coinnum.</param>
+		public void DSpendPoint (int coinnum)
 		{
 
 		}
@@ -47,7 +47,7 @@ public class DianRuManagerUnity : MonoBehaviour
 				if (point != null) {
 						// int.Parse throws on text that is not a number; a null point skips the
 						// spend.
-						cionnum = int.Parse (point);
+						coinnum = int.Parse (point);
 						DSpendPoint (int.Parse (point)); 
 				}
 				
@@ -59,9 +59,9 @@ public class DianRuManagerUnity : MonoBehaviour
 		public void didReceiveSpendScoreResult (string issuccess)
 		{
 				Debug.Log ("dianru-----------didReceiveSpendScoreResult-----huidiao------------" + issuccess);
-				// Adds the points the last query reported (cionnum).
+				// Adds the points the last query reported (coinnum).
 				if (issuccess == "true") {
-						FileData.coinstring = (int.Parse (FileData.coinstring) + cionnum).ToString ();
+						FileData.coinstring = (int.Parse (FileData.coinstring) + coinnum).ToString ();
 						FileData.saveFile (); 
 				}
 		}

@@ -42,9 +42,7 @@ public class FileData
 						return false;	
 				}
 
-				StringBuilder str = new StringBuilder (retFile.Length);
-				Encoding enc = Encoding.UTF8;
-				coinstring = enc.GetString (retFile, 0, retFile.Length);
+				coinstring = Encoding.UTF8.GetString (retFile, 0, retFile.Length);
 				return true;
 		}
 

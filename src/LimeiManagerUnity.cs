@@ -53,8 +53,8 @@ public class LimeiManagerUnity : MonoBehaviour
 		/// <summary>
 		/// 消耗积分
 		/// </summary>
-		/// <param name="socet">Socet.</param>
-		public void ImmobScoreSubstract (int socet)
+		/// <param name="score">Score.</param>
+		public void ImmobScoreSubstract (int score)
 		{
 		}
 

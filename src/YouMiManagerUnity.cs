@@ -4,7 +4,7 @@ public class YouMiManagerUnity : MonoBehaviour
 {
 				
 		/// <summary>
-		/// Set in Start; GetCion calls QueryPoint through it, so this component must exist and have
+		/// Set in Start; GetCoin calls QueryPoint through it, so this component must exist and have
 		/// started first.
 		/// </summary>
 		public static YouMiManagerUnity instance;
@@ -14,7 +14,7 @@ public class YouMiManagerUnity : MonoBehaviour
 		string appkey = "YOUR_APP_KEY";
 
 		[HideInInspector]
-		public int  cionnum;
+		public int  coinnum;
 
 		void Start ()
 		{
@@ -40,8 +40,8 @@ public class YouMiManagerUnity : MonoBehaviour
 		/// <summary>
 		/// 消耗积分
 		/// </summary>
-		/// <param name="connum">Connum.</param>
-		public void SpendPoint (int connum)
+		/// <param name="coinnum">Coinnum.</param>
+		public void SpendPoint (int coinnum)
 		{
 
 		}

@@ -4,16 +4,16 @@ using NorneFen;
 /// index picks an entry in the configured offer wall list; an index beyond the list, and names
 /// matching none of the four known walls, do nothing.
 /// </summary>
-public class ControlOffterWall : MonoBehaviour {
+public class ControlOfferWall : MonoBehaviour {
 	public int index;
 	
 	void OnClick ()
 	{
 		string[] offerAdTypes;
 
-		offerAdTypes = AlvaraOffterWallManager.instance.offterwalls;
+		offerAdTypes = AlvaraOffterWallManager.instance.offerwalls;
 
-		Debug.Log ("offterwalls : " + offerAdTypes);
+		Debug.Log ("offerwalls : " + offerAdTypes);
 		if (offerAdTypes == null || index >= offerAdTypes.Length)
 			return;
 		if (offerAdTypes [index] == "duomeng") {

@@ -3,15 +3,15 @@ using NorneFen;
 using PopStarArcade;
 using System.Collections;
 
-public class GetCion :MonoBehaviour
+public class GetCoin :MonoBehaviour
 {
-		public UILabel offerwallCionNum;
+		public UILabel offerwallCoinNum;
 		
 		float f_time;
 
 		void Start ()
 		{
-				offerwallCionNum.text = FileData.coinstring;
+				offerwallCoinNum.text = FileData.coinstring;
 				StartCoroutine (getCoinNum ());
 		}
 
@@ -52,7 +52,7 @@ public class GetCion :MonoBehaviour
 						YouMiManagerUnity.instance.QueryPoint ();
 						// The label shows the balance before the callbacks arrive; the save one
 						// second later picks up whatever they credited by then.
-						offerwallCionNum.text = FileData.coinstring;
+						offerwallCoinNum.text = FileData.coinstring;
 						yield return new WaitForSeconds (1);
 						Debug.Log ("FileData.coinstring  :  " + FileData.coinstring);
 						FileData.saveFile ();
