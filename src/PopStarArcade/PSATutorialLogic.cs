@@ -63,11 +63,11 @@ namespace PopStarArcade
 
 			// The preset board must be handed to PSALogic on Init, before the board is built, or
 			// the scripted cell coordinates below would not match the board.
-			if(nextStatus == GameLogicStatus.Init)
-				PSALogic.instance.cellInfoValues = tutorialCellInfo;
 			// A resumed stage keeps its own board, which the script's cells do not match.
-			if(nextStatus == GameLogicStatus.Init)
+			if(nextStatus == GameLogicStatus.Init) {
+				PSALogic.instance.cellInfoValues = tutorialCellInfo;
 				enabled = !GameManager.instance.resumeGame;
+			}
 
 			base.OnChangeGameStatus(prevStatus, nextStatus);
 		}

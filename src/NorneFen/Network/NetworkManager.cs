@@ -40,9 +40,7 @@ namespace NorneFen.Network
 				ClearDelegates();
 				for (int i = 0; i < invoking.Count; ++i) {
 					if (invoking[i] == null) {
-						// Removes null entries and steps the index back one so the next callback
-						// is not skipped.
-						invoking.RemoveAt(i--);
+						// A null entry is skipped; the copy is dropped after the loop.
 						continue;
 					}
 					
@@ -58,7 +56,6 @@ namespace NorneFen.Network
 				ClearDelegates();
 				for (int i = 0; i < invoking.Count; ++i) {
 					if (invoking[i] == null) {
-						invoking.RemoveAt(i--);
 						continue;
 					}
 					

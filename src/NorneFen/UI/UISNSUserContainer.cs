@@ -89,7 +89,6 @@ namespace NorneFen.UI
 
 			if (labelContainer && mFolded)		labelContainer.SetActive(true);
 
-			users.Clear();
 			transform.localPosition += new Vector3(0f, 0f, 2f);
 		}
 
